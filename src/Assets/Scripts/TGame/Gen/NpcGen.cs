@@ -1,0 +1,10 @@
+using System.Xml.Serialization;
+using UnityEngine;
+
+namespace XiaWorld{ 
+	public class NpcData
+	{
+
+	}
+
+}

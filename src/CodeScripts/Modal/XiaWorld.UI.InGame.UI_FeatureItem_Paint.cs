@@ -1,0 +1,24 @@
+namespace XiaWorld.UI.InGame
+{
+ public class UI_FeatureItem_Paint: FairyGUI.GLabel
+	{
+		public FairyGUI.Controller m_Mode;
+		public FairyGUI.GImage m_n19;
+		public FairyGUI.GTextField m_title;
+		public const string URL = "ui://0xrxw6g7rz8yjt";
+
+		public static UI_FeatureItem_Paint CreateInstance()
+		{
+			return (UI_FeatureItem_Paint)FairyGUI.UIPackage.CreateObject("InGame", "FeatureItem_Paint");
+		}
+
+		public override void ConstructFromXML(FairyGUI.Utils.XML xml)
+		{
+			base.ConstructFromXML(xml);
+
+			m_Mode = this.GetControllerAt(0);
+			m_n19 = (FairyGUI.GImage)this.GetChildAt(0);
+			m_title = (FairyGUI.GTextField)this.GetChildAt(1);
+		}
+	}
+}

@@ -1,0 +1,13 @@
+using KEngine;
+
+namespace XiaWorld
+{
+	public class ToilRest : ToilBase
+	{
+
+		public ToilRest()
+		{
+			
+		}
+	}
+}

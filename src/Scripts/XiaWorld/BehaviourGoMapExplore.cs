@@ -1,0 +1,21 @@
+namespace XiaWorld
+{
+	public class BehaviourGoMapExplore : BehaviourBase
+	{
+		public BehaviourGoMapExplore(g_emBehaviourKind kind, g_emBehaviourWorkKind workkind, int MPriority) : base(kind, workkind, MPriority)
+		{
+		}
+
+		public override JobBase Check(Npc npc, int seachr = 10000, bool tryfind = false)
+		{
+			JobBase job = null;
+			Command command = CommandMgr.Instance.FindCommandAtThing("GoMapExplore", npc, npc);
+			if (command == null)
+			{
+				return job;
+			}
+			job = JobMgr.Instance.CreateJob("JobLeave2Explore", command, new object[0]);
+			return job;
+		}
+    }
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+
+namespace XiaWorld
+{
+	public class BehaviourReceiveApprentice : BehaviourBase
+	{
+		public BehaviourReceiveApprentice(g_emBehaviourKind kind, g_emBehaviourWorkKind workkind, int MPriority) : base(kind, workkind, MPriority)
+		{
+		}
+
+		public override JobBase Check(Npc npc, int seachr = 10000, bool tryfind = false)
+		{
+			JobBase job = null;
+			Command command = CommandMgr.Instance.FindCommandAtThing("ReceiveApprentice", npc, npc);
+			if (command == null)
+			{
+				return job;
+			}
+			job = JobMgr.Instance.CreateJob("JobReceiveApprentice", command, new object[0]);
+			return job;
+		}
+    }
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class WeatherMgr : MonoBehaviour
+{
+    public WeatherMgr()
+    {
+    }
+
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}

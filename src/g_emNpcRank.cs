@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace XiaWorld
+{
+/// <summary>
+/// NPC流程决定
+/// </summary>
+    public enum g_emNpcRank
+    {
+        Normal = 0,//流民
+        Worker = 1,//工人
+        Disciple = 2,//门徒
+        Joiner = 3, //入侵者
+    }
+}

@@ -1,0 +1,11 @@
+namespace XiaWorld
+{
+public enum g_emNpcRichLable
+{
+    Poorest = 0,
+    Poor,
+    Normal,
+    Rich,
+    Richest,
+}
+}

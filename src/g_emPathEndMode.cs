@@ -1,0 +1,20 @@
+namespace XiaWorld
+{
+/// <summary>
+/// 寻路结束模式
+/// </summary>
+public enum g_emPathEndMode
+{
+    None = 0,
+    OnPos,//在目标占据的位置
+
+    Touch,//邻居或目标
+
+    TouchOnly,
+
+    AroundTouchOnly,
+
+    Immediately,//立即(点击寻路)
+}
+
+}

@@ -1,0 +1,24 @@
+namespace XiaWorld
+{
+/// <summary>
+/// 植物状态
+/// </summary>
+public enum g_emPlantState
+{
+    Hide,//隐藏(未生长出)
+
+    Growing,//生长中
+
+    Riping,//成熟
+
+    Riped,//完全成熟
+
+    Wither,//枯萎
+
+    HarvestedDie,//收获后死亡
+
+    FireDie,//火烧死
+}
+
+
+}

@@ -1,0 +1,10 @@
+namespace XiaWorld
+{
+    public enum g_emSchoolLevel
+    {
+        None = 0,
+        Zhai = 1,
+        Pai = 2,
+        Dong = 3,
+    }
+}

@@ -1,0 +1,9 @@
+namespace XiaWorld
+{
+    public enum g_emWalkType
+    {
+        Obstacle = 0,//障碍
+        Walkable = 1,//可通行
+    }
+
+}
