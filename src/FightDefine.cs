@@ -66,6 +66,7 @@ namespace XiaWorld
 
             MoveSpeed = 12,
             _FlyFabaoEnd = 13, //飞行法宝属性
+            持久度 = AttackRate, //攻击间隔(越小越好)
 
         }
 

@@ -7,5 +7,6 @@ namespace XiaWorld
         HardCore, //困难模式
         Challenge,//挑战模式
         Build,//Build模式
+        Play = Normal,//游戏中(普通模式)
     }
 }

@@ -37,6 +37,7 @@ namespace XiaWorld
         LingStone,      //灵石
         Garbage,         //建筑垃圾(废料)
         SoulCrystal,     //神魂晶
-        Other = 100
+        Other = 100,
+        Any = -1,       //任意
     }
 }

@@ -18,6 +18,7 @@ namespace XiaWorld
         /// 中断
         /// </summary>
         Interrupt,
+        None = Pause,   //未结束
     }
 
 }

@@ -17,5 +17,6 @@ public enum g_emMapEffectKind
     Tu = 11,
 
     Chaos = 12,                //混沌
+    Ganling = Jin,             //感灵:五行影响的起始
 }
 }

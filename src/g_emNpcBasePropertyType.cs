@@ -19,5 +19,6 @@ namespace XiaWorld
         Operation = 10,   //操作
         Feeling = 11,    //感觉
         Count,						// 总数
+        Agility = Luck,             // 基础属性的末位
     }
 }

@@ -8,5 +8,9 @@ namespace XiaWorld
         Coma = 1 << 2, //昏迷
         Dying = 1 << 3, //濒死
 		Demon = 1 << 4,	//入魔
+        None = Normal,
+        Alive = Normal,
+        Health = Normal,
+        Healthy = Normal,
     }
 }

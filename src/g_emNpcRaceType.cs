@@ -7,5 +7,7 @@ public enum g_emNpcRaceType
     Wisdom = 2, //灵属
     Puppet = 3, //侍者
     Special = 4, //鬼王
+    Natural = Animal, //自然生灵
+    Dumb = Animal,    //不通灵智
 }
 }

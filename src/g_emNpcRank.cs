@@ -11,5 +11,8 @@ namespace XiaWorld
         Worker = 1,//工人
         Disciple = 2,//门徒
         Joiner = 3, //入侵者
+        None = -1,//不限
+        Common = Normal,
+        Profession = Disciple,
     }
 }

@@ -7,5 +7,6 @@ public enum g_emNpcRichLable
     Normal,
     Rich,
     Richest,
+    Well = Rich,
 }
 }

@@ -15,6 +15,9 @@ public enum g_emPathEndMode
     AroundTouchOnly,
 
     Immediately,//立即(点击寻路)
+    Path_EndByGroup,//到达目标所在的连通区域
+    Path_EndByRadius,//到达目标周围
+    NULL = None,
 }
 
 }

@@ -18,6 +18,15 @@ public enum g_emPlantState
     HarvestedDie,//收获后死亡
 
     FireDie,//火烧死
+    Grow = Growing,
+
+    Curing = Riped,//此值及以下为存活
+
+    Dying = Wither,
+
+    stump = HarvestedDie,//树桩
+
+    Destroied = FireDie,
 }
 
 

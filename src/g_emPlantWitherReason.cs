@@ -11,5 +11,9 @@ namespace XiaWorld
         Ling = 1 << 2, //灵气
         Fertility = 1 << 3, //肥沃会使植物
         Sesson = 1 << 4, //季节           
+        Temperature = Temp,
+        Blockage = Ling,
+        Soil = Fertility,
+        Season = Sesson,
     }
 }

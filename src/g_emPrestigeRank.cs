@@ -14,5 +14,7 @@ public enum g_emPrestigeRank
     Rank21  = -2,
     Rank22  = -3,
     Rank23  = -4,
+    Xiaxing = Rank11, //正道
+    Hundaozei = Rank21, //邪道
 }
 }

@@ -6,5 +6,8 @@ namespace XiaWorld
         Zhai = 1,
         Pai = 2,
         Dong = 3,
+        Level1 = Zhai,
+        Level2 = Pai,
+        Level3 = Dong,
     }
 }

@@ -16,6 +16,8 @@ public enum g_emTerrainType
     Water = DepthWater | ShallowWater,
 
     GroundShallowWater = Ground | ShallowWater,
+    Courier = 1 << 5, //载体
+    Ter = 1 << 6, //载体地形
 }
 
 }

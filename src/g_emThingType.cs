@@ -9,5 +9,6 @@ namespace XiaWorld
         Building = 4,
         Space = 5,
         CMD = 6,
+        Unknown = None,
     }
 }

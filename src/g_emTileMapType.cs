@@ -28,5 +28,6 @@ public enum g_emTileMapType
 	BuildingShowUI = 16,
 	BuildingShow   = 17,
 	PathObs = 18,
+    FloorInfo = 19, //地板信息
 }
 }

@@ -8,5 +8,7 @@ namespace XiaWorld
         Practice,   //修炼
 
         Count,
+        Free = None,      //空闲
+        Undefined = None, //未安排
     }
 }

@@ -254,7 +254,7 @@ public class Wnd_TipPopPanel : Window
             binfo += string.Format(TFMgr.Get("\n拥有者: {0}"), os);
         }
 
-        if(bd.def.Building.ProduceKind != g_emGodType.None)
+        if(bd.def.Building.ProduceKind != g_emProduceKind.None)
         {
             hasText = true;
             binfo += string.Format(TFMgr.Get("\n所属工作: {0}"), GameDefine.GetWorkName(GameDefine.ProdeceLinkWork[bd.def.Building.ProduceKind]));
@@ -333,7 +333,7 @@ public class Wnd_TipPopPanel : Window
 
                 b += string.Format(TFMgr.Get("<font color=#D06508>[植 物]</font>\n生长效率:{0:N1}%"), pt.GrowEfficiency * 100);
 
-                if (pt.WitherReason != g_emWitherReason.None)
+                if (pt.WitherReason != g_emPlantWitherReason.None)
                     b += string.Format("[color=#FF0000]{0}[/color]", GameDefine.GetWitherReason(pt.WitherReason));
 
                 b += string.Format(TFMgr.Get("\n生长百分比:{0:N1}%"), pt.GrowProgress);

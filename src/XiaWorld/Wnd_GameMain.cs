@@ -1046,7 +1046,7 @@ public class Wnd_GameMain : Window
                 button.title = item.ThingName;
                 button.m_n16.RemoveChildrenToPool();
                 button.m_Fouls.m_Fouls.selectedIndex = (int)item.ElementKind;
-                button.m_Fouls.visible = item.ElementKind != g_emSchoolElementKind.None || item.NoElementKind > 0;
+                button.m_Fouls.visible = item.ElementKind != g_emElementKind.None || item.NoElementKind > 0;
 
                 button.m_Mode.selectedIndex = 0;
                 if (def.Building.BeMade.CostItems != null && def.Building.BeMade.CostItems.Count > 0)
@@ -1266,7 +1266,7 @@ public class Wnd_GameMain : Window
             button.icon = data.Def == null ? string.Empty : data.Def.GetTexPath();
             button.onRightClick.Remove(SelectStuff);
             button.tooltips = string.Empty;
-            button.m_Element.m_Fouls.selectedIndex = (int)g_emSchoolElementKind.None;
+            button.m_Element.m_Fouls.selectedIndex = (int)g_emElementKind.None;
             button.m_Element.visible = false;
             button.m_wegame.visible = false;
 
@@ -1313,11 +1313,11 @@ public class Wnd_GameMain : Window
                     }
 
                     button.icon = string.Format("thing://{0},{1},{2}", (int)def.Type, def.Name, def.Building.IsFloor > 0 || def.Building.IsRoof > 0 ? "Item_Wood" : (stuffs != null && stuffs.Count > 0) ? stuffs[0].Name : string.Empty);
-                    if (def.ElementKind != g_emSchoolElementKind.None)
+                    if (def.ElementKind != g_emElementKind.None)
                     {
                         button.m_Element.m_Fouls.selectedIndex = (int)def.ElementKind;
                     }
-                    button.m_Element.visible = def.ElementKind != g_emSchoolElementKind.None || def.NoElementKind > 0;
+                    button.m_Element.visible = def.ElementKind != g_emElementKind.None || def.NoElementKind > 0;
                     break;
 
                 case "Area":

@@ -599,7 +599,7 @@ namespace XiaWorld
                         }
                         else
                         {
-                            MessageMgr.Instance.AddMessage(g_emMessageLable.Jiangling, new List<Thing>() { yinth }, yinth.GetName());
+                            MessageMgr.Instance.AddMessage((int)g_emMessageLable.Jiangling, new List<Thing>() { yinth }, yinth.GetName());
                         }
 
                         break;
@@ -1567,7 +1567,7 @@ namespace XiaWorld
                             return false;
                         }
 
-                        if (npc.CheckEquipCell(t as ItemThing) == g_emEquipCell.None)
+                        if (npc.CheckEquipCell(t as ItemThing) == g_emEquipType.None)
                         {
                             SetHeadMsg(TFMgr.Get("没有对应的装备槽位了"));
                             return false;

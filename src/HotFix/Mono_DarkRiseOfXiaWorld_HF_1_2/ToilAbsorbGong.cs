@@ -186,7 +186,7 @@ namespace XiaWorld
 							SetProgress(param / magic.Param1);
 							if (param >= magic.Param1)
 							{
-								if (target.IsDeath || target.HealthState != g_emDamageState.Right)
+								if (target.IsDeath || target.HealthState != g_emNpcHealthState.Normal)
 								{
 									flag = true;
 									break;

@@ -398,7 +398,7 @@ namespace XiaWorld
                             Wnd_StorySelect.Select(TFMgr.Get("周天神算"), string.Format(TFMgr.Get("{0}可能会发生事件:\n[color=#D06508]{1}[/color]"), GameUlt.Second2String(time), ev.Name));
                             if (MessageMgr.UseOldMessage)
                             {
-                                MsgMgr.Instance.AddMsg(g_emMsgType.Prophesy, null, string.Format("{0}[{1}]", GameUlt.Second2String(time), ev.Name), 0, true, false);
+                                MsgMgr.Instance.AddMsg((int)g_emMsgType.Prophesy, null, string.Format("{0}[{1}]", GameUlt.Second2String(time), ev.Name), 0, true, false);
                             }
                             else
                             {

@@ -367,7 +367,7 @@ public class Wnd_MainMenu:Window
 
 	void CheckGameKey()
 	{
-		if (GameWatch.Instance.gmod != gmod.normal)
+		if (GameWatch.Instance.gmod != GameWatch.GMode.normal)
 		{
 			return;
 		}

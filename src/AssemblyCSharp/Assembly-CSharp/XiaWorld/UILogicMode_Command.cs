@@ -378,7 +378,7 @@ namespace XiaWorld
 					return false;
 				}
 				Npc npc = t as Npc;
-				if (npc == null || npc.IsHide || npc.IsDeath || !npc.IsValid || npc.IsPlayerThing || npc.IsCorpse || npc.Race.RaceType != g_emRaceType.Action)
+				if (npc == null || npc.IsHide || npc.IsDeath || !npc.IsValid || npc.IsPlayerThing || npc.IsCorpse || npc.Race.RaceType != g_emNpcRaceType.Animal)
 				{
 					return false;
 				}

@@ -1099,7 +1099,7 @@ namespace XiaWorld
                 }
 
                 //金钱
-                if (npc.PropertyMgr.Practice.GoldLevel <= 0 && npc.PropertyMgr.Practice.GongStateLevel >=g_emGongStateLevel.Surprise2 )
+                if (npc.PropertyMgr.Practice.GoldLevel <= 0 && npc.PropertyMgr.Practice.GongStateLevel >=g_emGongStageLevel.Dan2 )
                 {
                     int gold = World.RandomRange(1000, 20000);
                     while (World.RandomRate(Mathf.Min(0.9f,vip?0.8f:0.4f+goldadd)))

@@ -179,7 +179,7 @@ namespace XiaWorld
 
         protected override void Apply2Thing(int key, Thing t)
         {
-            if (magic.SelectMode <= g_emMagicSelectMode.Thing)
+            if (magic.SelectMode <= g_emSelectMode.Thing)
             {
                 if (t != null)
                     DidApply(new List<int>() { t.ID }, true);
@@ -206,7 +206,7 @@ namespace XiaWorld
                 MapCamera.Instance.DrawRectBegin = null;
             }
             if (!IsDraging) return;
-            if (SelectMode <= g_emMagicSelectMode.Thing) return;
+            if (SelectMode <= g_emSelectMode.Thing) return;
             RenderPool.Instance.RemoveALLUIIcon();
             IsDraging = false;
             MapRender.Instance.CleanTileData(g_emTileMapType.SelectUI);

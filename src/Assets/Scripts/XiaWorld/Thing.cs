@@ -1164,7 +1164,7 @@ namespace XiaWorld
                     {
                         if (!GameMain.Instance.NoBurning && world.TolSecond - firecheck >= 60)
                         {
-                            if (world.Weather.CurWeather == g_emWeatherType.defalut)
+                            if (world.Weather.CurWeather == g_emWeatherKind.None)
                             {
                                 if (Flammability > 0 && BurningPoint != 0)
                                 {

@@ -54,7 +54,7 @@ namespace XiaWorld
             
         }
 
-        protected override void OnAfterLoad(SL_Toil data)
+        protected override void OnAfterLoad(SaveLoad.SL_Toil data)
         {
             if (State == g_emJobToilState.Runing)
             {

@@ -309,7 +309,7 @@ public class BuildingThing : Thing
             //Data
             BuildPercentage = 0;
 
-            if (def.Building.ProduceKind != g_emBuildingProduce.None)
+            if (def.Building.ProduceKind != g_emProduceKind.None)
             {
                 ProduceMachine = new BuildingProduce(this, def.Building.Produces);
             }
@@ -1155,7 +1155,7 @@ protected override void OnPutToGround()
             {
                 TeachMgr.Instance.FinishTask(4);
             }
-            if (def.Building.ProduceKind != g_emBuildingProduce.None)
+            if (def.Building.ProduceKind != g_emProduceKind.None)
             {
                 UILogicMgr.Instance.ShowMiniHelp(18, true);
             }

@@ -218,7 +218,7 @@ namespace XiaWorld.Fight
                 if (Target.BindThing.ThingType == g_emThingType.Npc)
                 {
                     var nT = Target.BindThing as Npc;
-                    if (nT != null && nT.HealthState != g_emNpcHealthState.Wisdom && nT.HealthState != g_emNpcHealthState.Demon && !nT.IsDeath)
+                    if (nT != null && nT.Race.RaceType != g_emNpcRaceType.Wisdom && nT.HealthState != g_emNpcHealthState.Demon && !nT.IsDeath)
                     {
                         nT.PropertyMgr.BodyData.Kill();
                         return;
@@ -264,7 +264,7 @@ namespace XiaWorld.Fight
                 if (Target.BindThing.ThingType == g_emThingType.Npc)
                 {
                     var nT = Target.BindThing as Npc;
-                    if (nT != null && nT.HealthState != g_emNpcHealthState.Wisdom && !nT.IsDeath)
+                    if (nT != null && nT.Race.RaceType != g_emNpcRaceType.Wisdom && !nT.IsDeath)
                     {
                         nT.PropertyMgr.BodyData.Kill();
                         return;

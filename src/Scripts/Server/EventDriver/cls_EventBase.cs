@@ -52,7 +52,7 @@ namespace XiaWorld.EventDriver
 
             if(MessageMgr.UseOldMessage)
             {
-                MsgMgr.Instance.AddMsg(g_emMsgType.GetItem, item, null, 0, true, false);
+                MsgMgr.Instance.AddMsg((int)g_emMsgType.GetItem, item, null, 0, true, false);
             }
             else
             {

@@ -691,7 +691,7 @@ public class BuildingView : ThingViewBase
         {
             if (Building.def.Building.Produces == null || Building.def.Building.Produces.Count == 0)
             {
-                if (Building.def.Building.ProduceKind == g_emThingType.None)
+                if (Building.def.Building.ProduceKind == g_emProduceKind.None)
                 {
                     if (hud != null)
                     {

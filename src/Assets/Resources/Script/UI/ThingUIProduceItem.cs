@@ -834,7 +834,7 @@ public class ThingUICommandDefine
                                     Wnd_Message.Show(String.Format(TFMgr.Get("{0}已经学过这本秘籍了"),pnpc.GetName()), 1, null, false);
                                     return;
                                 }
-                                if(pnpc.CheckEquipCell(item) == g_emEquipCellType.None)
+                                if(pnpc.CheckEquipCell(item) == g_emEquipType.None)
                                 {
                                     Wnd_Message.Show(String.Format(TFMgr.Get("{0}没有对应的装备槽位了"),pnpc.GetName()), 1, null, false);
                                     return;

@@ -64,7 +64,7 @@ namespace XiaWorld
             CommandMagicNormal cmd = CMD as CommandMagicNormal;
             List<ToilBase> toils = new List<ToilBase>();
 
-            if ((int)magic.SelectMode <= (int)g_emMagicSelectMode.OneObject && null != cmd.keys)
+            if ((int)magic.SelectMode <= (int)g_emSelectMode.OneObject && null != cmd.keys)
             {
                 if(cmd.isthing)
                 {

@@ -135,11 +135,11 @@ namespace XiaWorld
                             }
                         }
                     }
-                    if (def.SelectMode != MagicDef.MagicSelectMode.NoSelect)
+                    if (def.SelectMode != g_emSelectMode.NoSelect)
                     {
                         var mmld = new UIMainMenuListDef_Data()
                         {
-                            Icon = def.SelectMode <= MagicDef.MagicSelectMode.Continue ? "res/Sprs/ui/icon_sousuo01" : "res/Sprs/ui/icon_storagearea"
+                            Icon = def.SelectMode <= g_emSelectMode.Continue ? "res/Sprs/ui/icon_sousuo01" : "res/Sprs/ui/icon_storagearea"
                         };
                         UILogicMgr.Instance.ChangeMode(g_emUILogicMode.MagicCommand, mmld, false, magic, t);
                     }

@@ -321,7 +321,7 @@ public class Wnd_BrokenNeck : Window
             else
             {
                 UIInfo.m_n217.visible = true;
-                if (npc.PropertyMgr.Practice.Gong.ElementKind == XiaWorld.g_emNpcElementType.None)
+                if (npc.PropertyMgr.Practice.Gong.ElementKind == XiaWorld.g_emElementKind.None)
                     UIInfo.m_cloudelement.m_Fouls.selectedIndex = 0;
                 else
                     UIInfo.m_cloudelement.m_Fouls.selectedIndex = XiaWorld.GameDefine.ReverseElementContraryMap[(int)npc.PropertyMgr.Practice.Gong.ElementKind];

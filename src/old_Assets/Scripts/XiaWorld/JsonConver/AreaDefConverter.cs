@@ -1,6 +1,6 @@
 using Newtonsoft.Json;
 using System;
-using static XiaWorld.ModsMgr;
+using static ModsMgr;
 
 namespace XiaWorld.JsonConver
 {

@@ -930,7 +930,7 @@ public class Panel_ThingInfo : Panel_Base
                 icon.m_shift.visible = b.Shift && shift;
 
                 string tip = b.Desc;
-                if (b.WorkKind != g_emWorkKind.None)
+                if (b.WorkKind != g_emBehaviourWorkKind.None)
                 {
                     tip += string.Format(TFMgr.Get("\n[color=#0000FF]所属工作:{0}[/color]"), GameDefine.GetWorkName(b.WorkKind, false));
                 }
@@ -1267,7 +1267,7 @@ public class Panel_ThingInfo : Panel_Base
         }
 
         AreaRoom room = area as AreaRoom;
-        if (room.FengShui == g_emFengShui.None)
+        if (room.FengShui == g_emFengshuiRank.None)
         {
             return null;
         }
@@ -1298,7 +1298,7 @@ public class Panel_ThingInfo : Panel_Base
             }
 
             BuildingThing bt = t as BuildingThing;
-            tip += string.Format("\n[color=#{1}]{2}{0}[/color]", bt.GetName(), bt.FengShui <= g_emFengShui.Crap ? "009900" : "FF0000", FlagTxt[(int)bt.FengShui]);
+            tip += string.Format("\n[color=#{1}]{2}{0}[/color]", bt.GetName(), bt.FengShui <= g_emFengshuiRank.Good ? "009900" : "FF0000", FlagTxt[(int)bt.FengShui]);
         }
 
         return tip;

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using System.Xml.Serialization;
+
+namespace XiaWorld
+{
+    [XmlRoot("Races")]
+    public class RaceDefs
+    {
+        [XmlArray("List")]
+        [XmlArrayItem("Race")]
+        public List<RaceDef> Defs = new List<RaceDef>();
+    }
+}

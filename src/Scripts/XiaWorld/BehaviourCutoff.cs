@@ -1,0 +1,19 @@
+namespace XiaWorld
+{
+	public class BehaviourCutoff : BehaviourBase
+	{
+		public BehaviourCutoff(g_emBehaviourKind kind, g_emBehaviourWorkKind workkind, int MPriority) : base(kind, workkind, MPriority)
+		{
+		}
+
+		public override JobBase Check(Npc npc, int seachr = 10000, bool tryfind = false)
+		{
+			Command command = CommandMgr.Instance.FindCommand("Cutoff", npc.Key, seachr, npc, null, null, false, false, true, tryfind);
+			if (command == null)
+			{
+				return null;
+			}
+			return JobMgr.Instance.CreateJob("JobCutoff", command, new object[0]);
+		}
+	}
+}

@@ -1,0 +1,330 @@
+// Stand-in for FairyGUI (a UI library no registry serves): GList, a list of items made from a default item, with a pool and selection.
+using System.Collections.Generic;
+using FairyGUI.Utils;
+
+namespace FairyGUI
+{
+	public delegate void ListItemRenderer(int index, GObject item);
+
+	public enum ListSelectionMode { Single, Multiple, Multiple_SingleClick, None }
+
+	/// <summary>A list: items made from defaultItem (kept in a pool when removed), itemRenderer called per item when numItems is set,
+	/// selection of button items, onClickItem when an item is clicked. A virtual list here keeps every item (nothing is scrolled off).</summary>
+	public class GList : GComponent
+	{
+		/// <summary>The URL of the component an item is made from.</summary>
+		public string defaultItem;
+		public ListItemRenderer itemRenderer;
+		public ListSelectionMode selectionMode = ListSelectionMode.Single;
+		public bool foldInvisibleItems;
+		public bool scrollItemToViewOnClick = true;
+		/// <summary>When false, adding items does not move the scroll position.</summary>
+		public bool needChangeScrollPos = true;
+		public int lineGap;
+		public int columnGap;
+		public bool autoResizeItem = true;
+
+		readonly Dictionary<string, Queue<GObject>> _pool = new Dictionary<string, Queue<GObject>>();
+		bool _virtual;
+		int _lastSelectedIndex = -1;
+
+		public GList()
+		{
+		}
+
+		public EventListener onClickItem { get { return GetListener("onClickItem"); } }
+		public EventListener onRightClickItem { get { return GetListener("onRightClickItem"); } }
+
+		public bool isVirtual { get { return _virtual; } }
+
+		/// <summary>An item from the pool, or a new one made from url (the default item when null).</summary>
+		public GObject GetFromPool(string url)
+		{
+			if (string.IsNullOrEmpty(url))
+				url = defaultItem;
+			if (string.IsNullOrEmpty(url))
+			{
+				UnityEngine.Debug.LogError("GList " + name + " has no default item");
+				return new GComponent();
+			}
+			Queue<GObject> q;
+			if (_pool.TryGetValue(url, out q) && q.Count > 0)
+			{
+				GObject obj = q.Dequeue();
+				obj.visible = true;
+				return obj;
+			}
+			return UIPackage.CreateObjectFromURL(url);
+		}
+
+		void ReturnToPool(GObject obj)
+		{
+			string url = obj.resourceURL ?? string.Empty;
+			Queue<GObject> q;
+			if (!_pool.TryGetValue(url, out q))
+			{
+				q = new Queue<GObject>();
+				_pool[url] = q;
+			}
+			q.Enqueue(obj);
+		}
+
+		public GObject AddItemFromPool() { return AddItemFromPool(null); }
+
+		public GObject AddItemFromPool(string url)
+		{
+			return AddChild(GetFromPool(url));
+		}
+
+		public override GObject AddChildAt(GObject child, int index)
+		{
+			base.AddChildAt(child, index);
+			GButton b = child as GButton;
+			if (b != null)
+			{
+				b.SetSelectedQuiet(false);
+				b.changeStateOnClick = false;
+			}
+			return child;
+		}
+
+		public override GObject RemoveChildAt(int index, bool dispose)
+		{
+			GObject child = base.RemoveChildAt(index, dispose);
+			GButton b = child as GButton;
+			if (b != null)
+				b.changeStateOnClick = true;
+			return child;
+		}
+
+		public void RemoveChildToPool(GObject child)
+		{
+			if (child.parent != this)
+				return;
+			RemoveChild(child);
+			ReturnToPool(child);
+		}
+
+		public void RemoveChildToPoolAt(int index)
+		{
+			GObject child = RemoveChildAt(index);
+			ReturnToPool(child);
+		}
+
+		public void RemoveChildrenToPool()
+		{
+			RemoveChildrenToPool(0, -1);
+		}
+
+		public void RemoveChildrenToPool(int beginIndex, int endIndex)
+		{
+			if (endIndex < 0 || endIndex >= numChildren)
+				endIndex = numChildren - 1;
+			for (int i = beginIndex; i <= endIndex; ++i)
+				RemoveChildToPoolAt(beginIndex);
+		}
+
+		/// <summary>Items shown; setting it adds or pools items to that count and calls itemRenderer for each.</summary>
+		public int numItems
+		{
+			get { return numChildren; }
+			set
+			{
+				if (value < numChildren)
+					RemoveChildrenToPool(value, -1);
+				while (numChildren < value)
+					AddItemFromPool();
+				if (itemRenderer != null)
+					for (int i = 0; i < value; i++)
+						itemRenderer(i, GetChildAt(i));
+			}
+		}
+
+		public void SetVirtual()
+		{
+			_virtual = true;
+		}
+
+		public void SetVirtualAndLoop()
+		{
+			_virtual = true;
+		}
+
+		/// <summary>Calls itemRenderer again for every item.</summary>
+		public void RefreshVirtualList()
+		{
+			if (itemRenderer != null)
+				for (int i = 0; i < numChildren; i++)
+					itemRenderer(i, GetChildAt(i));
+		}
+
+		public int ChildIndexToItemIndex(int index) { return index; }
+		public int ItemIndexToChildIndex(int index) { return index; }
+
+		public int selectedIndex
+		{
+			get
+			{
+				for (int i = 0; i < numChildren; i++)
+				{
+					GButton b = GetChildAt(i) as GButton;
+					if (b != null && b.selected)
+						return i;
+				}
+				return -1;
+			}
+			set
+			{
+				if (value >= 0 && value < numChildren)
+				{
+					if (selectionMode != ListSelectionMode.Single)
+						ClearSelection();
+					AddSelection(value, false);
+				}
+				else
+					ClearSelection();
+			}
+		}
+
+		public List<int> GetSelection()
+		{
+			List<int> ret = new List<int>();
+			for (int i = 0; i < numChildren; i++)
+			{
+				GButton b = GetChildAt(i) as GButton;
+				if (b != null && b.selected)
+					ret.Add(i);
+			}
+			return ret;
+		}
+
+		public void AddSelection(int index, bool scrollItToView = false)
+		{
+			if (selectionMode == ListSelectionMode.None || index < 0 || index >= numChildren)
+				return;
+			if (selectionMode == ListSelectionMode.Single)
+				ClearSelection();
+			if (scrollItToView)
+				ScrollToView(index);
+			_lastSelectedIndex = index;
+			GButton b = GetChildAt(index) as GButton;
+			if (b != null)
+				b.SetSelectedQuiet(true);
+		}
+
+		public void RemoveSelection(int index)
+		{
+			if (index < 0 || index >= numChildren)
+				return;
+			GButton b = GetChildAt(index) as GButton;
+			if (b != null)
+				b.SetSelectedQuiet(false);
+		}
+
+		public void ClearSelection()
+		{
+			for (int i = 0; i < numChildren; i++)
+			{
+				GButton b = GetChildAt(i) as GButton;
+				if (b != null)
+					b.SetSelectedQuiet(false);
+			}
+		}
+
+		public void SelectAll()
+		{
+			for (int i = 0; i < numChildren; i++)
+			{
+				GButton b = GetChildAt(i) as GButton;
+				if (b != null)
+					b.SetSelectedQuiet(true);
+			}
+		}
+
+		public void SelectNone()
+		{
+			ClearSelection();
+		}
+
+		public void SelectReverse()
+		{
+			for (int i = 0; i < numChildren; i++)
+			{
+				GButton b = GetChildAt(i) as GButton;
+				if (b != null)
+					b.SetSelectedQuiet(!b.selected);
+			}
+		}
+
+		public void ScrollToView(int index) { ScrollToView(index, false, false); }
+		public void ScrollToView(int index, bool ani) { ScrollToView(index, ani, false); }
+
+		public void ScrollToView(int index, bool ani, bool setFirst)
+		{
+			if (index >= 0 && index < numChildren)
+				scrollPane.ScrollToView(GetChildAt(index), ani);
+		}
+
+		/// <summary>Sizes the list to hold itemCount items in a column (at least minSize items' worth).</summary>
+		public void ResizeToFit(int itemCount) { ResizeToFit(itemCount, 0); }
+
+		public void ResizeToFit(int itemCount, int minSize)
+		{
+			float h = 0;
+			float y = 0;
+			int n = 0;
+			for (int i = 0; i < numChildren && n < itemCount; i++)
+			{
+				GObject c = GetChildAt(i);
+				if (foldInvisibleItems && !c.visible)
+					continue;
+				if (n > 0)
+					y += lineGap;
+				y += c.height;
+				n++;
+			}
+			h = y;
+			if (n < minSize && numChildren > 0)
+				h += (minSize - n) * (GetChildAt(0).height + lineGap);
+			height = h;
+		}
+
+		/// <summary>A click on an item: selects it as the selection mode says. Returns false when the list does not select.</summary>
+		internal bool HandleItemSelect(GButton item)
+		{
+			if (selectionMode == ListSelectionMode.None)
+				return false;
+			int index = GetChildIndex(item);
+			if (selectionMode == ListSelectionMode.Multiple_SingleClick)
+				item.SetSelectedQuiet(!item.selected);
+			else
+			{
+				ClearSelection();
+				item.SetSelectedQuiet(true);
+			}
+			_lastSelectedIndex = index;
+			if (scrollItemToViewOnClick)
+				ScrollToView(index);
+			return true;
+		}
+
+		internal void DispatchItemClick(GObject item, InputEvent evt, bool right)
+		{
+			DispatchEvent(right ? "onRightClickItem" : "onClickItem", item, item, evt);
+		}
+
+		internal override void Setup(XML xml)
+		{
+			base.Setup(xml);
+			string mode = xml.GetAttribute("selectionMode");
+			if (mode == "multiple")
+				selectionMode = ListSelectionMode.Multiple;
+			else if (mode == "multipleSingleClick")
+				selectionMode = ListSelectionMode.Multiple_SingleClick;
+			else if (mode == "none")
+				selectionMode = ListSelectionMode.None;
+			lineGap = xml.GetAttributeInt("lineGap", 0);
+			columnGap = xml.GetAttributeInt("colGap", 0);
+		}
+	}
+}

@@ -1,0 +1,8 @@
+// Stand-in for the KEngine namespace (an outside library the game was built with). The game's files import the namespace and call
+// nothing from it: this type only makes the namespace exist.
+namespace KEngine
+{
+	internal static class KEngineNamespace
+	{
+	}
+}

@@ -1,0 +1,47 @@
+// Stand-in for Unity's UnityEngine.KeyCode (the engine is not rebuilt): the keys the game reads, with Unity's values.
+namespace UnityEngine
+{
+	public enum KeyCode
+	{
+		None = 0,
+		Tab = 9,
+		Escape = 27,
+		Space = 32,
+		Alpha0 = 48,
+		Alpha1 = 49,
+		Alpha2 = 50,
+		Alpha3 = 51,
+		Alpha4 = 52,
+		Alpha5 = 53,
+		Alpha6 = 54,
+		Alpha7 = 55,
+		Alpha8 = 56,
+		Alpha9 = 57,
+		BackQuote = 96,
+		A = 97,
+		B = 98,
+		C = 99,
+		D = 100,
+		E = 101,
+		F = 102,
+		G = 103,
+		H = 104,
+		M = 109,
+		Q = 113,
+		S = 115,
+		T = 116,
+		U = 117,
+		V = 118,
+		W = 119,
+		X = 120,
+		Y = 121,
+		Z = 122,
+		F1 = 282,
+		F9 = 290,
+		F10 = 291,
+		F11 = 292,
+		LeftShift = 304,
+		LeftControl = 306,
+		LeftAlt = 308
+	}
+}
