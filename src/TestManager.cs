@@ -236,7 +236,7 @@ namespace XiaWorld
 
                     GUILayout.Label(string.Format("地表:{3}\n肥沃:{0} 灵气:{1} LA:{4}\n五行:{2}",
                         map.GetFertility(key), map.GetLing(key), s,map.Terrain.GetTerrain(key).Name,map.Effect.GetEffect(key,g_emMapEffectKind.LingAddion)));
-                    var area = AreaMgr.Instance.CheckArea(key, AreaKind.Room) as AreaRoom;
+                    var area = AreaMgr.Instance.CheckArea(key, "Room") as AreaRoom;
                     if (area != null)
                     {
                         GUILayout.Label(string.Format("房间: ID:{0} 大小:{1} 墙:{2} 门:{3} 美观:{4} 室温:{5}", area.ID, area.m_lisGrids.Count, area.m_lisWalls.Count, area.IsConnected,area.BeautyValue,area.Temperature));

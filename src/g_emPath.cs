@@ -1,11 +1,10 @@
 namespace XiaWorld
 {
     /// <summary>
-    /// 寻路结果
+    /// 寻路结果(Map.CheckPath返回到达的格子,None为无路可走)
     /// </summary>
-    public enum g_emPath
+    public static class g_emPath
     {
-        None = 0,   //无路可走
-        Path,       //可以到达
+        public const int None = 0;
     }
 }

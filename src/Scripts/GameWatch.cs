@@ -96,6 +96,7 @@ public class GameWatch : MonoBehaviour
         {
             return;
         }
+        InitUISystem();
         if (SceneManager.GetActiveScene().name != "GameWorld")
         {
             Wnd_MainMenu.Show();

@@ -200,7 +200,7 @@ namespace XiaWorld
                 if (thing.ThingType == g_emThingType.Building)
                 {
                     BuildingThing building = (BuildingThing)thing;
-                    if (building.BuildingState < BuildingState.Using) return;
+                    if (building.BuildingState < g_emBuildingState.Working) return;
                     if (building.View != null)
                     {
                         building.View.EnterRoom();
@@ -236,7 +236,7 @@ namespace XiaWorld
             if (thing.ThingType == g_emThingType.Building)
             {
                 BuildingThing building = (BuildingThing)thing;
-                if (building.BuildingState < BuildingState.Using) return;
+                if (building.BuildingState < g_emBuildingState.Working) return;
                 if (building.View != null)
                 {
                     building.View.LeaveRoom();
@@ -292,7 +292,7 @@ namespace XiaWorld
                 if(t.ThingType == g_emThingType.Building)
                 {
                     BuildingThing bt = t as BuildingThing;
-                    if (bt.BuildingState < BuildingState.Using) continue;
+                    if (bt.BuildingState < g_emBuildingState.Working) continue;
                     if (bt.DriveMachine != null && !bt.DriveMachine.Driving) continue;
                 }
 
@@ -351,7 +351,7 @@ namespace XiaWorld
                 if(t == null || !t.IsValid) continue;
                 //建造未完成的不加任何数值
 
-                if (t.ThingType == g_emThingType.Building && ((BuildingThing)t).BuildingState < BuildingState.Using) continue;
+                if (t.ThingType == g_emThingType.Building && ((BuildingThing)t).BuildingState < g_emBuildingState.Working) continue;
                 if (t.ThingType == g_emThingType.Building && t.def.Building.NoFengshui <= 0)
                 {
                     fengshui += GameDefine.Building2RoomFengshui[(int)GameDefine.GetBuildingFengshui((t as BuildingThing).FengShuiValue)];

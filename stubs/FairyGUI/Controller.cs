@@ -10,11 +10,6 @@ namespace FairyGUI
 		public GComponent parent { get; internal set; }
 		internal readonly List<string> pageNames = new List<string>();
 		int _selectedIndex = -1;
-		int _previousIndex = -1;
-
-		public Controller()
-		{
-		}
 
 		internal Controller(string name, IEnumerable<string> pages, int selected)
 		{
@@ -28,7 +23,6 @@ namespace FairyGUI
 		public EventListener onChanged { get { return GetListener("onChanged"); } }
 
 		public int pageCount { get { return pageNames.Count; } }
-		public int previsousIndex { get { return _previousIndex; } }
 
 		public int selectedIndex
 		{
@@ -39,7 +33,6 @@ namespace FairyGUI
 					return;
 				if (value < -1 || value >= pageNames.Count)
 					throw new System.IndexOutOfRangeException("Controller " + name + ": no page " + value);
-				_previousIndex = _selectedIndex;
 				_selectedIndex = value;
 				if (parent != null)
 					parent.ApplyController(this);
@@ -54,7 +47,6 @@ namespace FairyGUI
 				return;
 			if (value < -1 || value >= pageNames.Count)
 				throw new System.IndexOutOfRangeException("Controller " + name + ": no page " + value);
-			_previousIndex = _selectedIndex;
 			_selectedIndex = value;
 			if (parent != null)
 				parent.ApplyController(this);
@@ -79,16 +71,6 @@ namespace FairyGUI
 			if (i == -1)
 				i = 0;
 			SetSelectedIndex(i);
-		}
-
-		public string GetPageName(int index) { return pageNames[index]; }
-		public bool HasPage(string aName) { return pageNames.Contains(aName); }
-
-		public void AddPage(string aName)
-		{
-			pageNames.Add(aName);
-			if (_selectedIndex == -1)
-				_selectedIndex = 0;
 		}
 	}
 }

@@ -17,27 +17,16 @@ namespace FairyGUI
 		public object data;
 		public InputEvent inputEvent { get; internal set; }
 		internal bool stopped;
-		internal bool defaultPrevented;
 
-		public bool isDefaultPrevented { get { return defaultPrevented; } }
 		public void StopPropagation() { stopped = true; }
-		public void PreventDefault() { defaultPrevented = true; }
 	}
 
 	/// <summary>The input (pointer or key) behind an event.</summary>
 	public class InputEvent
 	{
-		public float x;
-		public float y;
 		public int button;
 		public KeyCode keyCode;
-		public char character;
 		public bool isDoubleClick;
-		public int clickCount = 1;
-		public bool ctrl;
-		public bool shift;
-		public bool alt;
-		public Vector2 position { get { return new Vector2(x, y); } }
 	}
 
 	/// <summary>The listeners of one event type on one dispatcher (onClick, onChanged, ...).</summary>
@@ -54,18 +43,13 @@ namespace FairyGUI
 
 		public string type { get { return _type; } }
 		internal EventDispatcher owner { get { return _owner; } }
-		public bool isEmpty { get { return !_owner.hasEventListeners(_type); } }
 
 		public void Add(EventCallback0 callback) { _owner.AddEventListener(_type, callback); }
 		public void Remove(EventCallback0 callback) { _owner.RemoveEventListener(_type, callback); }
 		public void Remove(EventCallback1 callback) { _owner.RemoveEventListener(_type, callback); }
-		public void Set(EventCallback0 callback) { Clear(); Add(callback); }
-		public void Set(EventCallback1 callback) { Clear(); _owner.AddEventListener(_type, callback); }
 		public void Clear() { _owner.RemoveEventListeners(_type); }
-		public bool Call() { return _owner.DispatchEvent(_type, null); }
-		public bool Call(object data) { return _owner.DispatchEvent(_type, data); }
-		public bool BubbleCall() { return _owner.BubbleEvent(_type, null); }
-		public bool BubbleCall(object data) { return _owner.BubbleEvent(_type, data); }
+		public void Call() { _owner.DispatchEvent(_type, null); }
+		public void Call(object data) { _owner.DispatchEvent(_type, data); }
 	}
 
 	/// <summary>Add for listeners that take the context. It is an extension so that a parameterless anonymous method
@@ -137,18 +121,12 @@ namespace FairyGUI
 				_listeners.Clear();
 		}
 
-		public bool hasEventListeners(string strType)
+		public void DispatchEvent(string strType, object data)
 		{
-			List<System.Delegate> list;
-			return _listeners != null && _listeners.TryGetValue(strType, out list) && list.Count > 0;
+			DispatchEvent(strType, data, this, null);
 		}
 
-		public bool DispatchEvent(string strType, object data)
-		{
-			return DispatchEvent(strType, data, this, null);
-		}
-
-		public bool DispatchEvent(string strType, object data, object initiator, InputEvent inputEvent)
+		internal void DispatchEvent(string strType, object data, object initiator, InputEvent inputEvent)
 		{
 			EventContext context = new EventContext();
 			context.type = strType;
@@ -156,16 +134,10 @@ namespace FairyGUI
 			context.initiator = initiator;
 			context.inputEvent = inputEvent ?? new InputEvent();
 			CallListeners(context);
-			return context.defaultPrevented;
 		}
 
 		/// <summary>Calls the listeners here, then on each parent up to the root, until one stops it.</summary>
-		public bool BubbleEvent(string strType, object data)
-		{
-			return BubbleEvent(strType, data, null);
-		}
-
-		internal bool BubbleEvent(string strType, object data, InputEvent inputEvent)
+		internal void BubbleEvent(string strType, object data, InputEvent inputEvent)
 		{
 			EventContext context = new EventContext();
 			context.type = strType;
@@ -179,7 +151,6 @@ namespace FairyGUI
 				cur.AfterBubble(context);
 				cur = cur.BubbleParent;
 			}
-			return context.defaultPrevented;
 		}
 
 		internal virtual EventDispatcher BubbleParent { get { return null; } }

@@ -90,14 +90,7 @@ namespace FairyGUI
 		/// onClick is not called here.</summary>
 		public void FireClick(bool downEffect)
 		{
-			FireClick(downEffect, false);
-		}
-
-		public void FireClick(bool downEffect, bool clickCall)
-		{
 			ApplyClick();
-			if (clickCall)
-				onClick.Call();
 		}
 
 		internal void ApplyClick()

@@ -9,11 +9,9 @@ namespace FairyGUI
 	{
 		string[] _items = new string[0];
 		string[] _values = new string[0];
-		string[] _icons;
 		int _selectedIndex = -1;
 		GObject _titleObject;
 		GList _dropdown;
-		public int visibleItemCount = 10;
 
 		public GComboBox()
 		{
@@ -36,7 +34,6 @@ namespace FairyGUI
 		}
 
 		public string[] values { get { return _values; } set { _values = value ?? new string[0]; } }
-		public string[] icons { get { return _icons; } set { _icons = value; } }
 
 		public int selectedIndex
 		{

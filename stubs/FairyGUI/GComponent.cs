@@ -20,8 +20,6 @@ namespace FairyGUI
 		}
 
 		public int numChildren { get { return _children.Count; } }
-		public List<Controller> Controllers { get { return _controllers; } }
-		public List<Transition> Transitions { get { return _transitions; } }
 
 		public ScrollPane scrollPane
 		{
@@ -47,12 +45,9 @@ namespace FairyGUI
 				SetChildIndex(child, index);
 				return child;
 			}
-			bool wasOnStage = child.onStage;
 			child.RemoveFromParent();
 			_children.Insert(index, child);
 			child.parent = this;
-			if (!wasOnStage && child.onStage)
-				child.onAddedToStage.Call();
 			return child;
 		}
 
@@ -79,11 +74,8 @@ namespace FairyGUI
 			if (index < 0 || index >= _children.Count)
 				throw new System.ArgumentOutOfRangeException("index", "Invalid child index " + index);
 			GObject child = _children[index];
-			bool wasOnStage = child.onStage;
 			_children.RemoveAt(index);
 			child.parent = null;
-			if (wasOnStage)
-				child.onRemovedFromStage.Call();
 			if (dispose)
 				child.Dispose();
 			return child;
@@ -122,7 +114,7 @@ namespace FairyGUI
 			return _children.IndexOf(child);
 		}
 
-		public void SetChildIndex(GObject child, int index)
+		internal void SetChildIndex(GObject child, int index)
 		{
 			int old = _children.IndexOf(child);
 			if (old == -1)
@@ -140,7 +132,7 @@ namespace FairyGUI
 			return _children.ToArray();
 		}
 
-		public bool IsAncestorOf(GObject obj)
+		internal bool IsAncestorOf(GObject obj)
 		{
 			GComponent p = obj != null ? obj.parent : null;
 			while (p != null)
@@ -165,7 +157,7 @@ namespace FairyGUI
 			return _controllers[index];
 		}
 
-		public void AddController(Controller controller)
+		internal void AddController(Controller controller)
 		{
 			_controllers.Add(controller);
 			controller.parent = this;
@@ -233,18 +225,10 @@ namespace FairyGUI
 			_owner = owner;
 		}
 
-		public GComponent owner { get { return _owner; } }
-		public float posX { get { return _posX; } set { _posX = System.Math.Max(0, value); } }
-		public float posY { get { return _posY; } set { _posY = System.Math.Max(0, value); } }
+		public float posY { get { return _posY; } }
 
-		public void SetPosX(float value, bool ani) { posX = value; }
-		public void SetPosY(float value, bool ani) { posY = value; }
-		public void ScrollTop() { ScrollTop(false); }
-		public void ScrollTop(bool ani) { _posY = 0; }
-		public void ScrollBottom() { ScrollBottom(false); }
-		public void ScrollBottom(bool ani) { _posY = ContentHeight(); }
+		public void ScrollTop() { _posY = 0; }
 		public void ScrollDown(float ratio, bool ani) { _posY = System.Math.Min(ContentHeight(), _posY + ratio); }
-		public void ScrollUp(float ratio, bool ani) { _posY = System.Math.Max(0, _posY - ratio); }
 
 		public void ScrollToView(GObject obj) { ScrollToView(obj, false); }
 

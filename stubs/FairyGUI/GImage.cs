@@ -4,13 +4,10 @@ using UnityEngine;
 
 namespace FairyGUI
 {
-	public enum FillMethod { None, Horizontal, Vertical, Radial90, Radial180, Radial360 }
-
 	/// <summary>An image from the package: colour and how much of it is filled.</summary>
 	public class GImage : GObject
 	{
 		public Color color = Color.white;
-		public FillMethod fillMethod;
 		float _fillAmount = 1;
 
 		public GImage()
@@ -26,7 +23,6 @@ namespace FairyGUI
 		string _url;
 		public Color color = Color.white;
 		public NTexture texture;
-		public bool autoSize;
 
 		public GLoader()
 		{
@@ -57,12 +53,6 @@ namespace FairyGUI
 		public void SetNativeObject(GoWrapper obj)
 		{
 			_native = obj;
-		}
-
-		public void DrawRect(float aWidth, float aHeight, int lineSize, Color lineColor, Color fillColor)
-		{
-			SetSize(aWidth, aHeight);
-			color = fillColor;
 		}
 	}
 

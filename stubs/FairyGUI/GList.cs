@@ -22,20 +22,15 @@ namespace FairyGUI
 		public bool needChangeScrollPos = true;
 		public int lineGap;
 		public int columnGap;
-		public bool autoResizeItem = true;
 
 		readonly Dictionary<string, Queue<GObject>> _pool = new Dictionary<string, Queue<GObject>>();
 		bool _virtual;
-		int _lastSelectedIndex = -1;
 
 		public GList()
 		{
 		}
 
 		public EventListener onClickItem { get { return GetListener("onClickItem"); } }
-		public EventListener onRightClickItem { get { return GetListener("onRightClickItem"); } }
-
-		public bool isVirtual { get { return _virtual; } }
 
 		/// <summary>An item from the pool, or a new one made from url (the default item when null).</summary>
 		public GObject GetFromPool(string url)
@@ -59,7 +54,7 @@ namespace FairyGUI
 
 		void ReturnToPool(GObject obj)
 		{
-			string url = obj.resourceURL ?? string.Empty;
+			string url = obj.packageItem != null ? obj.packageItem.url : string.Empty;
 			Queue<GObject> q;
 			if (!_pool.TryGetValue(url, out q))
 			{
@@ -145,11 +140,6 @@ namespace FairyGUI
 			_virtual = true;
 		}
 
-		public void SetVirtualAndLoop()
-		{
-			_virtual = true;
-		}
-
 		/// <summary>Calls itemRenderer again for every item.</summary>
 		public void RefreshVirtualList()
 		{
@@ -157,9 +147,6 @@ namespace FairyGUI
 				for (int i = 0; i < numChildren; i++)
 					itemRenderer(i, GetChildAt(i));
 		}
-
-		public int ChildIndexToItemIndex(int index) { return index; }
-		public int ItemIndexToChildIndex(int index) { return index; }
 
 		public int selectedIndex
 		{
@@ -206,7 +193,6 @@ namespace FairyGUI
 				ClearSelection();
 			if (scrollItToView)
 				ScrollToView(index);
-			_lastSelectedIndex = index;
 			GButton b = GetChildAt(index) as GButton;
 			if (b != null)
 				b.SetSelectedQuiet(true);
@@ -246,20 +232,7 @@ namespace FairyGUI
 			ClearSelection();
 		}
 
-		public void SelectReverse()
-		{
-			for (int i = 0; i < numChildren; i++)
-			{
-				GButton b = GetChildAt(i) as GButton;
-				if (b != null)
-					b.SetSelectedQuiet(!b.selected);
-			}
-		}
-
-		public void ScrollToView(int index) { ScrollToView(index, false, false); }
-		public void ScrollToView(int index, bool ani) { ScrollToView(index, ani, false); }
-
-		public void ScrollToView(int index, bool ani, bool setFirst)
+		public void ScrollToView(int index, bool ani = false)
 		{
 			if (index >= 0 && index < numChildren)
 				scrollPane.ScrollToView(GetChildAt(index), ani);
@@ -302,15 +275,14 @@ namespace FairyGUI
 				ClearSelection();
 				item.SetSelectedQuiet(true);
 			}
-			_lastSelectedIndex = index;
 			if (scrollItemToViewOnClick)
 				ScrollToView(index);
 			return true;
 		}
 
-		internal void DispatchItemClick(GObject item, InputEvent evt, bool right)
+		internal void DispatchItemClick(GObject item, InputEvent evt)
 		{
-			DispatchEvent(right ? "onRightClickItem" : "onClickItem", item, item, evt);
+			DispatchEvent("onClickItem", item, item, evt);
 		}
 
 		internal override void Setup(XML xml)

@@ -47,12 +47,12 @@ namespace FairyGUI
 
 		internal override EventDispatcher BubbleParent { get { return parent; } }
 
-		/// <summary>A click that passed through a list's item tells the list (onClickItem / onRightClickItem).</summary>
+		/// <summary>A click that passed through a list's item tells the list (onClickItem).</summary>
 		internal override void AfterBubble(EventContext context)
 		{
 			GList list = parent as GList;
-			if (list != null && (context.type == "onClick" || context.type == "onRightClick"))
-				list.DispatchItemClick(this, context.inputEvent, context.type == "onRightClick");
+			if (list != null && context.type == "onClick")
+				list.DispatchItemClick(this, context.inputEvent);
 		}
 
 		public EventListener onClick { get { return GetListener("onClick"); } }
@@ -60,10 +60,6 @@ namespace FairyGUI
 		public EventListener onRollOver { get { return GetListener("onRollOver"); } }
 		public EventListener onRollOut { get { return GetListener("onRollOut"); } }
 		public EventListener onKeyDown { get { return GetListener("onKeyDown"); } }
-		public EventListener onAddedToStage { get { return GetListener("onAddedToStage"); } }
-		public EventListener onRemovedFromStage { get { return GetListener("onRemovedFromStage"); } }
-
-		public string resourceURL { get { return packageItem != null ? packageItem.url : null; } }
 
 		public float x { get { return _x; } set { SetPosition(value, _y, _z); } }
 		public float y { get { return _y; } set { SetPosition(_x, value, _z); } }
@@ -75,7 +71,6 @@ namespace FairyGUI
 
 		public float width { get { return _width; } set { SetSize(value, _height); } }
 		public float height { get { return _height; } set { SetSize(_width, value); } }
-		public Vector2 size { get { return new Vector2(_width, _height); } set { SetSize(value.x, value.y); } }
 		public virtual void SetSize(float wv, float hv) { _width = wv; _height = hv; }
 
 		public float scaleX { get { return _scaleX; } set { _scaleX = value; } }
@@ -114,8 +109,6 @@ namespace FairyGUI
 			return _tooltips;
 		}
 
-		public bool isDisposed { get { return _disposed; } }
-
 		/// <summary>True when this object and all its parents are visible up to the root.</summary>
 		public bool onStage
 		{
@@ -134,16 +127,9 @@ namespace FairyGUI
 		public GButton asButton { get { return this as GButton; } }
 		public GLabel asLabel { get { return this as GLabel; } }
 		public GProgressBar asProgress { get { return this as GProgressBar; } }
-		public GSlider asSlider { get { return this as GSlider; } }
-		public GComboBox asComboBox { get { return this as GComboBox; } }
-		public GTextField asTextField { get { return this as GTextField; } }
-		public GRichTextField asRichTextField { get { return this as GRichTextField; } }
 		public GTextInput asTextInput { get { return this as GTextInput; } }
 		public GList asList { get { return this as GList; } }
-		public GLoader asLoader { get { return this as GLoader; } }
-		public GImage asImage { get { return this as GImage; } }
 		public GGraph asGraph { get { return this as GGraph; } }
-		public GGroup asGroup { get { return this as GGroup; } }
 
 		/// <summary>Point in this object's space to the root's space (translation only; nothing is rotated or scaled here).</summary>
 		public Vector2 LocalToGlobal(Vector2 pt)
@@ -210,12 +196,6 @@ namespace FairyGUI
 		{
 			Vector2 start = xy;
 			return GTweener.Start(this, duration, 0, 1, (t, v) => t.SetXY(start.x + (endValue.x - start.x) * v, start.y + (endValue.y - start.y) * v));
-		}
-
-		public GTweener TweenScale(Vector2 endValue, float duration)
-		{
-			Vector2 start = scale;
-			return GTweener.Start(this, duration, 0, 1, (t, v) => t.SetScale(start.x + (endValue.x - start.x) * v, start.y + (endValue.y - start.y) * v));
 		}
 
 		/// <summary>Reads the settings a view gives a child (name, text, position, size, visible, touchable, grayed).</summary>

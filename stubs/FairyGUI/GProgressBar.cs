@@ -19,12 +19,6 @@ namespace FairyGUI
 		public double max { get { return _max; } set { _max = value; Update(); } }
 		public double value { get { return _value; } set { _value = value; Update(); } }
 
-		public GTweener TweenValue(double value, float duration)
-		{
-			double start = _value;
-			return GTweener.Start(this, duration, 0, 1, (t, v) => ((GProgressBar)t).value = start + (value - start) * v);
-		}
-
 		void Update()
 		{
 			if (_titleObject != null)

@@ -27,8 +27,6 @@ namespace FairyGUI
 			UIUpdater.Hook();
 		}
 
-		public static float contentScaleFactor { get { return 1; } }
-
 		/// <summary>Shows the window on top (or brings it there when already shown).</summary>
 		public void ShowWindow(Window win)
 		{
@@ -69,7 +67,7 @@ namespace FairyGUI
 			return i;
 		}
 
-		public void CloseAllWindows()
+		internal void CloseAllWindows()
 		{
 			foreach (GObject c in _children.ToArray())
 				if (c is Window)
@@ -114,16 +112,6 @@ namespace FairyGUI
 			popup.xy = GetPoupPosition(popup, target);
 			_popups.Add(popup);
 			AddChild(popup);
-		}
-
-		public void TogglePopup(GObject popup) { TogglePopup(popup, null); }
-
-		public void TogglePopup(GObject popup, GObject target)
-		{
-			if (_popups.Contains(popup))
-				HidePopup(popup);
-			else
-				ShowPopup(popup, target);
 		}
 
 		public void HidePopup()

@@ -14,7 +14,6 @@ namespace FairyGUI
 		public Vector2 MoveRange;
 		/// <summary>Whole numbers only.</summary>
 		public bool IntMode;
-		public bool changeOnClick = true;
 		GObject _titleObject;
 
 		public GSlider()
@@ -26,8 +25,6 @@ namespace FairyGUI
 		public double min { get { return _min; } set { _min = value; Update(); } }
 		public double max { get { return _max; } set { _max = value; Update(); } }
 		public double value { get { return _value; } set { _value = value; Update(); } }
-
-		public bool wholeNumbers { get { return IntMode; } set { IntMode = value; } }
 
 		/// <summary>Sets the value as a drag of the grip would: clamped to the range and MoveRange, rounded in IntMode, then onChanged.</summary>
 		internal void DragTo(double v)

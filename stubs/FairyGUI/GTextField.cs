@@ -10,8 +10,6 @@ namespace FairyGUI
 	{
 		protected string _text = string.Empty;
 		public Color color = Color.black;
-		public bool UBBEnabled;
-		public bool singleLine;
 
 		public GTextField()
 		{
@@ -28,15 +26,9 @@ namespace FairyGUI
 		}
 	}
 
-	/// <summary>A text with markup ([color], [url], ...); onClickLink is called for a clicked link.</summary>
+	/// <summary>A text with markup ([color], [url], ...), kept as written.</summary>
 	public class GRichTextField : GTextField
 	{
-		public GRichTextField()
-		{
-			UBBEnabled = true;
-		}
-
-		public EventListener onClickLink { get { return GetListener("onClickLink"); } }
 	}
 
 	/// <summary>A text the player types into: restrict (allowed characters, a regular expression) and maxLength filter what is typed;
@@ -47,7 +39,6 @@ namespace FairyGUI
 		public string restrict;
 		public int maxLength;
 		public bool editable = true;
-		public bool displayAsPassword;
 		readonly InputTextField _inputTextField;
 
 		public GTextInput()
@@ -57,8 +48,6 @@ namespace FairyGUI
 
 		public EventListener onChanged { get { return GetListener("onChanged"); } }
 		public EventListener onSubmit { get { return GetListener("onSubmit"); } }
-		public EventListener onFocusIn { get { return GetListener("onFocusIn"); } }
-		public EventListener onFocusOut { get { return GetListener("onFocusOut"); } }
 
 		public InputTextField inputTextField { get { return _inputTextField; } }
 
@@ -109,7 +98,5 @@ namespace FairyGUI
 		{
 			gOwner = owner;
 		}
-
-		public string text { get { return gOwner.text; } set { gOwner.text = value; } }
 	}
 }

@@ -9,23 +9,12 @@ namespace FairyGUI
 		GameObject _wrapTarget;
 		bool _disposed;
 
-		public GoWrapper()
-		{
-		}
-
 		public GoWrapper(GameObject go)
 		{
 			_wrapTarget = go;
 		}
 
 		public GameObject wrapTarget { get { return _wrapTarget; } set { _wrapTarget = value; } }
-
-		public void SetWrapTarget(GameObject target, bool cloneMaterial)
-		{
-			_wrapTarget = target;
-		}
-
-		public bool isDisposed { get { return _disposed; } }
 
 		/// <summary>Lets go of the wrapped object (destroying it, as the UI owned it while wrapped).</summary>
 		public void Dispose()
@@ -50,7 +39,5 @@ namespace FairyGUI
 		}
 
 		public Texture nativeTexture { get { return _native; } }
-		public int width { get { return _native != null ? _native.width : 0; } }
-		public int height { get { return _native != null ? _native.height : 0; } }
 	}
 }

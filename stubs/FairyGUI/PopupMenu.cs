@@ -23,14 +23,7 @@ namespace FairyGUI
 			_list.onClickItem.Add(OnClickItem);
 		}
 
-		public PopupMenu(string resourceURL) : this()
-		{
-		}
-
-		public GComponent contentPane { get { return _contentPane; } }
 		internal override GObject SenderObject { get { return _contentPane; } }
-		public GList list { get { return _list; } }
-		public int itemCount { get { return _list.numChildren; } }
 
 		public GButton AddItem(string caption, EventCallback0 callback)
 		{
@@ -54,35 +47,6 @@ namespace FairyGUI
 			return item;
 		}
 
-		public void AddSeperator()
-		{
-			GComponent sep = new GComponent();
-			sep.name = "seperator";
-			sep.touchable = false;
-			_list.AddChild(sep);
-		}
-
-		public void SetItemGrayed(string name, bool grayed)
-		{
-			GObject item = _list.GetChild(name);
-			if (item != null)
-				item.grayed = grayed;
-		}
-
-		public bool RemoveItem(string name)
-		{
-			GObject item = _list.GetChild(name);
-			if (item == null)
-				return false;
-			_list.RemoveChild(item, true);
-			return true;
-		}
-
-		public void ClearItems()
-		{
-			_list.RemoveChildren(0, -1, true);
-		}
-
 		public void Show()
 		{
 			Show(null, null);
@@ -96,11 +60,6 @@ namespace FairyGUI
 			GRoot.inst.ShowPopup(_contentPane, target);
 		}
 
-		public void Hide()
-		{
-			GRoot.inst.HidePopup(_contentPane);
-		}
-
 		void OnClickItem(EventContext context)
 		{
 			GButton item = context.data as GButton;
@@ -112,7 +71,7 @@ namespace FairyGUI
 
 		public void Dispose()
 		{
-			Hide();
+			GRoot.inst.HidePopup(_contentPane);
 			_contentPane.Dispose();
 		}
 	}

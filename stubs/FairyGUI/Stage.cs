@@ -27,16 +27,7 @@ namespace FairyGUI
 
 		public void SetFocus(DisplayObject newFocus)
 		{
-			if (_focus == newFocus)
-				return;
-			DisplayObject old = _focus;
 			_focus = newFocus;
-			GTextInput oldInput = old != null ? old.gOwner as GTextInput : null;
-			if (oldInput != null)
-				oldInput.onFocusOut.Call();
-			GTextInput newInput = newFocus != null ? newFocus.gOwner as GTextInput : null;
-			if (newInput != null)
-				newInput.onFocusIn.Call();
 		}
 	}
 
@@ -50,7 +41,11 @@ namespace FairyGUI
 			get
 			{
 				if (_main == null)
-					_main = new GameObject("Stage Camera").AddComponent<Camera>();
+				{
+					GameObject go = new GameObject("Stage Camera");
+					Object.DontDestroyOnLoad(go);
+					_main = go.AddComponent<Camera>();
+				}
 				return _main;
 			}
 		}

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 
 namespace FairyGUI
 {
-	public delegate GComponent TreeNodeCreateCellDelegate(TreeNode node);
 	public delegate void TreeNodeRenderDelegate(TreeNode node);
-	public delegate void TreeNodeWillExpandDelegate(TreeNode node, bool expand);
 
 	/// <summary>A tree of nodes shown in a list: each shown node has a cell (a list item); expanding a folder shows its children's cells
 	/// below it, collapsing removes them; treeNodeRender fills a cell; a click on a cell's "expandButton" toggles the folder.</summary>
@@ -14,9 +12,7 @@ namespace FairyGUI
 		readonly GList _list;
 		readonly TreeNode _root;
 		public int indent = 30;
-		public TreeNodeCreateCellDelegate treeNodeCreateCell;
 		public TreeNodeRenderDelegate treeNodeRender;
-		public TreeNodeWillExpandDelegate treeNodeWillExpand;
 
 		public TreeView(GList list)
 		{
@@ -29,53 +25,10 @@ namespace FairyGUI
 			_root.expanded = true;
 		}
 
-		public GList list { get { return _list; } }
 		internal override GObject SenderObject { get { return _list; } }
 		public TreeNode root { get { return _root; } }
+		/// <summary>A click on a node's cell (context.data is the node).</summary>
 		public EventListener onClickNode { get { return GetListener("onClickNode"); } }
-		public EventListener onRightClickNode { get { return GetListener("onRightClickNode"); } }
-
-		public TreeNode GetSelectedNode()
-		{
-			int i = _list.selectedIndex;
-			return i != -1 ? (TreeNode)_list.GetChildAt(i).data : null;
-		}
-
-		public List<TreeNode> GetSelection()
-		{
-			List<TreeNode> ret = new List<TreeNode>();
-			foreach (int i in _list.GetSelection())
-				ret.Add((TreeNode)_list.GetChildAt(i).data);
-			return ret;
-		}
-
-		public void AddSelection(TreeNode node, bool scrollItToView = false)
-		{
-			TreeNode p = node.parent;
-			while (p != null && p != _root)
-			{
-				p.expanded = true;
-				p = p.parent;
-			}
-			if (node.cell != null)
-				_list.AddSelection(_list.GetChildIndex(node.cell), scrollItToView);
-		}
-
-		public void ClearSelection()
-		{
-			_list.ClearSelection();
-		}
-
-		public int GetNodeIndex(TreeNode node)
-		{
-			return node.cell != null ? _list.GetChildIndex(node.cell) : -1;
-		}
-
-		public void UpdateNode(TreeNode node)
-		{
-			if (node.cell != null && treeNodeRender != null)
-				treeNodeRender(node);
-		}
 
 		public void ExpandAll(TreeNode folderNode)
 		{
@@ -88,18 +41,6 @@ namespace FairyGUI
 			}
 		}
 
-		public void CollapseAll(TreeNode folderNode)
-		{
-			if (folderNode != _root)
-				folderNode.expanded = false;
-			for (int i = 0; i < folderNode.numChildren; i++)
-			{
-				TreeNode c = folderNode.GetChildAt(i);
-				if (c.isFolder)
-					CollapseAll(c);
-			}
-		}
-
 		/// <summary>Places the indent object of a node's cell; by default its width grows with the node's depth.</summary>
 		protected virtual void indentDid(TreeNode node, GObject indentObj)
 		{
@@ -109,7 +50,7 @@ namespace FairyGUI
 
 		void CreateCell(TreeNode node)
 		{
-			GComponent cell = treeNodeCreateCell != null ? treeNodeCreateCell(node) : _list.GetFromPool(null) as GComponent;
+			GComponent cell = _list.GetFromPool(null) as GComponent;
 			if (cell == null)
 				cell = new GComponent();
 			cell.data = node;
@@ -175,8 +116,6 @@ namespace FairyGUI
 
 		internal void AfterExpanded(TreeNode node)
 		{
-			if (treeNodeWillExpand != null)
-				treeNodeWillExpand(node, true);
 			GButton eb = node.cell != null ? node.cell.GetChild("expandButton") as GButton : null;
 			if (eb != null)
 				eb.SetSelectedQuiet(true);
@@ -186,8 +125,6 @@ namespace FairyGUI
 
 		internal void AfterCollapsed(TreeNode node)
 		{
-			if (treeNodeWillExpand != null)
-				treeNodeWillExpand(node, false);
 			GButton eb = node.cell != null ? node.cell.GetChild("expandButton") as GButton : null;
 			if (eb != null)
 				eb.SetSelectedQuiet(false);
@@ -251,7 +188,6 @@ namespace FairyGUI
 
 		public TreeNode parent { get; private set; }
 		public GComponent cell { get; internal set; }
-		public TreeView tree { get { return _tree; } }
 		public bool isFolder { get { return _children != null; } }
 		public int numChildren { get { return _children != null ? _children.Count : 0; } }
 
@@ -269,8 +205,6 @@ namespace FairyGUI
 				return l;
 			}
 		}
-
-		public string text { get { return cell != null ? cell.text : null; } }
 
 		public bool expanded
 		{
@@ -300,16 +234,11 @@ namespace FairyGUI
 
 		public TreeNode AddChild(TreeNode child)
 		{
-			return AddChildAt(child, numChildren);
-		}
-
-		public TreeNode AddChildAt(TreeNode child, int index)
-		{
 			if (_children == null)
 				throw new System.InvalidOperationException("TreeNode is not a folder");
 			if (child.parent != null)
 				child.parent.RemoveChild(child);
-			_children.Insert(index, child);
+			_children.Add(child);
 			child.parent = this;
 			child.SetTree(_tree);
 			if (_tree != null)
@@ -317,7 +246,7 @@ namespace FairyGUI
 			return child;
 		}
 
-		public TreeNode RemoveChild(TreeNode child)
+		TreeNode RemoveChild(TreeNode child)
 		{
 			int i = _children != null ? _children.IndexOf(child) : -1;
 			if (i != -1)
@@ -325,7 +254,7 @@ namespace FairyGUI
 			return child;
 		}
 
-		public TreeNode RemoveChildAt(int index)
+		TreeNode RemoveChildAt(int index)
 		{
 			TreeNode child = _children[index];
 			if (_tree != null)
@@ -345,6 +274,6 @@ namespace FairyGUI
 		}
 
 		public TreeNode GetChildAt(int index) { return _children[index]; }
-		public int GetChildIndex(TreeNode child) { return _children != null ? _children.IndexOf(child) : -1; }
+		internal int GetChildIndex(TreeNode child) { return _children != null ? _children.IndexOf(child) : -1; }
 	}
 }

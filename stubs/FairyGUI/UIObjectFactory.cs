@@ -17,11 +17,6 @@ namespace FairyGUI
 			_extensions[url] = type;
 		}
 
-		public static void Clear()
-		{
-			_extensions.Clear();
-		}
-
 		internal static Type GetExtension(string url)
 		{
 			Type t;

@@ -143,71 +143,27 @@ namespace FairyGUI
 			return null;
 		}
 
-		public static UIPackage GetById(string id)
-		{
-			foreach (UIPackage p in _packages)
-				if (p.id == id)
-					return p;
-			return null;
-		}
-
-		public static List<UIPackage> GetPackages()
-		{
-			return new List<UIPackage>(_packages);
-		}
-
-		public static void RemovePackage(string packageIdOrName)
-		{
-			UIPackage p = GetByName(packageIdOrName) ?? GetById(packageIdOrName);
-			if (p != null)
-				_packages.Remove(p);
-		}
-
-		public static void RemoveAllPackages()
-		{
-			_packages.Clear();
-		}
-
-		public static string GetItemURL(string pkgName, string resName)
-		{
-			UIPackage pkg = GetByName(pkgName);
-			PackageItem pi;
-			if (pkg == null || !pkg._itemsByName.TryGetValue(resName, out pi))
-				return null;
-			return pi.url;
-		}
-
 		public static GObject CreateObject(string pkgName, string resName)
-		{
-			return CreateObject(pkgName, resName, null);
-		}
-
-		public static GObject CreateObject(string pkgName, string resName, Type userClass)
 		{
 			UIPackage pkg = GetByName(pkgName);
 			PackageItem pi = null;
 			if (pkg == null || !pkg._itemsByName.TryGetValue(resName, out pi))
 			{
 				Debug.LogError("FairyGUI: " + (pkg == null ? "package " + pkgName + " is not added" : "no view for " + pkgName + "/" + resName) + "; building it empty");
-				return CreateMissing(userClass ?? UIObjectFactory.FindExtensionByName(resName), resName);
+				return CreateMissing(UIObjectFactory.FindExtensionByName(resName), resName);
 			}
-			return Build(pi, userClass);
+			return Build(pi);
 		}
 
 		public static GObject CreateObjectFromURL(string url)
-		{
-			return CreateObjectFromURL(url, null);
-		}
-
-		public static GObject CreateObjectFromURL(string url, Type userClass)
 		{
 			PackageItem pi = GetItemByURL(url);
 			if (pi == null)
 			{
 				Debug.LogError("FairyGUI: no view for " + url + "; building it empty");
-				return CreateMissing(userClass ?? UIObjectFactory.GetExtension(url), url);
+				return CreateMissing(UIObjectFactory.GetExtension(url), url);
 			}
-			return Build(pi, userClass);
+			return Build(pi);
 		}
 
 		internal static PackageItem GetItemByURL(string url)
@@ -235,9 +191,9 @@ namespace FairyGUI
 			return obj;
 		}
 
-		static GObject Build(PackageItem pi, Type userClass)
+		static GObject Build(PackageItem pi)
 		{
-			GObject obj = userClass != null ? (GObject)Activator.CreateInstance(userClass) : UIObjectFactory.NewObject(pi);
+			GObject obj = UIObjectFactory.NewObject(pi);
 			obj.packageItem = pi;
 			GComponent com = obj as GComponent;
 			if (com == null)

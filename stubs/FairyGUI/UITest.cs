@@ -370,7 +370,7 @@ namespace FairyGUI
 				if (sel.Count > 0)
 					parts.Add("selected=" + string.Join(",", sel));
 			}
-			foreach (Controller c in com.Controllers)
+			foreach (Controller c in com._controllers)
 				if (c.name != "button" || b == null)
 					parts.Add(c.name + "=" + c.selectedPage);
 			return string.Join(" ", parts);

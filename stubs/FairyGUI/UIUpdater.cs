@@ -39,10 +39,27 @@ namespace FairyGUI
 				Run(() => t.Step(dt), ref first);
 			foreach (GTweener t in GTweener.active.ToArray())
 				Run(() => t.Step(dt), ref first);
+			Run(KeysToFocus, ref first);
 			if (GRoot._inst != null)
 				GRoot._inst.StepWindows(ref first);
 			if (first != null)
 				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(first).Throw();
+		}
+
+		/// <summary>Keys pressed this frame go to the focused input as onKeyDown.</summary>
+		static void KeysToFocus()
+		{
+			DisplayObject focus = Stage.inst.focus;
+			if (focus == null || focus.gOwner == null || !focus.gOwner.onStage || !Input.anyKeyDown)
+				return;
+			foreach (KeyCode k in System.Linq.Enumerable.Distinct((KeyCode[])System.Enum.GetValues(typeof(KeyCode))))
+			{
+				if (!Input.GetKeyDown(k))
+					continue;
+				InputEvent evt = new InputEvent();
+				evt.keyCode = k;
+				focus.gOwner.DispatchEvent("onKeyDown", null, focus.gOwner, evt);
+			}
 		}
 
 		internal static void Run(System.Action step, ref System.Exception first)

@@ -98,14 +98,6 @@ namespace FairyGUI
 			GRoot.inst.HideWindowImmediately(this);
 		}
 
-		public void ToggleStatus()
-		{
-			if (isTop)
-				Hide();
-			else
-				Show();
-		}
-
 		public void BringToFront()
 		{
 			GRoot.inst.BringToFront(this);

@@ -12,23 +12,12 @@ namespace FairyGUI.Utils
 
 		internal static readonly XML Empty = new XML(new XElement("component"));
 
-		public XML(string text)
-		{
-			_e = XElement.Parse(text);
-		}
-
 		internal XML(XElement e)
 		{
 			_e = e;
 		}
 
 		public string name { get { return _e.Name.LocalName; } }
-		public string text { get { return _e.Value; } }
-
-		public bool HasAttribute(string attrName)
-		{
-			return _e.Attribute(attrName) != null;
-		}
 
 		public string GetAttribute(string attrName)
 		{
@@ -84,12 +73,6 @@ namespace FairyGUI.Utils
 		{
 			foreach (XElement c in _e.Elements(selector))
 				yield return new XML(c);
-		}
-
-		public XML GetNode(string selector)
-		{
-			XElement c = _e.Element(selector);
-			return c != null ? new XML(c) : null;
 		}
 
 		public override string ToString()

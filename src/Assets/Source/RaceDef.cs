@@ -35,7 +35,7 @@ namespace XiaWorld
         public int WinterHide = int.MinValue;
 
         [XmlArrayItem("li")] public List<DropItemData> SlaughterItems;
-        [XmlArrayItem("li")] public List<BasePropertyData> BaseP;
+        [XmlArrayItem("li")] public List<BasePropertyData> BaseP = new List<BasePropertyData>();
         [XmlIgnore] public Dictionary<string, string> BaseProperties;
 
         public static RaceDef _Base = new RaceDef

@@ -12,7 +12,7 @@ namespace XiaWorld
         public string Name;
         [XmlAttribute]
         public float Weight;
-        [XmlArrayItem]
+        [XmlAttribute]
         public int UnLockLevel;
         public float ProtectTime;
         public float IntervalMin;

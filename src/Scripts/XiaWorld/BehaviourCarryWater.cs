@@ -8,13 +8,15 @@ namespace XiaWorld
 
 		public override JobBase Check(Npc npc, int seachr = 10000, bool tryfind = false)
 		{
-			//阵法要的搬运（运水入阵等）
-			Command command = CommandMgr.Instance.FindCommand("ZhenCarry", npc.Key, seachr, npc, null, null, false, false, true, tryfind);
+			//给求水的建筑（水缸等）送水
+			Command command = CommandMgr.Instance.FindCommand("BagBegItem", npc.Key, seachr, npc,
+				(Command c) => c is CommandBagBegItem && (c as CommandBagBegItem).Data != null && (c as CommandBagBegItem).Data.name == "Item_Water",
+				null, false, false, true, tryfind);
 			if (command == null)
 			{
 				return null;
 			}
-			return JobMgr.Instance.CreateJob("JobCarry", command, new object[0]);
+			return JobMgr.Instance.CreateJob("JobBagBeg", command, new object[0]);
 		}
 	}
 }

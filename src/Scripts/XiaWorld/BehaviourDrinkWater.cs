@@ -8,12 +8,29 @@ namespace XiaWorld
 
 		public override JobBase Check(Npc npc, int seachr = 10000, bool tryfind = false)
 		{
+			//渴了才喝
+			if (npc.Needs.GetNeedLevel(g_emNeedType.Water) < 2)
+			{
+				return null;
+			}
 			Command command = CommandMgr.Instance.FindCommandAtThing("DrinkWater", npc, npc);
 			if (command == null)
 			{
 				return null;
 			}
-			return JobMgr.Instance.CreateJob("JobDrinkWater", command, new object[0]);
+			//先找井，再找水边
+			BuildingThing well = npc.map.Things.FindBuilding(npc, 100, "Water", 0, false, true);
+			if (well != null)
+			{
+				return JobMgr.Instance.CreateJob("JobDrinkWater", command, well, 0);
+			}
+			int key = npc.map.Terrain.FindTerrain(npc.Key, (TerrainDef t, int node) => t.IsWater && !npc.map.IsInDark(node),
+				g_emPathEndMode.Touch, 0, 100, 0);
+			if (key <= 0)
+			{
+				return null;
+			}
+			return JobMgr.Instance.CreateJob("JobDrinkWater", command, null, key);
 		}
 	}
 }

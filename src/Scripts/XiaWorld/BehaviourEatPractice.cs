@@ -8,6 +8,11 @@ namespace XiaWorld
 
 		public override JobBase Check(Npc npc, int seachr = 10000, bool tryfind = false)
 		{
+			//弟子才服食修炼之物
+			if (npc.Rank != g_emNpcRank.Disciple)
+			{
+				return null;
+			}
 			Command command = CommandMgr.Instance.FindCommandAtThing("PracticeFood", npc, npc);
 			if (command == null)
 			{

@@ -11,7 +11,8 @@ namespace XiaWorld
 			//给不能行动的人喂饭
 			Command command = CommandMgr.Instance.FindCommand("EatFood", npc.Key, seachr, npc,
 				(Command c) => c.OwnerThing != npc && c.OwnerThing is Npc && !(c.OwnerThing as Npc).CanDoAction
-					&& (c.OwnerThing as Npc).Race.RaceType == g_emNpcRaceType.Wisdom, null, true, false, true, tryfind);
+					&& (c.OwnerThing as Npc).Race.RaceType == g_emNpcRaceType.Wisdom
+					&& (c.OwnerThing as Npc).Needs.GetNeedLevel(g_emNeedType.Food) >= 2, null, true, false, true, tryfind);
 			if (command == null)
 			{
 				return null;

@@ -50,10 +50,12 @@ namespace XiaWorld
 
         public NpcPropertyMgr Mgr { get; private set; }
 
-        public string Desc
-        {
-            get { return def != null ? def.Desc : null; }
-        }
+        //本条Modifier单独的名字与描述,为空时用定义中的
+        [JsonProperty]
+        public string Name;
+
+        [JsonProperty]
+        public string Desc;
 
         public ModifierBase()
         {
@@ -221,11 +223,15 @@ namespace XiaWorld
 
         public string GetName()
         {
-            return def.DisplayName;
+            return !string.IsNullOrEmpty(Name) ? Name : def.DisplayName;
         }
 
         public virtual string GetDesc()
         {
+            if (!string.IsNullOrEmpty(Desc))
+            {
+                return Desc;
+            }
             string desc = def.Desc;
             if (!string.IsNullOrEmpty(ModifierDesc))
             {

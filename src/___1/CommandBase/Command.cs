@@ -35,6 +35,7 @@ namespace XiaWorld
         public object WorkParam
         {
             get { return WorkParam0; }
+            set { WorkParam0 = value; }
         }
 
         public Thing OwnerThing
@@ -90,8 +91,16 @@ namespace XiaWorld
             OnInit(objs ?? new object[0]);
         }
 
+        //默认记下放置时给的参数（物体记其编号），依次放在 WorkParam1~3
         protected virtual void OnInit(params object[] objs)
         {
+            for (int i = 0; i < objs.Length && i < 3; i++)
+            {
+                object o = objs[i] is Thing ? (object)((Thing)objs[i]).ID : objs[i];
+                if (i == 0) WorkParam1 = o;
+                else if (i == 1) WorkParam2 = o;
+                else WorkParam3 = o;
+            }
         }
 
         public virtual void OnAfterLoad()

@@ -20,6 +20,8 @@ namespace XiaWorld
             GetingID = data != null ? data.ID : 0;
             if (objs.Length > 1 && objs[1] is ThingsBag.emBegType)
                 BegType = (ThingsBag.emBegType)objs[1];
+            else if (data != null)
+                BegType = data.BegType;
         }
 
         protected override bool CheckRemoveAble()
@@ -34,8 +36,8 @@ namespace XiaWorld
             if (data == null || !data.IsVaild || data.locktool.FreeCount <= 0) return false;
             if (OwnerThing.ThingType == g_emThingType.Building && (OwnerThing as BuildingThing).GetWalkAbleTouchGrid(npc.Key) <= 0)
                 return false;
-            ItemThing item = npc.map.Things.FindItem(npc, 9999, data.name, 0, true, null, 0, 9999,
-                (ItemThing it) => it.FreeCount > 0 && it.AtG);
+            ItemThing item = npc.map.Things.FindItem(npc, 9999, data.name, 0, true, data.tag, data.tagmin, data.tagmax,
+                (ItemThing it) => it.FreeCount > 0 && it.AtG && data.CheckItem(it));
             if (item == null) return false;
             WorkParam1 = item;
             WorkParam2 = System.Math.Min(item.FreeCount, data.locktool.FreeCount);

@@ -7,6 +7,7 @@ namespace XiaWorld
     public class CommandCarry : CommandMulCount
     {
         [JsonProperty] public int TargetID;
+        [JsonProperty] public int GetingID;
 
         protected override void OnInit(params object[] objs)
         {
@@ -16,11 +17,23 @@ namespace XiaWorld
                 Thing target = objs[1] as Thing;
                 TargetID = target != null ? target.ID : (int)objs[1];
             }
+            ThingsBag.GetingData gd = objs.Length > 2 ? objs[2] as ThingsBag.GetingData : null;
+            GetingID = gd != null ? gd.ID : 0;
         }
 
         public Thing Target
         {
             get { return TargetID > 0 ? ThingMgr.Instance.FindThingByID(TargetID) : null; }
+        }
+
+        //送往背包时对应的求取单
+        public ThingsBag.GetingData Geting
+        {
+            get
+            {
+                Thing target = Target;
+                return GetingID > 0 && target != null && target.Bag != null ? target.Bag.GetGetingData(GetingID) : null;
+            }
         }
 
         protected override bool CheckRemoveAble()

@@ -489,7 +489,7 @@ namespace XiaWorld
             {
                 CheckHealth(null);
             }
-            if (!Dead)
+            if (!Dead && !me.IsPuppet)
             {
                 UpdateHealthState();
             }

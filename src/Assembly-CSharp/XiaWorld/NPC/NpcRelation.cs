@@ -115,7 +115,6 @@ namespace XiaWorld
                 lable = new NpcRelationData.FavourLable() { Name = name, ExTxt = extxt, Value = def.Value };
                 d.Lables.Add(lable);
             }
-            EventMgr.Instance.EventTrigger(g_emEvent.ThingUpdate, Mgr.me);
             return lable;
         }
 
@@ -282,8 +281,15 @@ namespace XiaWorld
         /// <summary>
         /// 有时限的好感过期
         /// </summary>
+        private float steptime;
+
         public void Step(float dt)
         {
+            steptime += dt;
+            if (steptime < 1f)
+                return;
+            dt = steptime;
+            steptime = 0f;
             foreach (var kv in m_mapRelationData)
             {
                 foreach (var l in kv.Value.Lables)

@@ -108,13 +108,18 @@ namespace XiaWorld
             }
         }
 
-        public void UnLockAllByOwner(ILockUnit unit)
+        /// <summary>
+        /// 释放该单位的全部锁定，返回释放的数量
+        /// </summary>
+        public int UnLockAllByOwner(ILockUnit unit)
         {
-            if (unit == null)
+            int c;
+            if (unit == null || !m_mapLocks.TryGetValue(unit.ID, out c))
             {
-                return;
+                return 0;
             }
             m_mapLocks.Remove(unit.ID);
+            return c;
         }
 
         public void UnLockAll()

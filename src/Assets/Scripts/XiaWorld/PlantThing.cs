@@ -287,6 +287,24 @@ namespace XiaWorld
         }
 
         /// <summary>
+        /// 现在收获大约能得多少（按掉落数量、概率与成熟度）
+        /// </summary>
+        public float GetHarvestValue()
+        {
+            if (def.Harvest == null || def.Harvest.HarvestItems == null)
+            {
+                return 0;
+            }
+            float p = GrowDisable ? 1 : Mathf.Clamp01(HarvestProgress / 100f);
+            float v = 0;
+            foreach (DropItemData d in def.Harvest.HarvestItems)
+            {
+                v += d.Count * d.Rate;
+            }
+            return v * p;
+        }
+
+        /// <summary>
         /// 砍伐、开采所得：数量随生长度
         /// </summary>
         public List<ItemThing> DoDrop(Npc npc = null, bool addcarry = false, float scale = 1)

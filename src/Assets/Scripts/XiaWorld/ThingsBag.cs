@@ -41,6 +41,8 @@ namespace XiaWorld
             [JsonProperty] public int CmdID;
             [JsonProperty] public LockTool locktool;
             [JsonProperty] public bool Removed;
+            //按品类求取时，只收这些名字的物品（空为不限）
+            [JsonProperty] public List<string> restricts;
 
             public Command Cmd
             {
@@ -75,6 +77,10 @@ namespace XiaWorld
                     return false;
                 }
                 if (lables != null && lables.Count > 0 && !lables.Contains(item.def.Item.Lable))
+                {
+                    return false;
+                }
+                if (restricts != null && restricts.Count > 0 && !restricts.Contains(item.def.Name))
                 {
                     return false;
                 }
@@ -114,6 +120,21 @@ namespace XiaWorld
         public ThingsBag(Thing owner)
         {
             Owner = owner;
+        }
+
+        public ThingsBag(Thing owner, int maxcount)
+        {
+            Owner = owner;
+            MaxCount = maxcount;
+        }
+
+        //能装的物品堆数，0 为不限
+        [JsonProperty]
+        public int MaxCount { get; private set; }
+
+        public bool IsFull
+        {
+            get { return MaxCount > 0 && m_lisItems.Count >= MaxCount; }
         }
 
         [OnSerializing]
@@ -297,6 +318,15 @@ namespace XiaWorld
         }
 
         /// <summary>
+        /// 找一件符合的物品（lastnumber 为还差的数目）
+        /// </summary>
+        public ItemThing FindItem(string name, int count, out int lastnumber, bool freeonly, string tag, int tagmin, int tagmax)
+        {
+            List<ItemThing> lis = FindItem(name, count, out lastnumber, freeonly, tag, tagmin, tagmax, -9999);
+            return lis != null ? lis[0] : null;
+        }
+
+        /// <summary>
         /// 找够 count 个：lastnumber 为还差的数目；一个都没有时返回 null。freeonly 时只算没被锁的
         /// </summary>
         public List<ItemThing> FindItem(string name, int count, out int lastnumber, bool freeonly = false, string tag = null, int tagmin = 0, int tagmax = 9999, int ratemin = -9999)
@@ -385,7 +415,7 @@ namespace XiaWorld
                 foreach (var v in g.Value)
                 {
                     int c = Mathf.Min(v.Count, left);
-                    rs.Add(new ItemPackage() { Item = ExParam.Create<ItemThing>(v), Count = c });
+                    rs.Add(new ItemPackage() { Item = ExParam.Create(v), Count = c });
                     left -= c;
                     if (left <= 0)
                     {

@@ -2,7 +2,7 @@ using System;
 using FairyGUI;
 using UnityEngine;
 using XiaWorld;
-using XiaWorld.BuildingProduce;
+using static XiaWorld.BuildingProduce;
 using XiaWorld.UI.InGame;
 
 public class Panel_BuildingProduceList : Panel_Base

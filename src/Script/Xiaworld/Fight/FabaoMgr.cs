@@ -51,19 +51,6 @@ namespace XiaWorld.Fight
             return null;
         }
 
-        //主人身上飞出的法宝
-        public FabaoBase GetFaBaoByItem(ItemThing item)
-        {
-            foreach (var fabao in m_mapFabaos.Values)
-            {
-                if (fabao.IsVaild && fabao.FromItem == item)
-                {
-                    return fabao;
-                }
-            }
-            return null;
-        }
-
         public void Step(float dt)
         {
             m_lisStep.AddRange(m_mapFabaos.Values);

@@ -57,7 +57,7 @@ namespace XiaWorld
             byte[] data = new byte[100];
             fileStream.Read(data, 0, 100);
             string headstr = Encoding.Default.GetString(data);
-            var h = AES.Decrypt2Str(headstr.TrimEnd('\0'), "SAVE_HEAD_KEY_PLACEHOLDER");
+            var h = AES.Decrypt2Str(headstr.TrimEnd('\0'), "<SAVE_KEY>");
             SaveMgr.SaveHead head = JsonConvert.DeserializeObject<SaveMgr.SaveHead>(h);
 
             fileStream.Close();

@@ -19,7 +19,7 @@ namespace XiaWorld
         [JsonProperty]
         public int Size { get; private set; }
         [JsonProperty]
-        public int Seed;
+        public string Seed;
         [JsonProperty]
         public string BiomeName;
         [JsonProperty]
@@ -129,6 +129,22 @@ namespace XiaWorld
             Ling.Init(this);
             Snow.Init(this);
             Spread.Init(this);
+        }
+
+        /// <summary>
+        /// 种子字符串的稳定散列（生成地图用）
+        /// </summary>
+        public int GetSeedValue()
+        {
+            int h = 17;
+            if (!string.IsNullOrEmpty(Seed))
+            {
+                foreach (char c in Seed)
+                {
+                    h = h * 31 + c;
+                }
+            }
+            return h;
         }
 
         public void SetBiome(string name)
@@ -1062,23 +1078,27 @@ namespace XiaWorld
         }
 
         /// <summary>
-        /// 掉落一组物品（如宰杀所得），数量乘以 scale
+        /// 掉落一组物品（如宰杀所得），数量乘以 scale，按概率掉落
         /// </summary>
-        public List<ItemThing> DropItems(List<ItemGroup> items, Npc worker, int key, float scale = 1, bool spiltPile = true, bool checkEmpty = true, float ling = 0, float quality = -1, bool addcarry = false)
+        public List<ItemThing> DropItems(List<DropItemData> items, Npc worker, int key, float scale = 1, bool spiltPile = true, bool checkEmpty = true, float ling = 0, float quality = -1, bool addcarry = false)
         {
             List<ItemThing> rs = new List<ItemThing>();
             if (items == null)
             {
                 return rs;
             }
-            foreach (ItemGroup g in items)
+            foreach (DropItemData d in items)
             {
-                int c = Mathf.RoundToInt(g.Count * scale);
+                if (string.IsNullOrEmpty(d.ThingDef) || !World.RandomRate(d.Rate))
+                {
+                    continue;
+                }
+                int c = Mathf.RoundToInt(d.Count * scale);
                 if (c <= 0)
                 {
                     continue;
                 }
-                rs.AddRange(DropItems(g.Name, g.Stuff, c, key, spiltPile, checkEmpty, ling, quality >= 0 ? quality : g.Quality, addcarry));
+                rs.AddRange(DropItems(d.ThingDef, d.Stuff, c, key, spiltPile, checkEmpty, ling, quality, addcarry));
             }
             return rs;
         }

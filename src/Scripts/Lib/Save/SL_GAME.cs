@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
+using XiaWorld.Fight;
 
 namespace XiaWorld.SaveLoad
 {
@@ -29,5 +30,10 @@ namespace XiaWorld.SaveLoad
         public Dictionary<int, JobBase> Jobs;
         //生成的秘籍
         public Dictionary<string, EsotericaData> Esoterica;
+        //飞出的法宝与劫云
+        public List<FabaoBase> Fabaos;
+        public int FabaoID;
+        //飞行中的投射物
+        public List<MissileMgr.Missile> Missiles;
     }
 }

@@ -17,5 +17,7 @@ namespace XiaWorld.SaveLoad
 
         public SL_NpcEquip Equip;
         public Dictionary<g_emNeedType, float> Needs = new Dictionary<g_emNeedType, float>();
+        //娱乐项目 -> 厌倦值
+        public Dictionary<string, float> Funs;
     }
 }

@@ -63,7 +63,7 @@ namespace XiaWorld
         [JsonProperty] private List<string> m_lisFeatureNames = new List<string>();
         [JsonProperty] private List<string> m_lisExperienceNames = new List<string>();
         [JsonProperty] private Dictionary<string, PropertyExData> m_mapPropertyEx = new Dictionary<string, PropertyExData>();
-        [JsonProperty] public List<ModifierBase> m_lisModifiers = new List<ModifierBase>();
+        [JsonProperty(ItemTypeNameHandling = TypeNameHandling.Auto)] public List<ModifierBase> m_lisModifiers = new List<ModifierBase>();
 
         public NpcBackstoryData[] BackStory { get; private set; }
         public List<NpcFeatureDef> FeatureList { get; private set; }
@@ -114,6 +114,10 @@ namespace XiaWorld
             Sex = g_emNpcSex.Male;
             Age = def.AdultAge;
             BaseData = new NpcBaseData();
+            for (g_emNpcBasePropertyType type = g_emNpcBasePropertyType.Perception; type <= g_emNpcBasePropertyType.Luck; type++)
+            {
+                BaseData.BaseValue[(int)type] = World.RandomRange(1, 11);
+            }
             BodyData = new NpcBodyData();
             BodyData.Init(this, def.Body);
             RelationData = new NpcRelation();
@@ -395,8 +399,11 @@ namespace XiaWorld
         public float GetBaseProperty(string name)
         {
             string v = null;
-            if (racedef.BaseProperties != null && racedef.BaseProperties.TryGetValue(name, out v))
-                return float.Parse(v);
+            for (RaceDef def = racedef; def != null; def = string.IsNullOrEmpty(def.Parent) ? null : NpcMgr.Instance.GetRaceDef(def.Parent))
+            {
+                if (def.BaseProperties != null && def.BaseProperties.TryGetValue(name, out v))
+                    return float.Parse(v, System.Globalization.CultureInfo.InvariantCulture);
+            }
             return 0f;
         }
 
@@ -419,13 +426,12 @@ namespace XiaWorld
 
         public ModifierBase AddModifier(string name, float scale = 1f, bool makedesc = false, int stack = 1)
         {
-            ModifierDef def = ModifierMgr.Instance.GetDef(name);
-            if (def == null)
+            if (!ModifierMgr.Instance.HasDef(name))
             {
                 KLog.Warn("Cant find modifier:" + name);
                 return null;
             }
-            return AddModifier(def, scale, makedesc, stack);
+            return AddModifier(ModifierMgr.Instance.GetDef(name), scale, makedesc, stack);
         }
 
         public ModifierBase AddModifier(ModifierDef def, float scale = 1f, bool makedesc = false, int stack = 1)

@@ -239,7 +239,7 @@ namespace XiaWorld
             return true;
         }
 
-        protected void FinishJob(bool did = true)
+        public void FinishJob(bool did = true)
         {
             ToilBase toil = GetCurToil();
             if (toil != null && toil.State == g_emJobToilState.Runing)

@@ -37,7 +37,7 @@ public class ResourceLoader : UnityEngine.MonoBehaviour
         yield return w;
         Callback(w.text);
     }
-    public void NewGameObjectAsync(string path, Action<GameObject> Callback, string ex = "")
+    public void NewGameObjectAsync(string path, Action<GameObject> Callback = null, string ex = "")
     {
         GameObject root = null;
         if (cacheMap.TryGetValue(path+"|"+ex, out root) && root.transform.childCount > 0)

@@ -84,6 +84,8 @@ public class World
 
 	public static World Instance { get; private set; }
 
+	public static World Inst => Instance;
+
 	[JsonProperty]
 	public WeatherMapData Weather { get; private set; }
 

@@ -98,6 +98,11 @@ namespace XiaWorld
             return 0;
         }
 
+        public int GetItemCount(ThingDef def)
+        {
+            return def != null ? GetItemCount(def.Name) : 0;
+        }
+
         public int GetItemLableCount(g_emItemLable lable)
         {
             int c;

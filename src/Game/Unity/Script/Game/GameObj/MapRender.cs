@@ -100,6 +100,7 @@ public class MapRender : MonoBehaviour {
 		get;
 		private set;
 	}
+	static public MapRender Inst { get { return Instance; } }
 	void Awake()
 	{
 		Instance = this;

@@ -45,9 +45,9 @@ public class ThingHUD
         if (UI == null)
         {
             UI = UI_ThingHUD.CreateInstance();
-            if (UI_WorldLayer.Instance != null)
+            if (FairyGUI.GRoot.inst != null)
             {
-                UI_WorldLayer.Instance.AddChild(UI);
+                FairyGUI.GRoot.inst.AddChild(UI);
             }
         }
         UI.visible = true;

@@ -56,6 +56,29 @@ public class ThingViewBase : MonoBehaviour
         }
     }
 
+    public bool LightOn { get; private set; }
+
+    /// <summary>
+    /// 点亮：物体在地图上发光（按它定义的光源）
+    /// </summary>
+    public void TrunOnLight()
+    {
+        LightOn = true;
+        if (BindThing != null && BindThing.AtG)
+        {
+            BindThing.SetLight(false);
+        }
+    }
+
+    public void TrunOffLight()
+    {
+        LightOn = false;
+        if (BindThing != null)
+        {
+            BindThing.SetLight(true);
+        }
+    }
+
     public virtual void SetAphla(float v)
     {
         Alpha = v;

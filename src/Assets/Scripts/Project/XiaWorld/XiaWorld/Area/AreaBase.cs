@@ -331,6 +331,15 @@ namespace XiaWorld
             return 0;
         }
 
+        public int RandomGrid()
+        {
+            if (m_lisGrids.Count == 0)
+            {
+                return 0;
+            }
+            return m_lisGrids[World.RandomRange(0, m_lisGrids.Count)];
+        }
+
         public void AfterLoad()
         {
             //格位物体由物体存档恢复，这里重新挂上

@@ -1,0 +1,71 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+using UnityEngine;
+
+namespace XiaWorld
+{
+    //战斗：战斗体负责出手，这里负责追上目标；没有目标或战斗结束时完成
+    [JsonObject(MemberSerialization.OptIn)]
+    public class JobFight : JobBase
+    {
+        [JsonProperty]
+        private int TargetID;
+
+        [JsonProperty]
+        private bool AutoNext;
+
+        protected override void OnInit(params object[] objs)
+        {
+            TargetID = objs.Length > 0 && objs[0] is int ? (int)objs[0] : 0;
+            AutoNext = objs.Length > 1 && objs[1] is bool && (bool)objs[1];
+        }
+
+        protected override void OnEnterJob(KStateQUnit unit)
+        {
+            FightBody body = Worker.FightBody;
+            Thing target = TargetID > 0 ? ThingMgr.Instance.FindThingByID(TargetID) : null;
+            if (target != null)
+                body.SetTarget(target);
+            if (AutoNext)
+                body.AutoNext = true;
+            body.IsFighting = true;
+        }
+
+        protected override List<ToilBase> GetToilList()
+        {
+            return new List<ToilBase>();
+        }
+
+        protected override void OnStepJob(float dt, KStateQUnit unit)
+        {
+            FightBody body = Worker.FightBody;
+            Thing target = body.Target;
+            if (!body.IsFighting || target == null || !target.IsValid)
+            {
+                FinishJob(true);
+                return;
+            }
+            if (GetCurToil() != null)
+                return;
+
+            //上一步做完了：远了就追，近了就站着打
+            m_lisToils.Clear();
+            m_nCurToil = 0;
+            if (Vector3.Distance(Worker.ViewPos, target.ViewPos) > FightBody.MELEE_RANGE && body.RunAway <= 0f)
+                AddToil(ToilGoto.GotoThing(target, g_emPathEndMode.Touch).SetMinDis(FightBody.MELEE_RANGE * 0.8f));
+            else
+                AddToil(new ToilIdle(0.5f, false, TFMgr.Get("战斗中")));
+        }
+
+        protected override void OnLeaveJob(KStateQUnit unit)
+        {
+            if (!Did && Worker.FightBody != null && !Worker.FightBody.CantStop)
+                Worker.FightBody.InterruptFight();
+        }
+
+        public override string GetDesc()
+        {
+            return TFMgr.Get("战斗中");
+        }
+    }
+}

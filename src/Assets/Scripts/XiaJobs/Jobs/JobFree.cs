@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+
+namespace XiaWorld
+{
+    //无事可做：在附近随意走走，停下发呆
+    [JsonObject(MemberSerialization.OptIn)]
+    public class JobFree : JobBase
+    {
+        protected override void OnInit(params object[] objs)
+        {
+        }
+
+        protected override bool OnCheckFaildCondition()
+        {
+            return Worker.CanDoAction;
+        }
+
+        protected override List<ToilBase> GetToilList()
+        {
+            List<ToilBase> list = new List<ToilBase>();
+            int target = 0;
+            int r = World.RandomRange(2, 8);
+            int skip = World.RandomRange(0, r * r);
+            GridMgr.Inst.DoAroundKey(Worker.Key, r, (int index, int node) =>
+            {
+                if (node == Worker.Key || !Worker.map.CheckGridWalkAble(node, false))
+                    return true;
+                target = node;
+                return --skip > 0;
+            });
+            if (target > 0)
+                list.Add(ToilGoto.GotoGrid(target, g_emPathEndMode.OnPos, TFMgr.Get("闲逛")));
+            list.Add(new ToilIdle(World.RandomRange(3f, 8f), false, TFMgr.Get("发呆")));
+            return list;
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+
+namespace XiaWorld
+{
+    //卡在不能走的地方：直接走到最近的可走格子
+    [JsonObject(MemberSerialization.OptIn)]
+    public class JobGoToWalkable : JobBase
+    {
+        public JobGoToWalkable()
+        {
+        }
+
+        protected override void OnInit(params object[] objs)
+        {
+        }
+
+        protected override List<ToilBase> GetToilList()
+        {
+            List<ToilBase> list = new List<ToilBase>();
+            int key = Worker.map.GetWalkableAround(Worker.Key);
+            if (key <= 0)
+                key = Worker.LastWalkable;
+            if (key > 0)
+            {
+                ToilGoto go = ToilGoto.GotoGrid(key, g_emPathEndMode.OnPos);
+                go.justfly = true;
+                list.Add(go);
+            }
+            return list;
+        }
+    }
+}

@@ -1,0 +1,65 @@
+using Newtonsoft.Json;
+
+namespace XiaWorld
+{
+    //基础修炼：打坐一段时间，积累感悟
+    [JsonObject(MemberSerialization.OptIn)]
+    public class ToilBasePractice : ToilBase
+    {
+        [JsonProperty]
+        private bool freepractice;
+
+        [JsonProperty]
+        private float keeptime;
+
+        public ToilBasePractice()
+        {
+        }
+
+        public ToilBasePractice(bool free)
+        {
+            freepractice = free;
+            keeptime = World.RandomRange(0.8f, 1.2f) * (free ? 120f : 300f);
+        }
+
+        public override string ToilAnimation
+        {
+            get { return "dazuo"; }
+        }
+
+        protected override void OnEnterToil(KStateQUnit unit)
+        {
+            npc.PropertyMgr.Practice.SetBehavourKind(g_emPracticeBehaviourKind.Practice);
+        }
+
+        protected override void OnStepToil(float dt, KStateQUnit unit)
+        {
+            if (npc.PropertyMgr.Practice.Gong != null)
+            {
+                npc.PropertyMgr.Practice.DoPractice(dt);
+            }
+            npc.PropertyMgr.Practice.AddTreeExp(dt * 0.5f);
+            SetProgress(unit.keeptime / keeptime);
+            if (unit.keeptime >= keeptime)
+            {
+                unit.IsFinished = true;
+                m_bDid = true;
+            }
+        }
+
+        protected override void OnLeaveToil(KStateQUnit unit)
+        {
+            npc.PropertyMgr.Practice.SetBehavourKind(g_emPracticeBehaviourKind.None);
+        }
+
+        public override string GetToilKey()
+        {
+            return "practice";
+        }
+
+        public override string GetDesc()
+        {
+            return TFMgr.Get("修炼");
+        }
+    }
+}
