@@ -5,8 +5,6 @@ using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
 using XLua;
-using XiaWorld.AreaManage;
-using XiaWorld.Building;
 using XiaWorld.Fight;
 using XiaWorld.Modifier;
 using XiaWorld.SaveLoad;
@@ -609,7 +607,7 @@ namespace XiaWorld
             }
         }
 
-        public void AddSchoolData(g_emSchoolData kind, int add)
+        public void AddSchoolData(g_emSchoolData kind, int add = 1)
         {
             int k = (int)kind;
             if (!SchoolData.ContainsKey(k))

@@ -144,7 +144,7 @@ public class Wnd_TipPopPanel : Window
         BuildingThing bd = thing as BuildingThing;
 
         //风水
-        if (World.Instance.Fengshui == true && bd.FengShui != FengShuiLevel.None)
+        if (World.Instance.Fengshui == true && bd.FengShui != g_emFengshuiRank.None)
         {
             UIInfo.m_Type.selectedIndex = 1;
             UIInfo.m_fengshui.m_Fs.selectedIndex = (int)bd.FengShui;

@@ -28,7 +28,7 @@ public class GameWatch : MonoBehaviour
     {
         TypeNameHandling = TypeNameHandling.Auto,
         ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
-        Converters = new List<JsonConverter>() { new AreaDefConverter() },
+        Converters = new List<JsonConverter>() { new AreaDefConverter(), new DefConverter(), new VectorConverter() },
     };
 
     public GMode gmod = GMode.normal;

@@ -165,7 +165,7 @@ public class Wnd_School : Window
                     unit.m_n177.tooltips = null;
                 }
 
-                var master = ThingMgr.Instance.FindThingByID(t.Master) as Npc;
+                master = ThingMgr.Instance.FindThingByID(t.Master) as Npc;
                 if (master != null)
                 {
                     unit.m_n168.text = master.GetName();

@@ -1,9 +1,4 @@
 using Newtonsoft.Json;
-using XiaWorld.AI;
-using XiaWorld.UI2.GalaxyMap;
-using XiaWorld.UI2.GuidePart;
-using XiaWorld.UI2.RedDotSystem;
-using XiaWorld.UI2.Watch;
 
 namespace XiaWorld
 {

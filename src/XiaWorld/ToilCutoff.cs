@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Helper;
 using Newtonsoft.Json;
-using XiaWorld.AI;
 
 namespace XiaWorld
 {

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using UnityEngine;
-using XiaWorld.UI2.Watch;
 
 namespace XiaWorld
 {

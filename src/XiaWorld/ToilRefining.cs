@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using UnityEngine;
-using XiaWorld.UI2.GuidePart;
-using XiaWorld.UI2.Watch;
 
 namespace XiaWorld
 {

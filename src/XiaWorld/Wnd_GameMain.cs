@@ -1743,9 +1743,9 @@ public class Wnd_GameMain : Window
 
         MessageMgr.MessageAttribute def = MessageMgr.Instance.GetMessageAttribute(data._AttributID);
         string thingsid = string.Empty;
-        foreach (int item in data._ThingID)
+        foreach (int id in data._ThingID)
         {
-            thingsid += item;
+            thingsid += id;
         }
 
         string key = data._AttributID + thingsid;

@@ -436,7 +436,7 @@ namespace XiaWorld
             
             g_emThingDir roomKindDir = g_emThingDir.None;
             List<g_emThingDir> rooms = new List<g_emThingDir>();
-            foreach(var v in m_lisDoors)
+            foreach(BuildingThing v in m_lisDoors)
             {
                 var door = v.Helper as BuildingHelperDoor;
                 if (!door.IsHead) continue;

@@ -8,7 +8,7 @@ namespace XiaWorld
 
 		public override JobBase Check(Npc npc,int seachr = 10000,bool tryfind = false)
 		{
-			if(npc.HealthState != GameDefine.emHealthState.Normal)
+			if(npc.HealthState != g_emNpcHealthState.Normal)
 			{
 				return null;
 			}

@@ -26,6 +26,15 @@ namespace UnityEngine
 			}
 		}
 
+		// Half the height of the world it would show (zoom); kept, nothing is drawn.
+		public float orthographicSize { get; set; } = 5f;
+
+		// Screen x,y is world x,y; z is the distance in front of the camera.
+		public Vector3 WorldToScreenPoint(Vector3 pos)
+		{
+			return new Vector3(pos.x, pos.y, pos.z - transform.position.z);
+		}
+
 		public Ray ScreenPointToRay(Vector3 pos)
 		{
 			return new Ray(new Vector3(pos.x, pos.y, transform.position.z), Vector3.forward);

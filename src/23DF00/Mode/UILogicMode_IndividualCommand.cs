@@ -948,7 +948,7 @@ namespace XiaWorld
                             {
                                 if (string.IsNullOrEmpty(name) && p == 0) return;
 
-                                var fu = PracticeMgr.Inst.RandomSpellItem(t.def.Name, name, p, -1, -1, notemp, t.Rate);
+                                var fu = PracticeMgr.Instance.RandomSpellItem(t.def.Name, name, p, -1, -1, notemp, t.Rate);
                                 Npc bd = BindThing as Npc;
                                 bd.Bag.AddItem(fu);
                                 fu.Author = bd.GetName();
@@ -1163,7 +1163,7 @@ namespace XiaWorld
             {
                 if (!InShift)
                 {
-                    UILogicMgr.Inst.ChangeMode(g_emUILogicMode.Select);
+                    UILogicMgr.Instance.ChangeMode(g_emUILogicMode.Select);
                 }
                 else
                 {

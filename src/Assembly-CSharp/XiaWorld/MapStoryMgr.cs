@@ -488,7 +488,7 @@ namespace XiaWorld
         /// <summary>
         ///探索 触发关键游玩功能
         /// </summary>
-        public void TriggerStorySelection(string name, Npc npc, string placename = null, SecretData secret = null, Action<bool> CB = null)
+        public void TriggerStorySelection(string name, Npc npc = null, string placename = null, SecretData secret = null, Action<bool> CB = null)
         {
             try
             {

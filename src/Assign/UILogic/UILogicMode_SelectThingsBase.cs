@@ -18,6 +18,7 @@ namespace XiaWorld
 
         protected List<int> LastGrid = new List<int>();
         protected Map azu;
+        protected Map CurMap { get { return azu; } }
         protected Vector3 beginpos;
         int lastcount = 0;
         int lastkey = 0;

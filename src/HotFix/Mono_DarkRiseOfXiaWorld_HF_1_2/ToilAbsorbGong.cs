@@ -3,11 +3,7 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using UnityEngine;
 using XiaWorld.Modifier;
-using XiaWorld.Render;
-using XiaWorld.Rule;
 using XiaWorld.SaveLoad;
-using XiaWorld.Sense;
-using XiaWorld.UI.Chat;
 
 namespace XiaWorld
 {

@@ -104,7 +104,7 @@ public class Wnd_StorySelect : Window
         clicked = false;
     }
 
-    public static Wnd_StorySelect Select(string _title, string _desc, Func<int, string> cb, List<string> names,
+    public static Wnd_StorySelect Select(string _title, string _desc, Func<int, string> cb = null, List<string> names = null,
         StoryLuaHelper storyhelper = null, Npc npc = null)
     {
         var window = new Wnd_StorySelect();

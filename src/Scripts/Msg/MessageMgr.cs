@@ -803,7 +803,7 @@ public static class MessageMgrTools
     /// <summary> 分割符的注意事项：@ , \ _ : ; = - 这些词汇不能被作为分隔符 除非特别处理 </summary>
     /// <param name="longString"> 原始字符串,及要被分割的字符串 </param>
     /// <param name="SymbolsChars"> 使用的分隔符 </param>
-    public static string[] GetStringForSymbols(string longString, char[] SymbolsChars)
+    public static string[] GetStringForSymbols(string longString, params char[] SymbolsChars)
     {
         string[] words;
         words = longString.Split(SymbolsChars);

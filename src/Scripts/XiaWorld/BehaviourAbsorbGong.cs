@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace XiaWorld
 {
 	public class BehaviourAbsorbGong : BehaviourBase
@@ -8,12 +10,23 @@ namespace XiaWorld
 
 		public override JobBase Check(Npc npc, int seachr = 10000, bool tryfind = false)
 		{
-			Command command = CommandMgr.Instance.FindCommandAtThing("AbsorbGong", npc, npc);
-			if (command == null)
+			//法术命令的名字来自法术配置，按命令类找
+			Dictionary<string, List<Command>> cmds = CommandMgr.Instance.GetCommandsAtThing(npc);
+			if (cmds == null || !npc.Actable)
 			{
 				return null;
 			}
-			return JobMgr.Instance.CreateJob("JobAbsorbGong", command, new object[0]);
+			foreach (var kv in cmds)
+			{
+				foreach (Command c in kv.Value)
+				{
+					if (c is CommandAbsorbGong && c.CheckCouldBeFind(npc) && !c.ActDisable)
+					{
+						return JobMgr.Instance.CreateJob("JobAbsorbGong", c, new object[0]);
+					}
+				}
+			}
+			return null;
 		}
 	}
 }

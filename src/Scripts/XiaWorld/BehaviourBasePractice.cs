@@ -12,16 +12,18 @@ namespace XiaWorld
 			{
 				return null;
 			}
-			//作为工作的修炼随时可做；闲时修炼只在作息为空闲或修炼时
-			bool freepractice = BehaviourWorkKind == g_emBehaviourWorkKind.Xiulian;
-			if (!freepractice)
+			//饥渴困乏时先顾身体
+			if (npc.Needs.GetNeedLevel(g_emNeedType.Food) >= 2 || npc.Needs.GetNeedLevel(g_emNeedType.Water) >= 2 || npc.Needs.GetNeedLevel(g_emNeedType.Rest) >= 2)
 			{
-				g_emTimePlanning p = SchoolMgr.Instance.GetTimePlanning();
-				if (p != g_emTimePlanning.Free && p != g_emTimePlanning.Practice)
-				{
-					return null;
-				}
+				return null;
 			}
+			//只在作息为空闲或修炼时；作为工作的修炼（外门）会被更要紧的工作打断
+			g_emTimePlanning p = SchoolMgr.Instance.GetTimePlanning();
+			if (p != g_emTimePlanning.Free && p != g_emTimePlanning.Practice)
+			{
+				return null;
+			}
+			bool freepractice = BehaviourWorkKind == g_emBehaviourWorkKind.Xiulian;
 			return JobMgr.Instance.CreateJob("JobBasePractice", null, freepractice);
 		}
 	}

@@ -20,11 +20,11 @@ namespace XiaWorld
 				return null;
 			}
 			//先吃背包里的，再找地上的；实在没有，饿极了才吃土
-			ItemThing food = npc.Bag.FindItemByTag("Food");
-			if (food == null || food.def.Item.Food == null)
+			System.Func<ItemThing, bool> isfood = (ItemThing it) => it.def.Item != null && it.def.Item.Food != null && it.def.Item.Food.Nutrition > 0 && it.FreeCount > 0;
+			ItemThing food = npc.Bag.FindItemByTag(null, true, 0, 9999, isfood);
+			if (food == null)
 			{
-				food = npc.map.Things.FindItem(npc, seachr, null, 0, true, null, 0, 9999,
-					(ItemThing it) => it.def.Item != null && it.def.Item.Food != null && it.def.Item.Food.Nutrition > 0 && it.FreeCount > 0);
+				food = npc.map.Things.FindItem(npc, seachr, null, 0, true, null, 0, 9999, isfood);
 			}
 			if (food == null && level < 4)
 			{

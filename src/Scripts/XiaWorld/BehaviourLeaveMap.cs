@@ -1,3 +1,5 @@
+using XiaWorld.Fight;
+
 namespace XiaWorld
 {
 	public class BehaviourLeaveMap : BehaviourBase

@@ -221,7 +221,7 @@ namespace XiaWorld
 							{
 								items.Add(new ThingsBag.ItemPackage
 								{
-									Item = ExParam.Create<ItemThing>(list[k]),
+									Item = ExParam.Create(list[k]),
 									Count = cost.count
 								});
 							}

@@ -155,6 +155,7 @@ namespace XiaWorld
                 return;
             }
             m_bEntered = false;
+            IsVaild = false;
             ApplyStack(-m_nApplied);
             if (def.SpecialFlags != null)
             {

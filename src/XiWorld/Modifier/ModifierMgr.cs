@@ -32,14 +32,18 @@ namespace XiaWorld
             return !string.IsNullOrEmpty(name) && m_mapDefs.ContainsKey(name);
         }
 
+        //没有这个定义时返回null
         public ModifierDef GetDef(string name)
         {
-            GException.G_Assert(HasDef(name), name);
+            if (!HasDef(name))
+            {
+                return null;
+            }
             ModifierDef def = m_mapDefs[name];
             if (!def._Init)
             {
-                ModifierDef parent = string.IsNullOrEmpty(def.Parent) ? ModifierDef._Base : GetDef(def.Parent);
-                def = GameUlt.InheritClass(def, parent);
+                ModifierDef parent = string.IsNullOrEmpty(def.Parent) ? null : GetDef(def.Parent);
+                def = GameUlt.InheritClass(def, parent ?? ModifierDef._Base);
                 def._Init = true;
             }
             return def;

@@ -1,4 +1,3 @@
-using System.Runtime.Serialization;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -14,10 +13,16 @@ namespace XiaWorld
         [JsonProperty] public bool m_bValid = true;
         public bool m_bDebugRemove;
 
-        [JsonProperty] public object WorkParam0;
-        [JsonProperty] public object WorkParam1;
-        [JsonProperty] public object WorkParam2;
-        [JsonProperty] public object WorkParam3;
+        public object WorkParam0;
+        public object WorkParam1;
+        public object WorkParam2;
+        public object WorkParam3;
+
+        //存档只存简单的参数；临时找到的物体不存，读档后再找
+        [JsonProperty("WorkParam0")] private object SaveParam0 { get { return SaveAble(WorkParam0); } set { WorkParam0 = FixNumber(value); } }
+        [JsonProperty("WorkParam1")] private object SaveParam1 { get { return SaveAble(WorkParam1); } set { WorkParam1 = FixNumber(value); } }
+        [JsonProperty("WorkParam2")] private object SaveParam2 { get { return SaveAble(WorkParam2); } set { WorkParam2 = FixNumber(value); } }
+        [JsonProperty("WorkParam3")] private object SaveParam3 { get { return SaveAble(WorkParam3); } set { WorkParam3 = FixNumber(value); } }
 
         [JsonProperty] public int Priority { get; set; }
         [JsonProperty] public bool OnlyWorkOn { get; set; }
@@ -208,16 +213,12 @@ namespace XiaWorld
                 m_cLock != null ? m_cLock.ToltalCount : 0, IsValid(), m_bFinished);
         }
 
-        //读档后，Json 把整数读成 long，转回 int
-        [OnDeserialized]
-        private void OnDeserializedFix(StreamingContext context)
+        private static object SaveAble(object o)
         {
-            WorkParam0 = FixNumber(WorkParam0);
-            WorkParam1 = FixNumber(WorkParam1);
-            WorkParam2 = FixNumber(WorkParam2);
-            WorkParam3 = FixNumber(WorkParam3);
+            return o == null || o is string || o.GetType().IsPrimitive || o.GetType().IsEnum ? o : null;
         }
 
+        //Json 把整数读成 long、小数读成 double，转回 int、float
         private static object FixNumber(object o)
         {
             if (o is long && (long)o >= int.MinValue && (long)o <= int.MaxValue)

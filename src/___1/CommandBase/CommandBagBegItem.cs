@@ -9,6 +9,15 @@ namespace XiaWorld
         [JsonProperty] public int GetingID;
         [JsonProperty] public ThingsBag.emBegType BegType;
 
+        //求取结束（del：被取消而不是送够）
+        public event System.Action<bool> EventOnFinished;
+
+        protected override void OnFinished(bool did)
+        {
+            if (EventOnFinished != null)
+                EventOnFinished(!did);
+        }
+
         public ThingsBag.GetingData Data
         {
             get { return OwnerThing != null && OwnerThing.Bag != null ? OwnerThing.Bag.GetGetingData(GetingID) : null; }

@@ -9,16 +9,31 @@ namespace XiaWorld
         [JsonProperty] public int TargetID;
         [JsonProperty] public int GetingID;
 
+        //参数：数量（int，0 为全部）、目标物体、求取单，按类型取
         protected override void OnInit(params object[] objs)
         {
-            base.OnInit(objs);
-            if (objs.Length > 1 && objs[1] != null)
+            int count = 0;
+            for (int i = 0; i < objs.Length; i++)
             {
-                Thing target = objs[1] as Thing;
-                TargetID = target != null ? target.ID : (int)objs[1];
+                if (objs[i] is int && count == 0) count = (int)objs[i];
+                else if (objs[i] is Thing && TargetID == 0) TargetID = ((Thing)objs[i]).ID;
+                else if (objs[i] is ThingsBag.GetingData) GetingID = ((ThingsBag.GetingData)objs[i]).ID;
             }
-            ThingsBag.GetingData gd = objs.Length > 2 ? objs[2] as ThingsBag.GetingData : null;
-            GetingID = gd != null ? gd.ID : 0;
+            if (count == 0) count = Item != null ? Item.Lock.FreeCount : 1;
+            TotalCount = count;
+            m_cLock = new LockTool(TotalCount, this);
+        }
+
+        //要搬的物品：命令在物品上；命令在收货方身上时，物品是目标
+        public ItemThing Item
+        {
+            get { return OwnerThing as ItemThing ?? (TargetID > 0 ? ThingMgr.Instance.FindThingByID(TargetID) as ItemThing : null); }
+        }
+
+        //送往的地方
+        public Thing Destination
+        {
+            get { return OwnerThing is ItemThing ? Target : OwnerThing; }
         }
 
         public Thing Target
@@ -31,7 +46,7 @@ namespace XiaWorld
         {
             get
             {
-                Thing target = Target;
+                Thing target = Destination;
                 return GetingID > 0 && target != null && target.Bag != null ? target.Bag.GetGetingData(GetingID) : null;
             }
         }
@@ -49,13 +64,13 @@ namespace XiaWorld
         protected override bool CouldBeFind(Npc npc)
         {
             if (!base.CouldBeFind(npc)) return false;
-            ItemThing item = OwnerThing as ItemThing;
-            if (item == null || !item.AtG || item.FreeCount <= 0 || FreeCount <= 0) return false;
+            ItemThing item = Item;
+            if (item == null || !item.IsValid || !item.AtG || item.FreeCount <= 0 || FreeCount <= 0) return false;
             if (npc.map.CheckPath(npc, item.Key, g_emPathEndMode.Touch) <= 0) return false;
             WorkParam1 = null;
             if (TargetID > 0)
             {
-                Thing target = Target;
+                Thing target = Destination;
                 if (target == null || !target.IsValid) return false;
                 if (target.ThingType == g_emThingType.Building)
                     return (target as BuildingThing).GetWalkAbleTouchGrid(npc.Key) > 0;

@@ -57,7 +57,7 @@ public class WorldLuaHelper
 
 	public void CastMagic(Thing bind,string name, string icon = null)
 	{
-		XiaWorld.UILogicMgr.Instance.ChangeMode(g_emUILogicMode.MagicCommand,icon == null ? null : new UIMainMenuListDef_Data{ Icon = icon },args:new object[]{ name, bind });
+		XiaWorld.UILogicMgr.Instance.ChangeMode(g_emUILogicMode.MagicCommand,icon == null ? null : new UIMainMenuListDef_Data{ Icon = icon },objs:new object[]{ name, bind });
 	}
 
 	public void AddAchievementCount(string lable, int count)
@@ -202,7 +202,7 @@ public class WorldLuaHelper
 		Wnd_SelectCommon.Instance.Select(names,(rs)=>{
 			if(func != null)
 				func.Action(rs);
-		},min,max,title:title);
+		},min,max,t:title);
 	}
 
 	public Thing GetSelectThing()

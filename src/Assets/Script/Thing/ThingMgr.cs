@@ -1279,7 +1279,7 @@ namespace XiaWorld
 
             if (oitem != null)
             {                
-                npc.InheritDataFromMade(oitem.StuffDef!=null?oitem.StuffDef:oitem.def);
+                npc.InheritDataFromMade(oitem.StuffDef!=null?oitem.StuffDef:oitem.def, 1, 0);
                 if (rate == 0)
                     rate = oitem.Rate;
             }

@@ -275,6 +275,7 @@ namespace XiaWorld
             ItemThing item = ThingMgr.Instance.AddItemThing(0, def.Name, map, count);
             item.InheritDataFromMade(StuffDef, StuffCount, 0);
             item.Quality = Quality;
+            item.Rate = Rate;
             item.Hp = Mathf.Min(Hp, item.MaxHp);
             item.SetElementKind(Element);
             item.Author = Author;
@@ -372,6 +373,10 @@ namespace XiaWorld
             if (View == null)
             {
                 GameObject o = ResourceLoader.Inst.NewGameObject("Item/ItemTemplate");
+                if (o == null)
+                {
+                    o = new GameObject("Item/ItemTemplate");
+                }
                 View = o.GetComponent<ThingViewBase>();
                 if (View == null)
                 {

@@ -23,7 +23,7 @@ namespace XiaWorld
         private float m_fStumpTime;
 
         public g_emPlantWitherReason WitherReason { get; private set; }
-        public float GrowEfficiency { get; private set; }
+        public float GrowEfficiency { get; private set; } = 1;
         public PlantView View { get; private set; }
 
         public PlantThing()
@@ -375,6 +375,10 @@ namespace XiaWorld
             if (View == null && def.VisualAble > 0)
             {
                 GameObject o = ResourceLoader.Inst.NewGameObject("Plant/PlantTemplate");
+                if (o == null)
+                {
+                    o = new GameObject("Plant/PlantTemplate");
+                }
                 View = o.GetComponent<PlantView>();
                 if (View == null)
                 {

@@ -432,7 +432,7 @@ namespace XiaWorld
         public bool CostItem(string name, int count, string tag = null, int tagmin = 0, int tagmax = 9999)
         {
             int last;
-            List<ItemThing> lis = FindItem(name, count, out last, false, tag, tagmin, tagmax);
+            List<ItemThing> lis = FindItem(name, count, out last, false, tag, tagmin, tagmax, -9999);
             if (lis == null || last > 0)
             {
                 return false;

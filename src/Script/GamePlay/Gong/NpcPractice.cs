@@ -1677,7 +1677,7 @@ namespace XiaWorld
             me.JobEngine.BeginJob(JobMgr.Instance.CreateJob("JobPracticeFeeling"));
         }
 
-        public void Up2Disciple(string gongname, int llevel = 0)
+        public void Up2Disciple(string gongname = null, int llevel = 0)
         {
             if (!IsZhuJi)
             {

@@ -7,6 +7,11 @@ namespace XiaWorld
     [XLua.LuaCallCSharp(XLua.GenFlag.No)]
     public class MsgMgr : IManagerModule
     {
+        public enum Msg_Kind
+        {
+            YellowAlert,
+            RedAlert
+        }
         public class MsgDef
         {
             public int ID;

@@ -73,6 +73,8 @@ namespace XiaWorld.Fight
 
         private bool m_bInMgr;
 
+        private float m_fSeekCD;
+
         public Thing BindThing { get; private set; }
 
         public Npc Npc
@@ -160,7 +162,7 @@ namespace XiaWorld.Fight
             {
                 return;
             }
-            Skills[name] = incd && World.Instance != null ? (float)World.Instance.TolSecond : float.MinValue;
+            Skills[name] = incd && World.Instance != null ? World.Instance.TolSecond : float.MinValue;
         }
 
         private bool SkillReady(string name)
@@ -218,7 +220,7 @@ namespace XiaWorld.Fight
             {
                 Npc.AddLing(-def.LingCost * Npc.GetProperty("NpcFight_SpellLingCostAddP"));
             }
-            Skills[name] = (float)World.Instance.TolSecond;
+            Skills[name] = World.Instance.TolSecond;
         }
 
         //放出攻击法宝：渡劫时攻击劫云,否则攻击当前目标
@@ -347,24 +349,35 @@ namespace XiaWorld.Fight
             }
             StepCast(dt);
 
+            if (m_fSeekCD > 0f)
+            {
+                m_fSeekCD -= dt;
+            }
             Thing target = Target;
             if (target == null || target.FightBody == null || !target.FightBody.FB_IsVaild(Npc))
             {
                 m_nTargetID = 0;
-                target = (IsFighting && AutoNext) || IsAttacker || AttackTime > 0f || Type == g_emFightBodyType.Building ? FindEnemy() : null;
-                SetTarget(target);
-                if (target == null)
+                target = null;
+                //打完一个接着打的马上找下一个,找不到就结束战斗;闲着的进攻者每秒在警戒范围内找一次
+                bool seek = (IsFighting && AutoNext) || IsAttacker || AttackTime > 0f;
+                if (seek && (IsFighting || m_fSeekCD <= 0f))
                 {
-                    if (IsFighting)
+                    m_fSeekCD = 1f;
+                    target = FindEnemy();
+                    SetTarget(target);
+                    if (target == null && IsFighting)
                     {
                         InterruptFight();
                     }
+                }
+                else if (!seek && IsFighting)
+                {
+                    InterruptFight();
+                }
+                if (target == null)
+                {
                     return;
                 }
-            }
-            if (Type == g_emFightBodyType.Building)
-            {
-                IsFighting = true;
             }
             if (!IsFighting || RunAway > 0f || AttackWait > 0f)
             {

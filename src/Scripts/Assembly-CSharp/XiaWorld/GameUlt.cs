@@ -127,7 +127,7 @@ namespace XiaWorld
             return null;
         }
 
-        public static T String2Value<T>(string txt, T def = default(T))
+        public static T String2Value<T>(this string txt, T def = default(T))
         {
             var t = (T)String2Value(txt, typeof(T));
             if (t == null)
@@ -362,7 +362,7 @@ namespace XiaWorld
             return n * flag + 5;
         }
 
-        public static string GetPlusFlagString(float v, float b, float offset)
+        public static string GetPlusFlagString(float v, float b = 0, float offset = 1)
         {
             int n = GetPlusFlag(v, b, offset);
             if (n == 5)

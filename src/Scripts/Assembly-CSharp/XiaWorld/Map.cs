@@ -1182,7 +1182,12 @@ namespace XiaWorld
             int key = RandomSideKey((g_emThingDir)World.RandomRange(1, 5));
             for (int i = 0; i < count; i++)
             {
-                SpawnNpc(race, key, g_emFightCamp.Friend);
+                Npc npc = SpawnNpc(race, key, g_emFightCamp.Friend);
+                if (npc != null)
+                {
+                    //过客：逛一会儿就离开地图
+                    npc.ChangeRank(g_emNpcRank.Joiner);
+                }
             }
         }
 
@@ -1194,7 +1199,12 @@ namespace XiaWorld
             int key = RandomSideKey((g_emThingDir)World.RandomRange(1, 5));
             for (int i = 0; i < count; i++)
             {
-                SpawnNpc(race, key, g_emFightCamp.Friend);
+                Npc npc = SpawnNpc(race, key, g_emFightCamp.Friend);
+                if (npc != null)
+                {
+                    //投奔者：未被收入门下时会自行离开
+                    npc.ChangeRank(g_emNpcRank.Joiner);
+                }
             }
         }
 

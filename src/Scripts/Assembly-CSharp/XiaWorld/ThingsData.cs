@@ -13,6 +13,8 @@ namespace XiaWorld
         private Dictionary<int, List<Thing>> m_mapGridThings = new Dictionary<int, List<Thing>>();
         private Dictionary<int, List<Npc>> m_mapGridNpcs = new Dictionary<int, List<Npc>>();
         private Dictionary<int, List<BuildingThing>> m_mapVirtualBuildings = new Dictionary<int, List<BuildingThing>>();
+        //每个物体登记在哪些格子上
+        private Dictionary<Thing, List<int>> m_mapThingKeys = new Dictionary<Thing, List<int>>();
         private List<BuildingThing> m_lisBuildings = new List<BuildingThing>();
         private List<ItemThing> m_lisItems = new List<ItemThing>();
         public List<Npc> m_lisNpcs = new List<Npc>();
@@ -49,6 +51,10 @@ namespace XiaWorld
         public void RemoveThing(Thing t)
         {
             RemoveFromGrid(t, t.Key);
+            if (t.ThingType == g_emThingType.Npc && t.Key > 0 && t.IsThingsDataAdd)
+            {
+                AreaMgr.Instance.UpdateNpcKey((Npc)t, t.Key, 0);
+            }
             t.IsThingsDataAdd = false;
             switch (t.ThingType)
             {
@@ -98,7 +104,9 @@ namespace XiaWorld
                 AreaMgr.Instance.UpdateNpcKey(npc, old, t.Key);
                 return;
             }
-            foreach (int key in GetThingKeys(t))
+            List<int> keys = GetThingKeys(t);
+            m_mapThingKeys[t] = keys;
+            foreach (int key in keys)
             {
                 List<Thing> l;
                 if (!m_mapGridThings.TryGetValue(key, out l))
@@ -161,17 +169,19 @@ namespace XiaWorld
                 }
                 return;
             }
-            List<int> keys = new List<int>();
-            foreach (var v in m_mapGridThings)
+            List<int> keys;
+            if (!m_mapThingKeys.TryGetValue(t, out keys))
             {
-                if (v.Value.Contains(t))
-                {
-                    keys.Add(v.Key);
-                }
+                return;
             }
+            m_mapThingKeys.Remove(t);
             foreach (int k in keys)
             {
-                List<Thing> l = m_mapGridThings[k];
+                List<Thing> l;
+                if (!m_mapGridThings.TryGetValue(k, out l))
+                {
+                    continue;
+                }
                 l.Remove(t);
                 if (l.Count == 0)
                 {

@@ -10,5 +10,7 @@ namespace XiaWorld.SaveLoad
         public List<int> Owners;
         public int nP1;
         public float fP1;
+        //生产队列
+        public List<BuildingProduce.BuildingProduceData> Produces;
     }
 }

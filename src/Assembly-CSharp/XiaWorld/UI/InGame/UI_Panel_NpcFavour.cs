@@ -9,6 +9,9 @@ namespace XiaWorld.UI.InGame
     {
         public GList m_n130;
         public GList m_n106;
+        public GTextField m_name;
+        public GProgressBar m_value;
+        public GList m_lables;
 
         public const string URL = "ui://0xrxw6g7do0z3e";
 
@@ -23,6 +26,9 @@ namespace XiaWorld.UI.InGame
 
             m_n130 = (GList)GetChildAt(0);
             m_n106 = (GList)GetChildAt(1);
+            m_name = (GTextField)GetChildAt(2);
+            m_value = (GProgressBar)GetChildAt(3);
+            m_lables = (GList)GetChildAt(4);
         }
     }
 }

@@ -7,6 +7,7 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_Panel_NpcMood : GComponent
     {
+        public GTextField m_value;
         public GList m_n1;
 
         public const string URL = "ui://0xrxw6g7do0z3f";
@@ -20,7 +21,8 @@ namespace XiaWorld.UI.InGame
         {
             base.ConstructFromXML(xml);
 
-            m_n1 = (GList)GetChildAt(0);
+            m_value = (GTextField)GetChildAt(0);
+            m_n1 = (GList)GetChildAt(1);
         }
     }
 }

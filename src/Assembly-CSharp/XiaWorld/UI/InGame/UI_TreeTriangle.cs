@@ -5,7 +5,7 @@ using FairyGUI.Utils;
 
 namespace XiaWorld.UI.InGame
 {
-    public class UI_TreeTriangle : GComponent
+    public class UI_TreeTriangle : GButton
     {
 
         public const string URL = "ui://0xrxw6g7j9ml9f";

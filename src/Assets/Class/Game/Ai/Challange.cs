@@ -55,7 +55,7 @@ namespace XiaWorld
                     {
                         if (bd.AtRoom == null)
                             return false;
-                        if (bd.FengShui<= g_emBuildingFengShui.XiongZhong2_Level)
+                        if (bd.FengShui<= g_emFengshuiRank.Bad)
                             return true;
                         return false;
                     });

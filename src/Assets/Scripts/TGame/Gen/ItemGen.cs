@@ -162,7 +162,7 @@ namespace XiaWorld{
 
 
 		// 取得需要的数目
-		public int GetCostCount(int bcost){
+		public int GetCostCount(float bcost){
 			return Mathf.CeilToInt( bcost *this.CostMultiplier );
 		}
 		public float GetMakeTime(float btime,bool isitem = true){

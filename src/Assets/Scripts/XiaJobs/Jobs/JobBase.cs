@@ -52,10 +52,13 @@ namespace XiaWorld
         private bool m_bLoveDone;
 
         [JsonProperty]
+        private bool m_bEntered;
+
+        [JsonProperty]
         protected List<ToilBase> m_lisToils = new List<ToilBase>();
 
         [JsonProperty]
-        protected int m_nCurToil;
+        protected int curTolisIndex;
 
         protected KStateQ state;
 
@@ -162,9 +165,9 @@ namespace XiaWorld
 
         public ToilBase GetCurToil()
         {
-            if (m_nCurToil < 0 || m_nCurToil >= m_lisToils.Count)
+            if (curTolisIndex < 0 || curTolisIndex >= m_lisToils.Count)
                 return null;
-            return m_lisToils[m_nCurToil];
+            return m_lisToils[curTolisIndex];
         }
 
         public void AddToil(ToilBase toil)
@@ -252,6 +255,8 @@ namespace XiaWorld
             m_bDid = did;
             state.Jump2End();
             LeaveJob(null);
+            if (State == g_emJobToilState.Pause)
+                State = did ? g_emJobToilState.Succeeded : g_emJobToilState.Interrupt;
         }
 
         private bool CheckFaildCondition()
@@ -265,6 +270,7 @@ namespace XiaWorld
 
         private void EnterJob(KStateQUnit unit)
         {
+            m_bEntered = true;
             LockCommand();
             List<ToilBase> toils = GetToilList();
             if (toils != null)
@@ -311,8 +317,8 @@ namespace XiaWorld
                     unit.IsFinished = true;
                     return;
                 }
-                m_nCurToil++;
-                if (m_nCurToil >= m_lisToils.Count)
+                curTolisIndex++;
+                if (curTolisIndex >= m_lisToils.Count)
                 {
                     m_bDid = true;
                     unit.IsFinished = true;
@@ -329,14 +335,18 @@ namespace XiaWorld
             if (toil != null && toil.State == g_emJobToilState.Runing)
                 toil.InterruptToil();
 
-            UnLockCommand();
-            try
+            //没开始做的工作，不用收尾
+            if (m_bEntered)
             {
-                OnLeaveJob(unit);
-            }
-            catch (Exception e)
-            {
-                KLog.Err(e.ToString());
+                UnLockCommand();
+                try
+                {
+                    OnLeaveJob(unit);
+                }
+                catch (Exception e)
+                {
+                    KLog.Err(e.ToString());
+                }
             }
 
             if (!m_bDid && !DontDrop && Worker != null && Worker.IsValid && Worker.ItemInHand != null)

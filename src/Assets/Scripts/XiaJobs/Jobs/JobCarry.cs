@@ -32,7 +32,8 @@ namespace XiaWorld
             CommandCarry carry = CMD as CommandCarry;
             if (carry != null)
             {
-                target = carry.TargetID > 0 ? carry.Target : CMD.WorkParam1 as Thing;
+                item = carry.Item;
+                target = carry.TargetID > 0 ? carry.Destination : CMD.WorkParam1 as Thing;
                 Count = carry.FreeCount;
             }
             GException.G_Assert(item != null, null);

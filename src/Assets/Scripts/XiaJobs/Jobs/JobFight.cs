@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using UnityEngine;
+using XiaWorld.Fight;
 
 namespace XiaWorld
 {
@@ -50,7 +51,7 @@ namespace XiaWorld
 
             //上一步做完了：远了就追，近了就站着打
             m_lisToils.Clear();
-            m_nCurToil = 0;
+            curTolisIndex = 0;
             if (Vector3.Distance(Worker.ViewPos, target.ViewPos) > FightBody.MELEE_RANGE && body.RunAway <= 0f)
                 AddToil(ToilGoto.GotoThing(target, g_emPathEndMode.Touch).SetMinDis(FightBody.MELEE_RANGE * 0.8f));
             else

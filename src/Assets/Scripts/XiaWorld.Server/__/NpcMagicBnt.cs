@@ -151,7 +151,7 @@ namespace XiaWorld
                 }
                 else
                 {
-                    if (def.SelectType != MagicDef.MagicTarget.None)
+                    if (def.SelectType != g_emIndividualCommandType.None)
                     {
 
                         var mmld = new UIMainMenuListDef_Data()
@@ -218,7 +218,7 @@ namespace XiaWorld
             }
             p.OnCheckEnable = delegate (Thing t, AreaBase a)
             {
-                if (def.EnableFlag != CheckFlag.None)
+                if (def.EnableFlag != g_emNpcSpecailFlag.None)
                 {
                     Npc npc = t as Npc;
                     if (npc != null && npc.HasSpecialFlag(def.EnableFlag))

@@ -14,7 +14,7 @@ namespace XiaWorld
         public string Gong;                                         // 所属功法
         public g_emGongStageLevel Level;                            // 所需境界,也是所在行
         public int Index = int.MinValue;                            // 行内位置
-        public int Line = int.MinValue;                             // 连线
+        public string Line;                                         // 连线 "0,1,2,..." 各方向
         public string Esoteriac;                                    // 学会的秘籍
         public string FiveBase;                                     // 五系需求 "a,b,c,d,e"
         public int GoldLevel = int.MinValue;
@@ -45,7 +45,6 @@ namespace XiaWorld
         {
             _Init = true,
             Index = 0,
-            Line = 0,
             GoldLevel = 0,
             LingMax = 0,
             GodCount = 0,

@@ -1,4 +1,5 @@
 using FairyGUI;
+using XiaWorld;
 using XiaWorld.UI.InGame;
 
 public class Wnd_PicMsg : Window

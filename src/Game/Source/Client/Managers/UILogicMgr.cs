@@ -237,7 +237,7 @@ namespace XiaWorld
 			List<int> ex = new List<int>();
 			foreach (var kv in mapTeacher)
 			{
-				if (kv.Value.UnLock < 0 || School.SchoolMgr.Instance.UnLockLevel < kv.Value.UnLock) continue;
+				if (kv.Value.UnLock < 0 || SchoolMgr.Instance.UnLockLevel < kv.Value.UnLock) continue;
 					ex.Add(kv.Key);
 			}
 			return GetTeacherData(ex[UnityEngine.Random.Range(0, ex.Count)]);
@@ -357,12 +357,12 @@ namespace XiaWorld
 
 			foreach (var v in bnts)
 			{
-				if (v.Unlock <= School.SchoolMgr.Instance.UnLockLevel)
+				if (v.Unlock <= SchoolMgr.Instance.UnLockLevel)
 				{
 					if (v.CMDType == "Build")
 					{
 						ThingDef def = ThingMgr.Instance.GetDef(g_emThingType.Building, v.ObjName);
-						if (def.Building.AutoUnLock > 0 || School.SchoolMgr.Instance.IsBuildingInUnLockList(v.ObjName))
+						if (def.Building.AutoUnLock > 0 || SchoolMgr.Instance.IsBuildingInUnLockList(v.ObjName))
 						{
 							return true;
 						}

@@ -6,7 +6,7 @@ namespace XiaWorld
 {
 	public static class ItemRandomMachine
 	{
-		public static ItemThing RandomFu(string name)
+		public static ItemThing RandomFu(string name = null)
 		{
 			if (string.IsNullOrEmpty(name))
 			{

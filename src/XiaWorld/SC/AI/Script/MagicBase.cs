@@ -47,7 +47,7 @@ namespace XiaWorld.Magic
             return CallFunction<float, float, int>("MagicStep", dt, keep);
         }
 
-        public void MagicLeave(bool success)
+        public void MagicLeave(bool success = true)
         {
             CallFunctionNoRs("MagicLeave", success);
         }

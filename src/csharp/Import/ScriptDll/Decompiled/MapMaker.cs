@@ -21,7 +21,10 @@ public class MapMaker
 	public IEnumerator Make(string biome, int w, int h, World world, Map map)
 	{
 		m_nSize = w;
+		map.World = world;
 		m_cRandom = new System.Random(map.GetSeedValue());
+		//新世界的随机数也由地图种子决定
+		World.SetRandomSeed(map.GetSeedValue());
 		map.SetBiome(biome);
 		BiomeDef bdef = map.Biomedef;
 		GridMgr.Inst.Init(w);

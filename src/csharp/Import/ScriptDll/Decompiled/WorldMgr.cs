@@ -326,7 +326,7 @@ public class World
 			{
 				NpcMgr.Instance.AddNpcHotPoint(playerActiveNpc.ID, 25);
 			}
-			playerActiveNpc.AddModifier("Character_Initialization", 1f, temp: false);
+			playerActiveNpc.AddModifier("Character_Initialization", 1f, false);
 			playerActiveNpc.AddMood("BaseExpect1");
 			if (playerActiveNpc.Reaincarnate > 0)
 			{
@@ -411,7 +411,7 @@ public class World
 		saves = TolSecond + 0.1f;
 		yield return new WaitUntil(() => TolSecond >= saves);
 		Npc npc = NpcRandomMechine.MakeReincarnateNpc(10000);
-		ThingMgr.Instance.EquptNpc(npc, 10, g_emNpcRichLable.Richest, randomFabao: false);
+		ThingMgr.Instance.EquptNpc(npc, 10, g_emNpcRichLable.Richest);
 		List<int> keys = new List<int>();
 		foreach (int item2 in map.BornSpace)
 		{
@@ -619,9 +619,9 @@ public class World
 		{
 			npc = NpcRandomMechine.RandomNpc("Human");
 		}
-		ThingMgr.Instance.EquptNpc(npc, 0, (g_emNpcRichLable)RandomRange(0, 5), randomFabao: false);
+		ThingMgr.Instance.EquptNpc(npc, 0, (g_emNpcRichLable)RandomRange(0, 5));
 		npc.SetCamp(g_emFightCamp.Player);
-		npc.ChangeRank(g_emNpcRank.Worker, isChange: true);
+		npc.ChangeRank(g_emNpcRank.Worker, changerank: true);
 		npc.AddModifier("Character_Initialization");
 		npc.AddMood("BaseExpect1");
 		NpcMgr.Instance.AddNpc(npc, map.RandomBronGrid(), map, g_emFightCamp.Player);

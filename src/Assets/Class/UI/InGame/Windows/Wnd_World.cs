@@ -8,7 +8,6 @@ using UnityEngine;
 using XiaWorld;
 using XiaWorld.UI;
 using XiaWorld.UI.InGame;
-using XiaWorld.UI.InGame.UIExt;
 
 public class Wnd_World : Window
 {

@@ -45,12 +45,15 @@ public class ThingHUD
         if (UI == null)
         {
             UI = UI_ThingHUD.CreateInstance();
-            if (FairyGUI.GRoot.inst != null)
+            if (UI != null && FairyGUI.GRoot.inst != null)
             {
                 FairyGUI.GRoot.inst.AddChild(UI);
             }
         }
-        UI.visible = true;
+        if (UI != null)
+        {
+            UI.visible = true;
+        }
         Showing = true;
         Update();
     }

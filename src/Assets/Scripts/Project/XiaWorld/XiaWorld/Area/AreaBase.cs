@@ -254,8 +254,9 @@ namespace XiaWorld
                 }
                 OnBuildingEnter(key, (BuildingThing)t);
             }
-            else if (t.ThingType == g_emThingType.Item || t.ThingType == g_emThingType.Plant)
+            else if ((t.ThingType == g_emThingType.Item && def.IsStorage > 0) || (t.ThingType == g_emThingType.Plant && def.IsPlant > 0))
             {
+                //仓库的格位收物品，农田的格位收植物
                 SpaceThing st = m_lisSpace.Find(s => s.Key == key);
                 if (st != null && t.SpaceThing == null && t.Key == key)
                 {

@@ -566,7 +566,7 @@ namespace XiaWorld
         {
             Instance = null;
         }
-        public void ShowAllArea(string type)
+        public void ShowAllArea(string type = null)
         {
             MapRender.Instance.CleanTileData(g_emTileMapType.SelectUI);
             if (string.IsNullOrEmpty(type))
