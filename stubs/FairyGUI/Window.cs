@@ -71,15 +71,15 @@ namespace FairyGUI
 			ShowOrUpdate(objs);
 		}
 
-		/// <summary>Shows the window if hidden (OnInit the first time, then OnShown(objs)) and brings it to the front; then OnShowUpdate(objs).</summary>
+		/// <summary>Shows the window if hidden (on the root first, as FairyGUI adds it to the stage before OnInit; OnInit the first time, then OnShown(objs)) and brings it to the front; then OnShowUpdate(objs).</summary>
 		public void ShowOrUpdate(params object[] objs)
 		{
 			objs = objs ?? new object[0];
 			if (!isShowing)
 			{
 				_showArgs = objs;
-				Init();
 				GRoot.inst.ShowWindow(this);
+				Init();
 				DoShowAnimation();
 			}
 			else

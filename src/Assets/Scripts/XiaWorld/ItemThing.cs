@@ -335,7 +335,7 @@ namespace XiaWorld
 
         protected override void OnStep(float dt)
         {
-            if (def.Item.Rot == null || def.Item.Rot.RotSpeed <= 0 || !AtG)
+            if (def == null || def.Item == null || def.Item.Rot == null || def.Item.Rot.RotSpeed <= 0 || !AtG)
             {
                 return;
             }

@@ -972,9 +972,10 @@ namespace XiaWorld
 
         #region 掉落
         /// <summary>
-        /// 把物品放到地上：spiltPile 时按堆叠上限分堆；checkEmpty 时找没有别的物品的格子（同类可叠）
+        /// 把物品放到地上：spiltPile 时按堆叠上限分堆；checkEmpty 时找没有别的物品的格子（同类可叠）；
+        /// addcarry 时挂上搬运命令，carrydelay 秒后才能被搬
         /// </summary>
-        public void DropItem(ItemThing item, int key, bool spiltPile = true, bool checkEmpty = true, bool addcarry = false, bool needwalkable = true, float ling = 0)
+        public void DropItem(ItemThing item, int key, bool spiltPile = true, bool checkEmpty = true, bool addcarry = false, bool needwalkable = true, float carrydelay = 0)
         {
             if (item == null || !item.IsValid)
             {
@@ -984,16 +985,12 @@ namespace XiaWorld
             {
                 item.PickUp();
             }
-            if (ling > 0)
-            {
-                item.AddLing(ling);
-            }
             if (spiltPile && item.def.MaxStack > 0)
             {
                 while (item.Count > item.def.MaxStack)
                 {
                     ItemThing part = item.Split(item.def.MaxStack);
-                    DropItem(part, key, false, checkEmpty, addcarry, needwalkable);
+                    DropItem(part, key, false, checkEmpty, addcarry, needwalkable, carrydelay);
                 }
             }
             int target = key;
@@ -1038,11 +1035,15 @@ namespace XiaWorld
             }
             if (addcarry && item.IsValid)
             {
-                item.AddCommandIfNotExist("Carry");
+                Command c = item.AddCommandIfNotExist("Carry");
+                if (c != null && carrydelay > 0)
+                {
+                    c.RefushCreateTime(carrydelay);
+                }
             }
         }
 
-        public List<ItemThing> DropItems(string name, string stuff, int count, int key, bool spiltPile = true, bool checkEmpty = true, float ling = 0, float quality = -1, bool addcarry = false)
+        public List<ItemThing> DropItems(string name, string stuff, int count, int key, bool spiltPile = true, bool checkEmpty = true, float carrydelay = 0, float quality = -1, bool addcarry = false)
         {
             List<ItemThing> rs = new List<ItemThing>();
             if (string.IsNullOrEmpty(name) || count <= 0)
@@ -1068,7 +1069,7 @@ namespace XiaWorld
                 {
                     item.SetQuality(quality);
                 }
-                DropItem(item, key, false, checkEmpty, addcarry, true, ling);
+                DropItem(item, key, false, checkEmpty, addcarry, true, carrydelay);
                 if (item.IsValid)
                 {
                     rs.Add(item);
@@ -1080,7 +1081,7 @@ namespace XiaWorld
         /// <summary>
         /// 掉落一组物品（如宰杀所得），数量乘以 scale，按概率掉落
         /// </summary>
-        public List<ItemThing> DropItems(List<DropItemData> items, Npc worker, int key, float scale = 1, bool spiltPile = true, bool checkEmpty = true, float ling = 0, float quality = -1, bool addcarry = false)
+        public List<ItemThing> DropItems(List<DropItemData> items, Npc worker, int key, float scale = 1, bool spiltPile = true, bool checkEmpty = true, float carrydelay = 0, float quality = -1, bool addcarry = false)
         {
             List<ItemThing> rs = new List<ItemThing>();
             if (items == null)
@@ -1098,7 +1099,7 @@ namespace XiaWorld
                 {
                     continue;
                 }
-                rs.AddRange(DropItems(d.ThingDef, d.Stuff, c, key, spiltPile, checkEmpty, ling, quality, addcarry));
+                rs.AddRange(DropItems(d.ThingDef, d.Stuff, c, key, spiltPile, checkEmpty, carrydelay, quality, addcarry));
             }
             return rs;
         }

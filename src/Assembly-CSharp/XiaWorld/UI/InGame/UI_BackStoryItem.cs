@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_BackStoryItem : GButton
     {
-
         public const string URL = "ui://0xrxw6g7lfk7a6";
 
         public static UI_BackStoryItem CreateInstance()

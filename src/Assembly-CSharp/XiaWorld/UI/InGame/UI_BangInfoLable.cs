@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_BangInfoLable : GLabel
     {
-
         public const string URL = "ui://0xrxw6g7kufsk0";
 
         public static UI_BangInfoLable CreateInstance()

@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_BntExperience : GButton
     {
-
         public const string URL = "ui://0xrxw6g7y9j1i1";
 
         public static UI_BntExperience CreateInstance()

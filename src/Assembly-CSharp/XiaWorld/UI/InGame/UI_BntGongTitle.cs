@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_BntGongTitle : GButton
     {
-
         public const string URL = "ui://0xrxw6g7fevgb6";
 
         public static UI_BntGongTitle CreateInstance()

@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_BntPlaceMiWen : GButton
     {
-
         public const string URL = "ui://0xrxw6g7x04x4o";
 
         public static UI_BntPlaceMiWen CreateInstance()

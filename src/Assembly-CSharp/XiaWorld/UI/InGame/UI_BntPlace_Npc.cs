@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_BntPlace_Npc : GButton
     {
-
         public const string URL = "ui://0xrxw6g7eb9i4n";
 
         public static UI_BntPlace_Npc CreateInstance()

@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_Bnt_EnterBang : GButton
     {
-
         public const string URL = "ui://0xrxw6g7puw9jx";
 
         public static UI_Bnt_EnterBang CreateInstance()

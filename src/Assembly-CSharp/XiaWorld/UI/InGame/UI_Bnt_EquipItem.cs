@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_Bnt_EquipItem : GButton
     {
-
         public const string URL = "ui://0xrxw6g7k0zi4c";
 
         public static UI_Bnt_EquipItem CreateInstance()

@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_Bnt_Saving : GButton
     {
-
         public const string URL = "ui://0xrxw6g7xip1lh";
 
         public static UI_Bnt_Saving CreateInstance()

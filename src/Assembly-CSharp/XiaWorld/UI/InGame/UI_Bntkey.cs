@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_Bntkey : GButton
     {
-
         public const string URL = "ui://0xrxw6g7c0eghq";
 
         public static UI_Bntkey CreateInstance()

@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_Body_P : GComponent
     {
-
         public const string URL = "ui://0xrxw6g7b6zr9q";
 
         public static UI_Body_P CreateInstance()

@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_Button : GButton
     {
-
         public const string URL = "ui://0xrxw6g7hdhl18";
 
         public static UI_Button CreateInstance()

@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_Button_BegIcon : GButton
     {
-
         public const string URL = "ui://0xrxw6g7joca7w";
 
         public static UI_Button_BegIcon CreateInstance()

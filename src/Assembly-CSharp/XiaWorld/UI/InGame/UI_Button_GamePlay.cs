@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_Button_GamePlay : GButton
     {
-
         public const string URL = "ui://0xrxw6g7fqbc3z";
 
         public static UI_Button_GamePlay CreateInstance()

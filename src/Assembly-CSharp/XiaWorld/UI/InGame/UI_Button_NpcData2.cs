@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_Button_NpcData2 : GButton
     {
-
         public const string URL = "ui://0xrxw6g7lfk7aa";
 
         public static UI_Button_NpcData2 CreateInstance()

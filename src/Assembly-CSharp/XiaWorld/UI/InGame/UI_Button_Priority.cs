@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_Button_Priority : GButton
     {
-
         public const string URL = "ui://0xrxw6g7b6zr9m";
 
         public static UI_Button_Priority CreateInstance()

@@ -7,8 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_Button_icon : GButton
     {
-        public GLoader m_icon;
-
         public const string URL = "ui://0xrxw6g7hdhl1f";
 
         public static UI_Button_icon CreateInstance()
@@ -19,8 +17,6 @@ namespace XiaWorld.UI.InGame
         public override void ConstructFromXML(XML xml)
         {
             base.ConstructFromXML(xml);
-
-            m_icon = (GLoader)GetChildAt(0);
         }
     }
 }

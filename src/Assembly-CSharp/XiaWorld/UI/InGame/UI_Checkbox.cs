@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_Checkbox : GButton
     {
-
         public const string URL = "ui://0xrxw6g7hdhl1a";
 
         public static UI_Checkbox CreateInstance()

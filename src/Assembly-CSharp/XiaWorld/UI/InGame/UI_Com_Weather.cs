@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_Com_Weather : GLabel
     {
-
         public const string URL = "ui://0xrxw6g7ggkk88";
 
         public static UI_Com_Weather CreateInstance()

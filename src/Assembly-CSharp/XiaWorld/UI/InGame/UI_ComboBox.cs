@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_ComboBox : GComboBox
     {
-
         public const string URL = "ui://0xrxw6g7hdhl1i";
 
         public static UI_ComboBox CreateInstance()

@@ -7,8 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_ComboBox_popup : GComponent
     {
-        public GList m_list;
-
         public const string URL = "ui://0xrxw6g7hdhl7";
 
         public static UI_ComboBox_popup CreateInstance()
@@ -19,8 +17,6 @@ namespace XiaWorld.UI.InGame
         public override void ConstructFromXML(XML xml)
         {
             base.ConstructFromXML(xml);
-
-            m_list = (GList)GetChildAt(0);
         }
     }
 }

@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_DamageInfoListItem : GButton
     {
-
         public const string URL = "ui://0xrxw6g7lfk7ad";
 
         public static UI_DamageInfoListItem CreateInstance()

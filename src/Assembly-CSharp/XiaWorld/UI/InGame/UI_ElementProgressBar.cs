@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_ElementProgressBar : GProgressBar
     {
-
         public const string URL = "ui://0xrxw6g79fbecg";
 
         public static UI_ElementProgressBar CreateInstance()

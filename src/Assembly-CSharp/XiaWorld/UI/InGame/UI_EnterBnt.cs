@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_EnterBnt : GButton
     {
-
         public const string URL = "ui://0xrxw6g7rvujjd";
 
         public static UI_EnterBnt CreateInstance()

@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_FabaoSlider : GSlider
     {
-
         public const string URL = "ui://0xrxw6g7xdfl9x";
 
         public static UI_FabaoSlider CreateInstance()

@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_NpcGenerate : GComponent
     {
-
         public const string URL = "ui://0xrxw6g7gzi126";
 
         public static UI_NpcGenerate CreateInstance()

@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_NpcGenerateHead : GButton
     {
-
         public const string URL = "ui://0xrxw6g7jnizji";
 
         public static UI_NpcGenerateHead CreateInstance()

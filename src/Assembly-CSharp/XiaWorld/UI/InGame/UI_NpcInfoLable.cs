@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_NpcInfoLable : GLabel
     {
-
         public const string URL = "ui://0xrxw6g7lfk7a8";
 
         public static UI_NpcInfoLable CreateInstance()

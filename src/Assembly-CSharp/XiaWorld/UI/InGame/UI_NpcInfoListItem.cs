@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_NpcInfoListItem : GButton
     {
-
         public const string URL = "ui://0xrxw6g7izp428";
 
         public static UI_NpcInfoListItem CreateInstance()

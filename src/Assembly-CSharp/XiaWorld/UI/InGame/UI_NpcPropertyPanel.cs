@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_NpcPropertyPanel : GComponent
     {
-
         public const string URL = "ui://0xrxw6g7jq2v2a";
 
         public static UI_NpcPropertyPanel CreateInstance()

@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_Panel_HeadMsg : GLabel
     {
-
         public const string URL = "ui://0xrxw6g7qffm4v";
 
         public static UI_Panel_HeadMsg CreateInstance()

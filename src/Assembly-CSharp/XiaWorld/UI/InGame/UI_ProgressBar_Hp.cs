@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_ProgressBar_Hp : GProgressBar
     {
-
         public const string URL = "ui://0xrxw6g7gtsug5";
 
         public static UI_ProgressBar_Hp CreateInstance()

@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_RadioButton : GButton
     {
-
         public const string URL = "ui://0xrxw6g7hdhl1b";
 
         public static UI_RadioButton CreateInstance()

@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_ThingSelectItem : GButton
     {
-
         public const string URL = "ui://0xrxw6g7fevgbg";
 
         public static UI_ThingSelectItem CreateInstance()

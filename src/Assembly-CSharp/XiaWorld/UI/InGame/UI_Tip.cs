@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_Tip : GLabel
     {
-
         public const string URL = "ui://0xrxw6g7hdhl1t";
 
         public static UI_Tip CreateInstance()

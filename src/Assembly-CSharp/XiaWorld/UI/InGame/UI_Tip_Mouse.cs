@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_Tip_Mouse : GLabel
     {
-
         public const string URL = "ui://0xrxw6g7rvsk4r";
 
         public static UI_Tip_Mouse CreateInstance()

@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_TreeTriangle : GButton
     {
-
         public const string URL = "ui://0xrxw6g7j9ml9f";
 
         public static UI_TreeTriangle CreateInstance()

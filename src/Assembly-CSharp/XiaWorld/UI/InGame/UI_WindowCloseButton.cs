@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_WindowCloseButton : GButton
     {
-
         public const string URL = "ui://0xrxw6g7hdhl9";
 
         public static UI_WindowCloseButton CreateInstance()

@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_WindowConsole : GComponent
     {
-
         public const string URL = "ui://0xrxw6g7hl5lkd";
 
         public static UI_WindowConsole CreateInstance()

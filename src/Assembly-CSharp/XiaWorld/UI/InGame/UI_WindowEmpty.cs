@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_WindowEmpty : GComponent
     {
-
         public const string URL = "ui://0xrxw6g7doa6ki";
 
         public static UI_WindowEmpty CreateInstance()

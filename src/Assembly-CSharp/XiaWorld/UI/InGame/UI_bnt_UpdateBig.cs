@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_bnt_UpdateBig : GButton
     {
-
         public const string URL = "ui://0xrxw6g7rseblf";
 
         public static UI_bnt_UpdateBig CreateInstance()

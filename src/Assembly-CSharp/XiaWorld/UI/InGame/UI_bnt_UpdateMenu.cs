@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_bnt_UpdateMenu : GButton
     {
-
         public const string URL = "ui://0xrxw6g7rseblg";
 
         public static UI_bnt_UpdateMenu CreateInstance()

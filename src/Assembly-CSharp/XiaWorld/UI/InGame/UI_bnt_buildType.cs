@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_bnt_buildType : GButton
     {
-
         public const string URL = "ui://0xrxw6g7qah58x";
 
         public static UI_bnt_buildType CreateInstance()

@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_bnt_kicknpc : GButton
     {
-
         public const string URL = "ui://0xrxw6g7q2bi4p";
 
         public static UI_bnt_kicknpc CreateInstance()

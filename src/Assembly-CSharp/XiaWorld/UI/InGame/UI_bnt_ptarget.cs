@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_bnt_ptarget : GButton
     {
-
         public const string URL = "ui://0xrxw6g7gtsug6";
 
         public static UI_bnt_ptarget CreateInstance()

@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_cmd_icon : GButton
     {
-
         public const string URL = "ui://0xrxw6g7qah58s";
 
         public static UI_cmd_icon CreateInstance()

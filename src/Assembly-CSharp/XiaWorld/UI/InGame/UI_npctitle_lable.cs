@@ -7,7 +7,6 @@ namespace XiaWorld.UI.InGame
 {
     public class UI_npctitle_lable : GLabel
     {
-
         public const string URL = "ui://0xrxw6g7l10gkn";
 
         public static UI_npctitle_lable CreateInstance()
