@@ -145,11 +145,10 @@ public class RenderPool : MonoBehaviour
     }
 
     /// <summary>
-    /// 表现状态不进存档：积雪、树叶由天气在读档后重新推出
+    /// 表现状态不进存档（SL_World 没有它的位置）：积雪、树叶由天气在读档后重新推出，图标随界面操作重建
     /// </summary>
     public void Save(SL_World data)
     {
-        UIIcons.Clear();
     }
 
     public void Load(SL_World data)
