@@ -85,6 +85,7 @@ namespace UnityEngine
 			{
 				Time.Advance(dt);
 				Input.BeginFrame();
+				SendClicks();
 				foreach (MonoBehaviour mb in behaviours.ToArray())
 				{
 					if (!mb.started && Runs(mb))
@@ -139,6 +140,33 @@ namespace UnityEngine
 			{
 				Input.EndFrame();
 				inFrame = false;
+			}
+		}
+
+		// The event system's part: a click goes to the pointer-click handlers of the active behaviours.
+		private static void SendClicks()
+		{
+			for (int b = 0; b < 3; b++)
+			{
+				if (!Input.GetMouseButtonUp(b))
+					continue;
+				EventSystems.PointerEventData data = new EventSystems.PointerEventData();
+				data.button = (EventSystems.PointerEventData.InputButton)b;
+				foreach (MonoBehaviour mb in behaviours.ToArray())
+				{
+					EventSystems.IPointerClickHandler handler = mb as EventSystems.IPointerClickHandler;
+					if (handler != null && mb.started && Runs(mb))
+					{
+						try
+						{
+							handler.OnPointerClick(data);
+						}
+						catch (Exception e)
+						{
+							Report(e);
+						}
+					}
+				}
 			}
 		}
 

@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.Resources, ResourceRequest and TextAsset (the engine is not rebuilt): assets come from
 // Data/Resources (a path without extension): text files are TextAssets, images blank Texture2Ds of their size,
-// other files blank prefabs (GameObjects); prefabs registered with Host.RegisterPrefab get their components from it.
+// other files blank prefabs (GameObjects); missing art is a blank placeholder of the type asked for; prefabs registered with Host.RegisterPrefab get their components from it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -59,13 +59,36 @@ namespace UnityEngine
 		{
 			Object asset = Find(path);
 			if ((object)asset == null)
-				return null;
+				return Blank(path, systemTypeInstance);
 			if (systemTypeInstance.IsInstanceOfType(asset))
 				return asset;
 			Texture2D tex = asset as Texture2D;
 			if (systemTypeInstance == typeof(Sprite) && (object)tex != null)
 				return Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0.5f, 0.5f));
 			return null;
+		}
+
+		// Art that Data/ does not ship (prefabs, textures, sprites, materials, audio) is a blank placeholder; text is not.
+		private static Object Blank(string path, Type type)
+		{
+			Object asset;
+			if (type == typeof(TextAsset))
+				return null;
+			if (type == typeof(Object) || type == typeof(GameObject))
+				asset = Host.BuildPrefab(path);
+			else if (type == typeof(Texture2D) || type == typeof(Texture))
+				asset = new Texture2D(4, 4);
+			else if (type == typeof(Sprite))
+				asset = Sprite.Create(new Texture2D(4, 4), new Rect(0f, 0f, 4f, 4f), new Vector2(0.5f, 0.5f));
+			else if (type == typeof(Material))
+				asset = new Material(Shader.Find("Sprites/Default"));
+			else if (type.GetConstructor(Type.EmptyTypes) != null)
+				asset = (Object)Activator.CreateInstance(type);
+			else
+				return null;
+			asset.name = Path.GetFileName(path);
+			loaded[path] = asset;
+			return asset;
 		}
 
 		// Loads at once; the request is done when it is handed out.

@@ -9,7 +9,8 @@ namespace XiaWorld
 		public override JobBase Check(Npc npc, int seachr = 10000, bool tryfind = false)
 		{
 			//渴了才喝
-			if (npc.Needs.GetNeedLevel(g_emNeedType.Water) < 2)
+			int level = npc.Needs.GetNeedLevel(g_emNeedType.Water);
+			if (level < 2)
 			{
 				return null;
 			}
@@ -26,7 +27,8 @@ namespace XiaWorld
 			}
 			int key = npc.map.Terrain.FindTerrain(npc.Key, (TerrainDef t, int node) => t.IsWater && !npc.map.IsInDark(node),
 				g_emPathEndMode.Touch, 0, 100, 0);
-			if (key <= 0)
+			//附近没有水，渴极了只能就地喝些脏水
+			if (key <= 0 && level < 4)
 			{
 				return null;
 			}

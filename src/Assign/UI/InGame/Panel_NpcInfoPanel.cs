@@ -38,7 +38,7 @@ public class Panel_NpcInfoPanel : Panel_Base
         {
             g_emNpcBasePropertyType type = (g_emNpcBasePropertyType)i;
             GButton item = Panel.m_n1.AddItemFromPool().asButton;
-            item.title = string.Format("{0}:{1:F1}", GameDefine.GetBasePropertyName(type), npc.PropertyMgr.GetBaseProperty(type.ToString()));
+            item.title = string.Format("{0}:{1:F1}", GameDefine.GetBasePropertyName(type), npc.PropertyMgr.BaseData.GetValue(type));
             item.tooltips = item.title;
         }
     }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using FairyGUI;
+using UnityEngine;
 using XiaWorld;
 using XiaWorld.UI.InGame;
 
@@ -55,8 +56,10 @@ public class Panel_NpcMood : Panel_Base
             if (group.Value.Count == 0)
                 continue;
             NpcMoodMgr.NpcMood mood = group.Value[0];
-            float v;
-            moods.MoodValueTol.TryGetValue(group.Key, out v);
+            //同组叠加的情绪按叠加衰减计值
+            float v = 0;
+            for (int i = 0; i < group.Value.Count; i++)
+                v += group.Value[i].def.Value * Mathf.Pow(group.Value[i].def.StackRatio, i);
             GButton item = Panel.m_n1.AddItemFromPool().asButton;
             item.title = string.Format("{0}{1} {2}{3:N0}", mood.def.DisplayName, group.Value.Count > 1 ? "x" + group.Value.Count : string.Empty, v >= 0 ? "+" : string.Empty, v);
             item.tooltips = string.IsNullOrEmpty(mood.ExDesc) ? mood.def.Desc : mood.def.Desc + "\n" + mood.ExDesc;

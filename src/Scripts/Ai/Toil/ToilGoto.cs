@@ -277,7 +277,7 @@ namespace XiaWorld
 				return true;
 			}
 
-			List<int> path = Search(npc.Key, target, mode);
+			List<int> path = npc.map.FindPath(npc.Key, target, mode, FogFind, MaxSearch);
 			if (path == null)
 				return false;
 			m_lisPath = path;
@@ -285,73 +285,6 @@ namespace XiaWorld
 			if (path.Count == 0)
 				m_lisPath.Add(npc.Key);
 			return true;
-		}
-
-		private bool IsEnd(int node, int target, g_emPathEndMode mode)
-		{
-			switch (mode)
-			{
-				case g_emPathEndMode.OnPos:
-				case g_emPathEndMode.Immediately:
-				case g_emPathEndMode.None:
-					return node == target;
-				case g_emPathEndMode.TouchOnly:
-				case g_emPathEndMode.AroundTouchOnly:
-					return node != target && GridMgr.Inst.sqrDistance(node, target) <= 2;
-				default:
-					return GridMgr.Inst.sqrDistance(node, target) <= 2;
-			}
-		}
-
-		//A*：四邻，可走格子
-		private List<int> Search(int start, int target, g_emPathEndMode mode)
-		{
-			Map map = npc.map;
-			var open = new PriorityQueue<int, int>();
-			var from = new Dictionary<int, int>();
-			var cost = new Dictionary<int, int>();
-			from[start] = 0;
-			cost[start] = 0;
-			open.Enqueue(start, 0);
-			int found = 0;
-			int count = 0;
-			while (open.Count > 0 && count++ < MaxSearch)
-			{
-				int cur = open.Dequeue();
-				if (IsEnd(cur, target, mode))
-				{
-					found = cur;
-					break;
-				}
-				List<int> neighbors = GridMgr.Inst.GetNeighbor(cur);
-				for (int i = 0; i < neighbors.Count; i++)
-				{
-					int n = neighbors[i];
-					bool walk = map.CheckGridWalkAble(n, FogFind);
-					if (!walk && !(n == target && IsEnd(n, target, mode)))
-						continue;
-					int c = cost[cur] + 10 + map.GetNodeWalkCost(n, FogFind);
-					int old;
-					if (cost.TryGetValue(n, out old) && old <= c)
-						continue;
-					cost[n] = c;
-					from[n] = cur;
-					open.Enqueue(n, c + 10 * (int)GridMgr.Inst.Distance(n, target));
-				}
-			}
-
-			if (found == 0)
-				return null;
-
-			List<int> path = new List<int>();
-			int k = found;
-			while (k != start)
-			{
-				path.Add(k);
-				k = from[k];
-			}
-			path.Reverse();
-			return path;
 		}
 	}
 }

@@ -46,6 +46,11 @@ namespace XiaWorld
                     m_lisItems.Add((ItemThing)t);
                     break;
             }
+            //已在地上的物体（如建成后重新登记的建筑）放回所在的格子
+            if (t.AtG && t.Key > 0)
+            {
+                UpdateThingKey(t, 0);
+            }
         }
 
         public void RemoveThing(Thing t)

@@ -9,7 +9,7 @@ using XiaWorld.UI.InGame;
 public class Wnd_Message : Window
 {
     public static class MsgBoxButtons { public const int OK = 1; public const int OkCancel = 2; }
-    public static class g_emMessageBoxKind { public const int OK = 1; public const int OK_NO = 2; }
+    public static class g_emMessageBoxKind { public const int OK = 1; }
     UI_WindowMessage UIInfo;
     private string title;
     private string txt;

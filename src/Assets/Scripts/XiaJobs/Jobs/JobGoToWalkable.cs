@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 
 namespace XiaWorld
 {
-    //卡在不能走的地方：直接走到最近的可走格子
+    //卡住了（站在不能走的地方，或久久不动）：直接走到附近另一个可走格子
     [JsonObject(MemberSerialization.OptIn)]
     public class JobGoToWalkable : JobBase
     {
@@ -18,7 +18,7 @@ namespace XiaWorld
         protected override List<ToilBase> GetToilList()
         {
             List<ToilBase> list = new List<ToilBase>();
-            int key = Worker.map.GetWalkableAround(Worker.Key);
+            int key = Worker.map.GetWalkableAround(Worker.Key, 5, false, 1);
             if (key <= 0)
                 key = Worker.LastWalkable;
             if (key > 0)

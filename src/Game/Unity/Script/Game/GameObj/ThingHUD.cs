@@ -87,8 +87,14 @@ public class ThingHUD
         }
         if (UI != null)
         {
-            UI.m_title.text = Title;
-            UI.m_Progress.fillAmount = Progress;
+            if (UI.m_title != null)
+            {
+                UI.m_title.text = Title;
+            }
+            if (UI.m_Progress != null)
+            {
+                UI.m_Progress.fillAmount = Progress;
+            }
             UI.SetXY(pos.x, pos.y);
         }
     }
