@@ -14,15 +14,17 @@ public static class Scenes
 {
 	public const string First = "Main";
 
-	// Points the stand-ins at Data/ and the writable folder, registers the scenes, and starts the first one.
-	public static void Start(string dataPath, string persistentPath)
+	// Points the stand-ins at Data/ and the writable folder, registers the scenes, and starts the first one
+	// (the tests, which begin behind the main menu's key check, load "GameWorld" themselves).
+	public static void Start(string dataPath, string persistentPath, bool firstScene = true)
 	{
 		FairyGUI.UITest.Reset();
 		Host.Init(dataPath, persistentPath);
 		Host.RegisterScene(First, () => new GameObject("GameWatch").AddComponent<GameWatch>());
 		Host.RegisterScene("GameWorld", BuildGameWorld);
 		Host.RegisterPrefab("Npc", go => go.AddComponent<NpcView>());
-		Host.LoadFirstScene(First);
+		if (firstScene)
+			Host.LoadFirstScene(First);
 	}
 
 	// The Data/ folder beside the program or in a folder above it.

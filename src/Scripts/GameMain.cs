@@ -1,4 +1,5 @@
 using System.Collections;
+using FairyGUI;
 using UnityEngine;
 using XiaWorld;
 using XiaWorld.Fight;
@@ -56,6 +57,8 @@ public class GameMain : MonoBehaviour
     {
         GameWatch watch = GameWatch.Instance;
         watch.InitUISystem();
+        //主菜单等开局前的窗口不带进世界
+        GRoot.inst.CloseAllWindows();
         LoadGame = !string.IsNullOrEmpty(watch.LoadFile);
         TeachMode = watch.LoadFile == ".Teach.";
         m_cMain = new MainManager();

@@ -67,7 +67,7 @@ namespace FairyGUI
 			return i;
 		}
 
-		internal void CloseAllWindows()
+		public void CloseAllWindows()
 		{
 			foreach (GObject c in _children.ToArray())
 				if (c is Window)
