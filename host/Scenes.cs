@@ -22,7 +22,25 @@ public static class Scenes
 		Host.Init(dataPath, persistentPath);
 		Host.RegisterScene(First, () => new GameObject("GameWatch").AddComponent<GameWatch>());
 		Host.RegisterScene("GameWorld", BuildGameWorld);
-		Host.RegisterPrefab("Npc", go => go.AddComponent<NpcView>());
+		Host.RegisterPrefab("Npc", go =>
+		{
+			go.AddComponent<NpcView>();
+			GameObject body = new GameObject("Collider");
+			body.layer = 10;
+			body.transform.SetParent(go.transform);
+			body.AddComponent<BoxCollider2D>();
+		});
+		Host.RegisterPrefab("Building/BuildingTemplate", go =>
+		{
+			BuildingView view = go.AddComponent<BuildingView>();
+			GameObject spr = new GameObject("Spr");
+			spr.transform.SetParent(go.transform);
+			view.Spr = spr.AddComponent<SpriteRenderer>();
+			GameObject door = new GameObject("Door");
+			door.transform.SetParent(go.transform);
+			view.Door = door.AddComponent<SpriteRenderer>();
+		});
+		Host.RegisterPrefab("BuildAni", go => go.AddComponent<Animator>());
 		if (firstScene)
 			Host.LoadFirstScene(First);
 	}

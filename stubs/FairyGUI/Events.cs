@@ -134,6 +134,9 @@ namespace FairyGUI
 			context.initiator = initiator;
 			context.inputEvent = inputEvent ?? new InputEvent();
 			CallListeners(context);
+			// a list hears its item's click however it comes (e.g. onClick.Call() on the item)
+			if (!context.stopped)
+				AfterBubble(context);
 		}
 
 		/// <summary>Calls the listeners here, then on each parent up to the root, until one stops it.</summary>

@@ -9,7 +9,8 @@ namespace FairyGUI
 	public enum ListSelectionMode { Single, Multiple, Multiple_SingleClick, None }
 
 	/// <summary>A list: items made from defaultItem (kept in a pool when removed), itemRenderer called per item when numItems is set,
-	/// selection of button items, onClickItem when an item is clicked. A virtual list here keeps every item (nothing is scrolled off).</summary>
+	/// selection of button items, onClickItem when an item is clicked, a selection controller of its parent kept on the selected item's page.
+	/// A virtual list here keeps every item (nothing is scrolled off).</summary>
 	public class GList : GComponent
 	{
 		/// <summary>The URL of the component an item is made from.</summary>
@@ -22,6 +23,8 @@ namespace FairyGUI
 		public bool needChangeScrollPos = true;
 		public int lineGap;
 		public int columnGap;
+		/// <summary>The parent's controller whose page follows the selected item (item i selects page i, page i selects item i).</summary>
+		public Controller selectionController;
 
 		readonly Dictionary<string, Queue<GObject>> _pool = new Dictionary<string, Queue<GObject>>();
 		bool _virtual;
@@ -196,6 +199,7 @@ namespace FairyGUI
 			GButton b = GetChildAt(index) as GButton;
 			if (b != null)
 				b.SetSelectedQuiet(true);
+			UpdateSelectionController(index);
 		}
 
 		public void RemoveSelection(int index)
@@ -275,9 +279,50 @@ namespace FairyGUI
 				ClearSelection();
 				item.SetSelectedQuiet(true);
 			}
+			if (item.selected)
+				UpdateSelectionController(index);
 			if (scrollItemToViewOnClick)
 				ScrollToView(index);
 			return true;
+		}
+
+		bool _syncingController;
+
+		void UpdateSelectionController(int index)
+		{
+			if (selectionController == null || _syncingController || index >= selectionController.pageCount)
+				return;
+			_syncingController = true;
+			try
+			{
+				selectionController.selectedIndex = index;
+			}
+			finally
+			{
+				_syncingController = false;
+			}
+		}
+
+		void OnSelectionControllerChanged()
+		{
+			if (_syncingController)
+				return;
+			int index = selectionController.selectedIndex;
+			if (index < 0 || index >= numChildren || selectionMode == ListSelectionMode.None)
+				return;
+			_syncingController = true;
+			try
+			{
+				if (selectionMode == ListSelectionMode.Single)
+					ClearSelection();
+				GButton b = GetChildAt(index) as GButton;
+				if (b != null)
+					b.SetSelectedQuiet(true);
+			}
+			finally
+			{
+				_syncingController = false;
+			}
 		}
 
 		internal void DispatchItemClick(GObject item, InputEvent evt)
@@ -297,6 +342,13 @@ namespace FairyGUI
 				selectionMode = ListSelectionMode.None;
 			lineGap = xml.GetAttributeInt("lineGap", 0);
 			columnGap = xml.GetAttributeInt("colGap", 0);
+			string c = xml.GetAttribute("controller");
+			if (c != null && parent != null)
+			{
+				selectionController = parent.GetController(c);
+				if (selectionController != null)
+					selectionController.onChanged.Add(OnSelectionControllerChanged);
+			}
 		}
 	}
 }

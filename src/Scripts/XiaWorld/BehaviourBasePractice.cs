@@ -17,13 +17,13 @@ namespace XiaWorld
 			{
 				return null;
 			}
-			//只在作息为空闲或修炼时；作为工作的修炼（外门）会被更要紧的工作打断
+			//内门在作息为空闲或修炼时修炼；外门（作为工作的修炼）只在练功时，空闲时做活
+			bool freepractice = BehaviourWorkKind == g_emBehaviourWorkKind.Xiulian;
 			g_emTimePlanning p = SchoolMgr.Instance.GetTimePlanning();
-			if (p != g_emTimePlanning.Free && p != g_emTimePlanning.Practice)
+			if (p != g_emTimePlanning.Practice && (freepractice || p != g_emTimePlanning.Free))
 			{
 				return null;
 			}
-			bool freepractice = BehaviourWorkKind == g_emBehaviourWorkKind.Xiulian;
 			return JobMgr.Instance.CreateJob("JobBasePractice", null, freepractice);
 		}
 	}

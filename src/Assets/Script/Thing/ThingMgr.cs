@@ -730,7 +730,7 @@ namespace XiaWorld
                     if(plant.GrowProgress==100)
                         plant.HarvestProgress=UnityEngine.Random.Range(50f, 100f);
 
-                    if(plant.def.Harvest.HarvestItems!=null&&plant.def.Harvest.HarvestItems.Count>0)
+                    if(plant.def.Harvest!=null&&plant.def.Harvest.HarvestItems!=null&&plant.def.Harvest.HarvestItems.Count>0)
                     {
                         if(UnityEngine.Random.Range(plant.GrowProgress,200)>100)
                         {

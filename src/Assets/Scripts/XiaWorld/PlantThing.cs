@@ -291,13 +291,15 @@ namespace XiaWorld
         /// </summary>
         public float GetHarvestValue()
         {
-            if (def.Harvest == null || def.Harvest.HarvestItems == null)
+            //矿石没有收获物，开采所得即其价值
+            List<DropItemData> items = def.Harvest == null ? null : def.Plant != null && def.Plant.Kind == g_emPlantKind.Mine ? def.Harvest.DropItems : def.Harvest.HarvestItems;
+            if (items == null)
             {
                 return 0;
             }
             float p = GrowDisable ? 1 : Mathf.Clamp01(HarvestProgress / 100f);
             float v = 0;
-            foreach (DropItemData d in def.Harvest.HarvestItems)
+            foreach (DropItemData d in items)
             {
                 v += d.Count * d.Rate;
             }

@@ -38,6 +38,11 @@ namespace XiaWorld
             {
                 npc.PropertyMgr.Practice.DoPractice(dt);
             }
+            else
+            {
+                //外门弟子打坐积累筑基值，满了才能晋升内门
+                npc.PropertyMgr.Practice.AddZhuJi(npc.PropertyMgr.Practice.Potential * dt);
+            }
             npc.PropertyMgr.Practice.AddTreeExp(dt * 0.5f);
             SetProgress(unit.keeptime / keeptime);
             if (unit.keeptime >= keeptime)

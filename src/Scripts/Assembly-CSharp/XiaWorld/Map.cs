@@ -1186,8 +1186,11 @@ namespace XiaWorld
                 Npc npc = SpawnNpc(race, key, g_emFightCamp.Friend);
                 if (npc != null)
                 {
-                    //过客：逛一会儿就离开地图
+                    //过客：按type等待帮助(1)或收留(2,3)等，之后离开地图
                     npc.ChangeRank(g_emNpcRank.Joiner);
+                    if (type < 10)
+                        npc.AddSpecialFlag(g_emNpcSpecailFlag.WaitHelping);
+                    npc.JobEngine.BeginJob(JobMgr.Instance.CreateJob("JobWaitHelp", null, type, tag, eventid));
                 }
             }
         }
@@ -1203,8 +1206,10 @@ namespace XiaWorld
                 Npc npc = SpawnNpc(race, key, g_emFightCamp.Friend);
                 if (npc != null)
                 {
-                    //投奔者：未被收入门下时会自行离开
+                    //投奔者：在门前等待收留，未被收入门下时会自行离开
                     npc.ChangeRank(g_emNpcRank.Joiner);
+                    npc.AddSpecialFlag(g_emNpcSpecailFlag.WaitHelping);
+                    npc.JobEngine.BeginJob(JobMgr.Instance.CreateJob("JobWaitHelp", null, 2, null, eventid));
                 }
             }
         }

@@ -200,6 +200,8 @@ namespace XiaWorld
             Worker = npc;
             m_nWorkerID = npc.ID;
             State = g_emJobToilState.Runing;
+            //一接下就锁住命令，同一轮里别的角色不会再接
+            LockCommand();
         }
 
         public void LoadStart(Npc npc)
@@ -271,7 +273,6 @@ namespace XiaWorld
         private void EnterJob(KStateQUnit unit)
         {
             m_bEntered = true;
-            LockCommand();
             List<ToilBase> toils = GetToilList();
             if (toils != null)
             {
@@ -335,10 +336,10 @@ namespace XiaWorld
             if (toil != null && toil.State == g_emJobToilState.Runing)
                 toil.InterruptToil();
 
+            UnLockCommand();
             //没开始做的工作，不用收尾
             if (m_bEntered)
             {
-                UnLockCommand();
                 try
                 {
                     OnLeaveJob(unit);

@@ -65,7 +65,7 @@ namespace XiaWorld
 
             list.Add(new ToilLockThing(item, Count));
             if (target != null && target.ThingType == g_emThingType.Space)
-                list.Add(new ToilLockThing(target, 1));
+                list.Add(new ToilLockThing(target, Count, false, item.def));
             list.Add(ToilGoto.GotoThing(item, g_emPathEndMode.Touch));
             list.Add(new ToilLockThing(item, Count, true));
             list.Add(new ToilPickUp(item, Count));

@@ -46,16 +46,17 @@ namespace XiaWorld
                 FinishJob(true);
                 return;
             }
-            if (GetCurToil() != null)
+            if (GetCurToil() != null && curTolisIndex == 0)
                 return;
 
-            //上一步做完了：远了就追，近了就站着打
+            //上一步做完了：远了就追，近了就站着打(后面垫一步等待,免得这一步做完工作就结束)
             m_lisToils.Clear();
             curTolisIndex = 0;
             if (Vector3.Distance(Worker.ViewPos, target.ViewPos) > FightBody.MELEE_RANGE && body.RunAway <= 0f)
-                AddToil(ToilGoto.GotoThing(target, g_emPathEndMode.Touch).SetMinDis(FightBody.MELEE_RANGE * 0.8f));
+                AddToil(ToilGoto.GotoThing(target, g_emPathEndMode.Touch));
             else
                 AddToil(new ToilIdle(0.5f, false, TFMgr.Get("战斗中")));
+            AddToil(new ToilIdle(0.5f, false, TFMgr.Get("战斗中")));
         }
 
         protected override void OnLeaveJob(KStateQUnit unit)

@@ -578,7 +578,7 @@ public class World
 		{
 			DayCount++;
 			YearDayCount++;
-			if (YearDayCount > Weather.YearLength)
+			if (YearDayCount >= Weather.YearLength)
 			{
 				YearDayCount = 0;
 				YearCount++;

@@ -120,6 +120,7 @@ public class MapRender : MonoBehaviour {
 		LingShow.Init(size, false, true);
 		MiniMap.Init(size);
 		FloorSnowShow.Init(size, true,false);
+		Fog.mapResolution = size;
 		
 		if(biomedef.BurshLayer1 != null)
 		{

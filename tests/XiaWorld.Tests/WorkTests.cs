@@ -1,0 +1,349 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using FairyGUI;
+using UnityEngine;
+using Xunit;
+
+namespace XiaWorld.Tests
+{
+	// The player's commands on the map and the outer disciples' work that carries them out: a command chosen in the main
+	// window switches UILogicMgr into its mode, a click on the map puts it on the thing, a worker's behaviour takes it.
+	public class WorkTests
+	{
+		private static List<Npc> Workers()
+		{
+			return World.Instance.map.Things.GetPlayerActiveNpcs();
+		}
+
+		private static int ItemCount(string def)
+		{
+			return ThingMgr.Instance.GetThingList(g_emThingType.Item).Where(t => t.IsValid && t.def.Name == def).Sum(t => t.Count);
+		}
+
+		// The nearest plant of that kind the first worker can see and reach.
+		private static PlantThing Nearest(string def)
+		{
+			Map map = World.Instance.map;
+			Npc npc = Workers()[0];
+			return ThingMgr.Instance.GetThingList(g_emThingType.Plant).OfType<PlantThing>()
+				.Where(p => p.IsValid && p.def.Name == def && !map.IsInDark(p.Key) && map.CheckPath(npc, p.Key) != 0)
+				.OrderBy(p => GridMgr.Inst.sqrDistance(p.Key, npc.Key)).First();
+		}
+
+		// A mode's first use shows its mini help (a modal talk panel that holds the game): the player clicks it away.
+		private static void CloseHelp()
+		{
+			Assert.True(Game.RunUntil(() =>
+			{
+				if (Wnd_TalkPanel.Instance.isShowing)
+					Game.Click("Wnd_TalkPanel/Txt");
+				return !GRoot.inst.hasModalWindow && MainManager.Instance.Runing;
+			}, 20));
+		}
+
+		// The command bar of the main window: 0 砍伐 (Log), 1 采矿 (Mine), 2 采摘 (Harvest), 3 拆除 (Dismantle), 4 取消 (CancelCMD).
+		private static void ChooseCommand(int index)
+		{
+			Game.Click("Wnd_GameMain/cmds/" + index);
+			CloseHelp();
+			Assert.Equal(g_emUILogicMode.Command, UILogicMgr.Instance.Mode);
+		}
+
+		// The pointer moves over the cell (the world layer notes the cell under it), then clicks.
+		private static void ClickMap(int key)
+		{
+			int[] p = GridMgr.Inst.Key2P(key);
+			Host.SetMouse(new Vector3(p[0] + 0.5f, p[1] + 0.5f, 0));
+			Host.Frame();
+			Host.Click(0);
+			Host.Frame();
+		}
+
+		private static Npc WorkerOn(Command cmd)
+		{
+			return Workers().FirstOrDefault(n => n.JobEngine.CurJob != null && n.JobEngine.CurJob.CMD == cmd);
+		}
+
+		[Fact]
+		public void MineCommandClickedOnARockIsMinedIntoStone()
+		{
+			Game.NewGame();
+			PlantThing rock = Nearest("Plant_StoneMine");
+			int stones = ItemCount("Item_Rock");
+			ChooseCommand(1);
+			ClickMap(rock.Key);
+			Command cmd = rock.CheckCommandSingle("Mine", false);
+			Assert.NotNull(cmd);
+			Assert.True(Game.RunUntil(() => !rock.IsValid, 600));
+			Assert.Equal(stones + 10, ItemCount("Item_Rock"));
+			Assert.False(cmd.IsValid());
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void LogCommandClickedOnATreeIsFelledIntoWood()
+		{
+			Game.NewGame();
+			PlantThing tree = Nearest("Plant_Tree");
+			int wood = ItemCount("Item_Wood");
+			ChooseCommand(0);
+			ClickMap(tree.Key);
+			Command cmd = tree.CheckCommandSingle("Log", false);
+			Assert.NotNull(cmd);
+			Assert.True(Game.RunUntil(() => !cmd.IsValid(), 1200));
+			Assert.True(ItemCount("Item_Wood") > wood);
+			Assert.True(!tree.IsValid || tree.PlantState == g_emPlantState.HarvestedDie || !tree.IsAlive);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		// A free walkable cell a few steps from the first worker, with nothing on it.
+		private static int FreeCellNear(Npc npc, int dx, int dy)
+		{
+			Map map = World.Instance.map;
+			int[] p = GridMgr.Inst.Key2P(npc.Key);
+			for (int r = 0; r < 20; r++)
+			{
+				int key = GridMgr.Inst.P2Key(p[0] + dx + r, p[1] + dy);
+				List<Thing> things = map.Things.GetThingsAtGrid(key);
+				if (map.CheckGridWalkAble(key) && (things == null || things.Count == 0) && map.CheckPath(npc, key) != 0 && !map.IsInDark(key))
+					return key;
+			}
+			Assert.Fail("no free cell");
+			return 0;
+		}
+
+		[Fact]
+		public void WallChosenInTheBuildMenuIsBuiltFromWood()
+		{
+			Game.NewGame();
+			int key = FreeCellNear(Workers()[0], 3, 0);
+			int wood = ItemCount("Item_Wood");
+			Game.Click("Wnd_GameMain/buildbnt");
+			CloseHelp();
+			Game.Click("Wnd_GameMain/MainList/List/0");
+			Game.Click("Wnd_GameMain/MainList/StuffList/0");
+			CloseHelp();
+			Assert.Equal(g_emUILogicMode.Build, UILogicMgr.Instance.Mode);
+			ClickMap(key);
+			Host.Frame(0.1f);
+			BuildingThing wall = World.Instance.map.Things.GetThingAtGrid(key, g_emThingType.Building) as BuildingThing;
+			Assert.NotNull(wall);
+			Assert.Equal("Building_Wall", wall.def.Name);
+			Assert.True(wall.BuildingState < g_emBuildingState.Working);
+			Assert.True(Game.RunUntil(() => wall.BuildingState == g_emBuildingState.Working, 1200), wall.BuildingState.ToString());
+			Assert.Equal(wood - 5, ItemCount("Item_Wood"));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		// The corner cell of a w x h block of free walkable cells near the worker (nothing on them, reachable, seen).
+		private static int FreeRectNear(Npc npc, int w, int h)
+		{
+			Map map = World.Instance.map;
+			int[] p = GridMgr.Inst.Key2P(npc.Key);
+			for (int r = 2; r < 30; r++)
+			{
+				foreach (int[] d in new[] { new[] { r, 0 }, new[] { -r, 0 }, new[] { 0, r }, new[] { 0, -r }, new[] { r, r }, new[] { -r, -r } })
+				{
+					int x0 = p[0] + d[0], y0 = p[1] + d[1];
+					bool ok = true;
+					for (int x = x0; x < x0 + w && ok; x++)
+						for (int y = y0; y < y0 + h && ok; y++)
+						{
+							int key = GridMgr.Inst.P2Key(x, y);
+							List<Thing> things = map.Things.GetThingsAtGrid(key);
+							ok = map.CheckGridWalkAble(key) && (things == null || things.Count == 0) && !map.IsInDark(key) && map.CheckPath(npc, key) != 0;
+						}
+					if (ok)
+						return GridMgr.Inst.P2Key(x0, y0);
+				}
+			}
+			Assert.Fail("no free block");
+			return 0;
+		}
+
+		// The player drags over the map from one cell to another (the world layer's drag calls).
+		private static void DragMap(int from, int to)
+		{
+			UILogicMgr.Instance.OnMapDragBegin(GridMgr.Inst.Grid2Postion(from), from, 0);
+			UILogicMgr.Instance.OnMapDraging(GridMgr.Inst.Grid2Postion(to), to, 0);
+			UILogicMgr.Instance.OnMapDragEnd(GridMgr.Inst.Grid2Postion(to), to, 0);
+			Host.Frame();
+		}
+
+		// An area chosen as the Areas menu's list does it (Wnd_GameMain.__clickSelectList: CMDType "Area").
+		private static void ChooseArea(g_emUICommandType type)
+		{
+			UIMainMenuListDef_Data data = UILogicMgr.Instance.MainMenuListDatas["Areas"]["Main"].Find(d => d.ObjName == type.ToString());
+			UILogicMgr.Instance.ChangeMode(g_emUILogicMode.Area, data, false, type);
+			CloseHelp();
+		}
+
+		[Fact]
+		public void LooseItemsAreCarriedIntoADrawnStorageArea()
+		{
+			Game.NewGame();
+			List<ItemThing> loose = ThingMgr.Instance.GetThingList(g_emThingType.Item).OfType<ItemThing>().Where(t => t.IsValid && t.AtG && t.CheckCommandSingle("Carry", true) != null).ToList();
+			Assert.NotEmpty(loose);
+			int corner = FreeRectNear(Workers()[0], 3, 3);
+			int[] c = GridMgr.Inst.Key2P(corner);
+			ChooseArea(g_emUICommandType.AreaStorage);
+			DragMap(corner, GridMgr.Inst.P2Key(c[0] + 2, c[1] + 2));
+			CloseHelp();
+			AreaBase area = AreaMgr.Instance.CheckArea(corner, "Storage");
+			Assert.NotNull(area);
+			Assert.Equal(9, area.m_lisGrids.Count);
+			Func<List<Thing>> stored = () => ThingMgr.Instance.GetThingList(g_emThingType.Item).Where(t => t.IsValid && t.AtG && AreaMgr.Instance.CheckArea(t.Key, "Storage") == area).ToList();
+			Assert.Empty(stored());
+			Assert.True(Game.RunUntil(() => stored().Count > 0, 600));
+			foreach (Thing t in stored())
+				Assert.Contains(t.def.Name, loose.Select(l => l.def.Name));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void MineCommandOnARockNoWorkerCanReachIsNotTaken()
+		{
+			Game.NewGame();
+			// a rock walled in by eight finished walls, set up with the game's own calls
+			Map map = World.Instance.map;
+			int corner = FreeRectNear(Workers()[0], 3, 3);
+			int[] c = GridMgr.Inst.Key2P(corner);
+			for (int x = 0; x < 3; x++)
+				for (int y = 0; y < 3; y++)
+				{
+					if (x != 1 || y != 1)
+						ThingMgr.Instance.AddBuildingThing(GridMgr.Inst.P2Key(c[0] + x, c[1] + y), "Building_Wall", map, "Item_Wood", g_emThingDir.Down, XiaWorld.Fight.g_emFightCamp.Player).BuildFinish();
+				}
+			PlantThing rock = ThingMgr.Instance.AddPlantThing(GridMgr.Inst.P2Key(c[0] + 1, c[1] + 1), "Plant_StoneMine", map);
+			Host.Frame();
+			Assert.All(Workers(), n => Assert.Equal(0, map.CheckPath(n, rock.Key)));
+			Command cmd = rock.AddCommandIfNotExist("Mine");
+			Assert.NotNull(cmd);
+			for (int i = 0; i < 120; i++)
+			{
+				Host.Frame(0.5f);
+				Assert.Null(WorkerOn(cmd));
+			}
+			Assert.True(cmd.IsValid());
+			Assert.False(cmd.IsLocked);
+			Assert.True(rock.IsValid);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void LockedCommandIsTakenByOneWorkerOnly()
+		{
+			Game.NewGame();
+			PlantThing rock = Nearest("Plant_StoneMine");
+			Command cmd = rock.AddCommandIfNotExist("Mine");
+			Assert.True(Game.RunUntil(() => WorkerOn(cmd) != null, 60));
+			Npc miner = WorkerOn(cmd);
+			Assert.True(cmd.m_cLock.IsLockedBy(miner));
+			Assert.All(Workers().Where(n => n != miner), n => Assert.Null(CommandMgr.Instance.FindCommand("Mine", n.Key, 10000, n)));
+			Assert.True(Game.RunUntil(() =>
+			{
+				Assert.True(Workers().Count(n => n.JobEngine.CurJob != null && n.JobEngine.CurJob.CMD == cmd) <= 1);
+				return !rock.IsValid;
+			}, 600));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void CancelClickedOnAMinedRockStopsTheMiner()
+		{
+			Game.NewGame();
+			PlantThing rock = Nearest("Plant_StoneMine");
+			Command cmd = rock.AddCommandIfNotExist("Mine");
+			Assert.True(Game.RunUntil(() => WorkerOn(cmd) != null && WorkerOn(cmd).JobEngine.CurJob.GetCurToil() is ToilMine, 200));
+			Npc miner = WorkerOn(cmd);
+			JobBase job = miner.JobEngine.CurJob;
+			ChooseCommand(4);
+			ClickMap(rock.Key);
+			Assert.False(cmd.IsValid());
+			Assert.Null(rock.CheckCommandSingle("Mine", true));
+			Assert.True(Game.RunUntil(() => job.IsFinished, 10));
+			Assert.False(job.Did);
+			Assert.NotSame(job, miner.JobEngine.CurJob);
+			int stones = ItemCount("Item_Rock");
+			for (int i = 0; i < 100; i++)
+				Host.Frame(0.5f);
+			Assert.True(rock.IsValid);
+			Assert.Equal(stones, ItemCount("Item_Rock"));
+			Assert.Null(WorkerOn(cmd));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void DismantleClickedOnABuiltWallGivesItsWoodBack()
+		{
+			Game.NewGame();
+			int key = FreeCellNear(Workers()[0], 3, 0);
+			BuildingThing wall = ThingMgr.Instance.AddBuildingThing(key, "Building_Wall", World.Instance.map, "Item_Wood", g_emThingDir.Down, XiaWorld.Fight.g_emFightCamp.Player);
+			Assert.True(Game.RunUntil(() => wall.BuildingState == g_emBuildingState.Working, 1200), wall.BuildingState.ToString());
+			int wood = ItemCount("Item_Wood");
+			ChooseCommand(3);
+			ClickMap(key);
+			Command cmd = wall.CheckCommandSingle("Dismantle", true);
+			Assert.NotNull(cmd);
+			Assert.True(Game.RunUntil(() => !wall.IsValid, 600));
+			Assert.Null(World.Instance.map.Things.GetThingAtGrid(key, g_emThingType.Building));
+			Assert.True(ItemCount("Item_Wood") > wood);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void PlantAreaIsSownAndItsRipeCropHarvested()
+		{
+			Game.NewGame();
+			int corner = FreeRectNear(Workers()[0], 2, 2);
+			int[] c = GridMgr.Inst.Key2P(corner);
+			ChooseArea(g_emUICommandType.AreaPlant);
+			DragMap(corner, GridMgr.Inst.P2Key(c[0] + 1, c[1] + 1));
+			CloseHelp();
+			AreaPlant area = AreaMgr.Instance.CheckArea(corner, "Plant") as AreaPlant;
+			Assert.NotNull(area);
+			// the crop picked in the area's panel (ThingUIProduceItem: Wnd_SelectThing's answer goes to PlantName)
+			area.PlantName = "Plant_Rice";
+			Func<PlantThing> crop = () => World.Instance.map.Things.GetThingAtGrid(corner, g_emThingType.Plant) as PlantThing;
+			Assert.True(Game.RunUntil(() => crop() != null && crop().def.Name == "Plant_Rice", 600));
+			PlantThing rice = crop();
+			Assert.True(rice.IsAlive);
+			Assert.False(rice.IsRiped);
+			// days of growing later
+			rice.GrowProgress = 100;
+			rice.HarvestProgress = 100;
+			int grain = ItemCount("Item_Rice");
+			Assert.True(Game.RunUntil(() => rice.CheckCommandSingle("Harvest", true) != null, 20));
+			Assert.True(Game.RunUntil(() => ItemCount("Item_Rice") >= grain + 10, 600), ItemCount("Item_Rice") + "/" + grain);
+			Assert.Empty(Host.Exceptions);
+		}
+	
+		[Fact]
+		public void HomeFoodOrderedAtAStoveIsCookedFromRice()
+		{
+			Game.NewGame();
+			Npc worker = Workers()[0];
+			int key = FreeCellNear(worker, 3, 0);
+			// a stove planned in stone, the stone for it lying by the worker: the workers build it
+			BuildingThing stove = ThingMgr.Instance.AddBuildingThing(key, "Building_Stove", World.Instance.map, "Item_Rock", g_emThingDir.Down, XiaWorld.Fight.g_emFightCamp.Player);
+			World.Instance.map.DropItems("Item_Rock", null, 15, worker.Key);
+			Assert.True(Game.RunUntil(() => stove.BuildingState == g_emBuildingState.Working, 1200), stove.BuildingState.ToString());
+			Assert.NotNull(stove.ProduceMachine);
+			int rice = ItemCount("Item_Rice");
+			// the stove selected, its produce button opens the produce window (ThingUIProduceItem), the player clicks the dish
+			UILogicMode_Select.Instance.SelectThing(stove);
+			Wnd_BuildingProduce.Instance.ShowOrUpdate();
+			Host.Frame();
+			Game.Click("Wnd_BuildingProduce/SelectList/0");
+			Assert.Equal(1, stove.ProduceMachine.GetTaskCount());
+			CloseHelp();
+			// a dish cooked well, or spoilt into a horrible meal by an unskilled cook (ToilMakeItem)
+			Func<int> meals = () => ItemCount("Item_HomeFood") + ItemCount("Item_HorribleMeal") + ItemCount("Item_DeliciousFood");
+			Assert.True(Game.RunUntil(() => meals() > 0, 1200), "tasks " + stove.ProduceMachine.GetTaskCount());
+			Assert.True(ItemCount("Item_Rice") <= rice - 4);
+			Assert.Equal(0, stove.ProduceMachine.GetTaskCount());
+			Assert.Empty(Host.Exceptions);
+		}
+	}
+}
