@@ -27,7 +27,9 @@ public static class Program
 				case "type": Report(UITest.Type(w[1], w.Length > 2 ? w[2] : "")); Host.Frame(); break;
 				case "key": Host.PressKey(Enum.Parse<KeyCode>(w[1])); Host.Frame(); break;
 				case "click-map":
+					// the pointer rests there a frame before the click, as a real one does
 					Host.SetMouse(new Vector3(float.Parse(w[1]), float.Parse(w[2]), 0f));
+					Host.Frame();
 					Host.Click(0);
 					Host.Frame();
 					break;

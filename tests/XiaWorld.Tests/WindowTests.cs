@@ -384,6 +384,37 @@ namespace XiaWorld.Tests
 		}
 
 		[Fact]
+		public void ClickingADiscipleOnTheMapSelectsHimAndAClickOnEmptyGroundClearsIt()
+		{
+			Start();
+			Npc npc = World.Instance.map.Things.GetPlayerActiveNpcs()[1];
+			// the pointer comes to rest on the disciple (the world layer reads it each frame), then clicks
+			Host.SetMouse(npc.view.transform.position);
+			Host.Frame();
+			Host.Click(0);
+			Host.Frame();
+			CloseTip();
+			Assert.Same(npc, UILogicMode_Select.Instance.CurSelectThing);
+			Assert.True(npc.IsSelected);
+			Assert.Contains("\n  thinginfo: Component Mode=npc", Shown("Wnd_GameMain"));
+			Assert.Contains("\n    n12: Text \"" + npc.Name + "\"", Shown("Wnd_GameMain"));
+
+			// bare ground a few steps off (nothing on it nor below it, where a click also looks for a tree's foot)
+			int[] p = GridMgr.Inst.Key2P(npc.Key);
+			int[] g = Enumerable.Range(4, 30).Select(d => new[] { p[0] + d, p[1] }).First(q =>
+				World.Instance.map.Things.GetThingsAtGrid(GridMgr.Inst.P2Key(q[0], q[1])) == null
+				&& World.Instance.map.Things.GetThingsAtGrid(GridMgr.Inst.P2Key(q[0], q[1] - 1)) == null);
+			Host.SetMouse(new Vector3(g[0] + 0.5f, g[1] + 0.5f, 0));
+			Host.Frame();
+			Host.Click(0);
+			Host.Frame();
+			Assert.Null(UILogicMode_Select.Instance.CurSelectThing);
+			Assert.False(npc.IsSelected);
+			Assert.DoesNotContain("\n  thinginfo:", Shown("Wnd_GameMain"));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
 		public void AMessageBesideTheMapSelectsItsNpcAndTheMessageBoxListsIt()
 		{
 			Start();

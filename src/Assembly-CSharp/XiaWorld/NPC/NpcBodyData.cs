@@ -493,6 +493,16 @@ namespace XiaWorld
             {
                 UpdateHealthState();
             }
+            if (!Dead && me.IsPlayerThing)
+            {
+                // 待医治的伤病与不能行动的人, 留下命令等别人来医治/抬上床
+                if (Parts.Exists(p => p.Damages.Exists(d => d.def.TreatConstant != 0f && d.TreatDuration <= 0f)))
+                    me.AddCommandIfNotExist("TreatHim");
+                if (me.CheckHealthState(g_emNpcHealthState.Downed | g_emNpcHealthState.Coma | g_emNpcHealthState.Dying))
+                    me.AddCommandIfNotExist("MoveToBed");
+                else if (DamageParts.Count == 0)
+                    me.RemoveCommand("MoveToBed");
+            }
         }
     }
 }
