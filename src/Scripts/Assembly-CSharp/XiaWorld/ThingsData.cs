@@ -394,9 +394,9 @@ namespace XiaWorld
         }
 
         /// <summary>
-        /// 找最近的一件地上的空闲物品（能走到）
+        /// 地上合乎条件、在半径内的物品，由近到远（okey为0时以npc所在处为中心）
         /// </summary>
-        public ItemThing FindItem(Npc npc, int r, string name, int okey = 0, bool checkpath = true, string tag = null, int tagmin = 0, int tagmax = 9999, Func<ItemThing, bool> con = null)
+        private List<ItemThing> NearItems(Npc npc, int r, string name, int okey, string tag, int tagmin, int tagmax, Func<ItemThing, bool> con)
         {
             if (okey == 0 && npc != null)
             {
@@ -419,6 +419,15 @@ namespace XiaWorld
             {
                 cands.Sort((a, b) => GridMgr.Inst.sqrDistance(okey, a.Key).CompareTo(GridMgr.Inst.sqrDistance(okey, b.Key)));
             }
+            return cands;
+        }
+
+        /// <summary>
+        /// 找最近的一件地上的空闲物品（能走到）
+        /// </summary>
+        public ItemThing FindItem(Npc npc, int r, string name, int okey = 0, bool checkpath = true, string tag = null, int tagmin = 0, int tagmax = 9999, Func<ItemThing, bool> con = null)
+        {
+            List<ItemThing> cands = NearItems(npc, r, name, okey, tag, tagmin, tagmax, con);
             foreach (var it in cands)
             {
                 if (checkpath && npc != null && map.CheckPath(npc, it.Key, g_emPathEndMode.Touch) <= 0)
@@ -435,27 +444,7 @@ namespace XiaWorld
         /// </summary>
         public List<ItemThing> FindItems(Npc npc, int r, int count, string name, int okey = 0, string tag = null, int tagmin = 0, int tagmax = 9999, Func<ItemThing, bool> con = null, bool checkpath = true, bool mustenough = true)
         {
-            if (okey == 0 && npc != null)
-            {
-                okey = npc.Key;
-            }
-            List<ItemThing> cands = new List<ItemThing>();
-            foreach (var it in m_lisItems)
-            {
-                if (!CheckItem(it, name, tag, tagmin, tagmax, con))
-                {
-                    continue;
-                }
-                if (okey > 0 && r > 0 && GridMgr.Inst.sqrDistance(okey, it.Key) > r * r)
-                {
-                    continue;
-                }
-                cands.Add(it);
-            }
-            if (okey > 0)
-            {
-                cands.Sort((a, b) => GridMgr.Inst.sqrDistance(okey, a.Key).CompareTo(GridMgr.Inst.sqrDistance(okey, b.Key)));
-            }
+            List<ItemThing> cands = NearItems(npc, r, name, okey, tag, tagmin, tagmax, con);
             List<ItemThing> rs = new List<ItemThing>();
             int got = 0;
             foreach (var it in cands)
