@@ -92,9 +92,13 @@ public class GameMain : MonoBehaviour
         }
     }
 
-    //开局的门人与生态给的初始物品，同World.NewBorn
+    //开局的门人与生态给的初始物品，同World.NewBorn；太虚幻境无角色存在(只有World.PlayerReady造的傀儡)
     private void AddBeginNpcs()
     {
+        if (World.Instance.GameMode == g_emGameMode.Build)
+        {
+            return;
+        }
         Map map = World.Instance.map;
         Npc first = null;
         for (int i = 0; i < BeginNpcCount; i++)

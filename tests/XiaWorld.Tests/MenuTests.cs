@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using System.Linq;
+using FairyGUI;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace XiaWorld.Tests
+{
+	// The main menu reached again from a running game (System → back to the menu): the sandbox, the tutorial,
+	// the settings and the update notes, each from its button.
+	public class MenuTests
+	{
+		// A running game left through the system menu's 返回主菜单, until the main menu shows.
+		static void BackToMenu(bool taught = false)
+		{
+			// the game as first started: its menu asks for the key on the first opening only; then behind the check
+			Scenes.Start(Scenes.FindData(AppContext.BaseDirectory), Path.Combine(Path.GetTempPath(), "XiaWorldTests", Guid.NewGuid().ToString("N")));
+			Host.Frame();
+			Game.NewGame();
+			// the opening's last notes (the first gong's message and its gong window) read and closed
+			Game.RunUntil(() =>
+			{
+				if (GRoot.inst.GetChildren().Any(w => w is Wnd_Message && w.visible))
+					UITest.Click("Wnd_Message/n27");
+				if (Wnd_SelectGongs2.Instance.isShowing)
+					UITest.Click("Wnd_SelectGongs2/n59");
+				return !GRoot.inst.hasModalWindow && !GRoot.inst.GetChildren().Any(w => w is Wnd_Message && w.visible);
+			}, 20);
+			// the basic lessons done unlock the sandbox button
+			if (taught)
+				GlobleDataMgr.Instance.SetInt("Teach", 1);
+			Game.Click("Wnd_GameMain/MainMenu/System");
+			Game.Click("PopupMenu/list/返回主菜单");
+			Game.Click("Wnd_Message/n30");
+			Assert.True(Game.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.First && Wnd_MainMenu.Instance != null && Wnd_MainMenu.Instance.isShowing, 100));
+			Host.Exceptions.Clear();
+		}
+
+		[Fact]
+		public void SandboxStartsWithItsPuppetsAndTheBuildMenusSpawnList()
+		{
+			BackToMenu(true);
+			Game.Click("Wnd_MainMenu/n67");
+			Game.Click("Wnd_MainMenu/n15");
+			Game.Click("ComboBoxPopup/0");
+			Game.Click("Wnd_MainMenu/n17");
+			Assert.True(Game.RunUntil(() => Wnd_GameMain.Instance != null && Wnd_GameMain.Instance.isShowing && MainManager.Instance.Runing, 1000));
+			// no disciples, five puppets; the sect is named as the sandbox asks
+			Assert.Equal(g_emGameMode.Build, World.Instance.GameMode);
+			Assert.Equal(5, World.Instance.map.Things.GetPlayerActiveNpcs().Count(n => n.IsPuppet && n.GetName() == "太虚傀儡"));
+			Assert.DoesNotContain(World.Instance.map.Things.GetPlayerActiveNpcs(), n => !n.IsPuppet);
+			Game.Type("Wnd_Message/input", "太虚宗");
+			Game.Click("Wnd_Message/n27");
+			Assert.True(Wnd_GameMain.Instance.UIInfo.m_buildmenu.visible);
+
+			// the build menu's 生成物品 opens the spawn list; an item from it lands on the map
+			Game.Click("Wnd_GameMain/buildmenulist/3");
+			Assert.True(Wnd_GM.Instance.isShowing);
+			Assert.Equal("生成物品", Wnd_GM.Instance.UIInfo.m_frame.title);
+			Assert.Equal("普通物品", Wnd_GM.Instance.UIInfo.m_n53.GetChildAt(0).asButton.title);
+			GButton first = Wnd_GM.Instance.UIInfo.m_n54.GetChildAt(0).asButton;
+			int items = ThingMgr.Instance.GetThingList(g_emThingType.Item).Count(t => t.def.ThingName == first.title && t.AtG);
+			Game.Click("Wnd_GM/n54/0");
+			Assert.Equal(items + 1, ThingMgr.Instance.GetThingList(g_emThingType.Item).Count(t => t.def.ThingName == first.title && t.AtG));
+			Assert.Empty(Host.Exceptions);
+		}
+	}
+}
