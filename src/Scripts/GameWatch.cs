@@ -88,6 +88,7 @@ public class GameWatch : MonoBehaviour
         TFMgr.Instance.Init();
         Achievement = new AchievementMgr();
         Achievement.Init();
+        MusicVolume = PlayerPrefs.GetFloat("MusicVolume", 1f);
     }
 
     void Start()
@@ -192,6 +193,7 @@ public class GameWatch : MonoBehaviour
     public void ChangeMusicVolume(float volume, bool fade = true)
     {
         MusicVolume = volume;
+        PlayerPrefs.SetFloat("MusicVolume", volume);
     }
 
     public void PlayUnder2(string name)

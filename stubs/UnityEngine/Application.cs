@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.Application (the engine is not rebuilt): paths set by Host.Init; Quit ends the host loop.
+// Stand-in for Unity's UnityEngine.Application (the engine is not rebuilt): paths set by Host.Init; Quit saves PlayerPrefs,
+// as Unity does on quitting, and ends the host loop.
 namespace UnityEngine
 {
 	public static class Application
@@ -10,6 +11,7 @@ namespace UnityEngine
 
 		public static void Quit()
 		{
+			PlayerPrefs.Save();
 			Host.Quit = true;
 		}
 	}

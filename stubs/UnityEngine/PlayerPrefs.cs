@@ -27,6 +27,17 @@ namespace UnityEngine
 			values[key] = value;
 		}
 
+		public static float GetFloat(string key, float defaultValue = 0f)
+		{
+			object v;
+			return values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
+		}
+
+		public static void SetFloat(string key, float value)
+		{
+			values[key] = value;
+		}
+
 		public static string GetString(string key, string defaultValue = "")
 		{
 			object v;
@@ -43,7 +54,7 @@ namespace UnityEngine
 			values.Remove(key);
 		}
 
-		// One line a key: key, tab, i or s, tab, value (escaped).
+		// One line a key: key, tab, i, f or s, tab, value (escaped).
 		public static void Save()
 		{
 			string path = FilePath;
@@ -52,8 +63,8 @@ namespace UnityEngine
 			StringBuilder sb = new StringBuilder();
 			foreach (KeyValuePair<string, object> kv in values)
 			{
-				string kind = kv.Value is int ? "i" : "s";
-				string text = kv.Value is int ? ((int)kv.Value).ToString(CultureInfo.InvariantCulture) : (string)kv.Value;
+				string kind = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
+				string text = kv.Value is string ? (string)kv.Value : ((System.IFormattable)kv.Value).ToString("R", CultureInfo.InvariantCulture);
 				sb.Append(Escape(kv.Key)).Append('\t').Append(kind).Append('\t').Append(Escape(text)).Append('\n');
 			}
 			Directory.CreateDirectory(Path.GetDirectoryName(path));
@@ -73,8 +84,11 @@ namespace UnityEngine
 					continue;
 				string key = Unescape(parts[0]);
 				int i;
+				float f;
 				if (parts[1] == "i" && int.TryParse(parts[2], NumberStyles.Integer, CultureInfo.InvariantCulture, out i))
 					values[key] = i;
+				else if (parts[1] == "f" && float.TryParse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out f))
+					values[key] = f;
 				else if (parts[1] == "s")
 					values[key] = Unescape(parts[2]);
 			}

@@ -66,5 +66,42 @@ namespace XiaWorld.Tests
 			Assert.Equal(items + 1, ThingMgr.Instance.GetThingList(g_emThingType.Item).Count(t => t.def.ThingName == first.title && t.AtG));
 			Assert.Empty(Host.Exceptions);
 		}
+
+		[Fact]
+		public void SettingChangedOnTheMenuIsKeptAfterQuittingAndStartingAgain()
+		{
+			BackToMenu();
+			Game.Click("Wnd_MainMenu/n12");
+			Assert.True(Wnd_Setting.Instance.isShowing);
+			Game.Type("Wnd_Setting/music", "40");
+			Game.Type("Wnd_Setting/save", "25");
+			Game.Click("Wnd_Setting/frame/n5");
+			Game.Click("Wnd_MainMenu/n10");
+			Assert.True(Host.Quit);
+
+			// started again on the same writable folder: the settings window shows what was set
+			Scenes.Start(Scenes.FindData(AppContext.BaseDirectory), Application.persistentDataPath);
+			Assert.True(Game.RunUntil(() => Wnd_MainMenu.Instance != null && Wnd_MainMenu.Instance.isShowing, 10));
+			Assert.Equal(0.4f, GameWatch.Instance.MusicVolume, 3);
+			Game.Click("Wnd_MainMenu/n12");
+			Assert.Contains("music: Slider value=40/100", UITest.Dump());
+			Assert.Contains("save: Slider value=25/60", UITest.Dump());
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void UpdateButtonShowsTheUpdatePanelAndItsButtonTheUpdateNotes()
+		{
+			BackToMenu();
+			Game.Click("Wnd_MainMenu/n46");
+			Assert.Equal(1, Wnd_MainMenu.Instance.contentPane.GetController("Update").selectedIndex);
+			Assert.Contains("n26: Button \"知道了\"", UITest.Dump());
+			Game.Click("Wnd_MainMenu/n26");
+			Assert.Contains(GRoot.inst.GetChildren(), w => w is Wnd_Update && w.visible);
+			Game.Click("Wnd_Update/frame/n5");
+			Game.Click("Wnd_MainMenu/updatebg/n5");
+			Assert.DoesNotContain("n26: Button", UITest.Dump());
+			Assert.Empty(Host.Exceptions);
+		}
 	}
 }

@@ -7,7 +7,9 @@ using XiaWorld.UI.InGame;
 public class Wnd_Setting : Window
 {
     UI_WindowSetting UIInfo;
-    public static Wnd_Setting Instance { get { return UILogicMgr.GetWindow<Wnd_Setting>(); } }
+    //主菜单上(游戏外没有UILogicMgr)用自己的一个
+    static Wnd_Setting s_cMenuWindow;
+    public static Wnd_Setting Instance { get { return UILogicMgr.GetWindow<Wnd_Setting>() ?? (s_cMenuWindow ?? (s_cMenuWindow = new Wnd_Setting())); } }
 
     protected override void OnInit()
     {
