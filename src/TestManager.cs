@@ -257,6 +257,15 @@ namespace XiaWorld
 
         private void InitMenu()
         {
+            GM_MenuData items = new GM_MenuData("刷道具");
+            foreach (var index in ThingMgr.Instance.m_mapThingDefs[(int)g_emThingType.Item])
+            {
+                if (index.Value.Name.EndsWith("Base") == false)
+                {
+                    items.AddChild(index.Value.Name, md => WorldMgr.Instance.curWorld.map.DropItems(md.name, null, ThingMgr.Instance.GetDef(g_emThingType.Item, md.name).MaxStack, WorldMgr.Instance.curWorld.map.RandomBronGrid()), null, index.Value.ThingName);
+                }
+            }
+            Roots.Add(items);
         }
     }
 

@@ -151,6 +151,15 @@ public class GameMain : MonoBehaviour
         }
     }
 
+    //调试信息(ShowDebug)由TestManager画
+    void OnGUI()
+    {
+        if (m_bRunning)
+        {
+            MainManager.GetManager<TestManager>().OnGUI();
+        }
+    }
+
     public float GetFPS()
     {
         return m_fFps;

@@ -76,7 +76,7 @@ namespace UnityEngine
 			LoadSceneNow(name);
 		}
 
-		// One frame: time advances, pending Start calls, Update, OnFrame, coroutines, LateUpdate,
+		// One frame: time advances, pending Start calls, Update, OnFrame, coroutines, LateUpdate, OnGUI (nothing is drawn),
 		// end-of-frame waits, destruction of what was destroyed, a scene load asked for, and input's per-frame state cleared.
 		public static void Frame(float dt = 1f / 30f)
 		{
@@ -118,6 +118,11 @@ namespace UnityEngine
 				{
 					if (mb.lateUpdateMethod != null && mb.started && Runs(mb))
 						Call(mb, mb.lateUpdateMethod);
+				}
+				foreach (MonoBehaviour mb in behaviours.ToArray())
+				{
+					if (mb.onGUIMethod != null && mb.started && Runs(mb))
+						Call(mb, mb.onGUIMethod);
 				}
 				StepCoroutines(true);
 				foreach (KeyValuePair<Object, float> d in toDestroy.ToArray())
@@ -241,6 +246,7 @@ namespace UnityEngine
 			mb.awakened = true;
 			mb.updateMethod = mb.FindMessage("Update");
 			mb.lateUpdateMethod = mb.FindMessage("LateUpdate");
+			mb.onGUIMethod = mb.FindMessage("OnGUI");
 			behaviours.Add(mb);
 			mb.SendMessageNow("Awake");
 		}

@@ -1,5 +1,5 @@
-// Stand-in for Unity's UnityEngine.MonoBehaviour (the engine is not rebuilt): its Awake, Start, Update, LateUpdate
-// and OnDestroy are found by reflection and called by the frame loop in Host; coroutines run there too.
+// Stand-in for Unity's UnityEngine.MonoBehaviour (the engine is not rebuilt): its Awake, Start, Update, LateUpdate,
+// OnGUI and OnDestroy are found by reflection and called by the frame loop in Host; coroutines run there too.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,6 +13,7 @@ namespace UnityEngine
 		internal bool started;
 		internal MethodInfo updateMethod;
 		internal MethodInfo lateUpdateMethod;
+		internal MethodInfo onGUIMethod;
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{

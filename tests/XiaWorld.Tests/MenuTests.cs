@@ -55,6 +55,13 @@ namespace XiaWorld.Tests
 			Game.Click("Wnd_Message/n27");
 			Assert.True(Wnd_GameMain.Instance.UIInfo.m_buildmenu.visible);
 
+			// F10 opens the GM window on the test menu
+			Host.PressKey(KeyCode.F10);
+			Host.Frame();
+			Assert.True(Wnd_GM.Instance.isShowing);
+			Assert.Equal("刷道具", Wnd_GM.Instance.UIInfo.m_n53.GetChildAt(0).asButton.title);
+			Game.Click("Wnd_GM/frame/n5");
+
 			// the build menu's 生成物品 opens the spawn list; an item from it lands on the map
 			Game.Click("Wnd_GameMain/buildmenulist/3");
 			Assert.True(Wnd_GM.Instance.isShowing);

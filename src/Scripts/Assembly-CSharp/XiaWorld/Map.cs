@@ -884,20 +884,21 @@ namespace XiaWorld
             return v * (1 + GetWorldProperty((g_emMapProperty)((int)g_emMapProperty.JinAddP + (int)kind - 1)));
         }
 
+        //按五行下标(g_emElementKind)填入各行的强度
         public void GetElement(int key, ref float[] arr)
         {
-            for (int i = 0; i < arr.Length; i++)
+            for (int i = (int)g_emElementKind.Jin; i < arr.Length && i <= (int)g_emElementKind.Earth; i++)
             {
-                arr[i] = GetElementPower(key, (g_emElementKind)(i + 1));
+                arr[i] = GetElementPower(key, (g_emElementKind)i);
             }
         }
 
         /// <summary>
-        /// 五行的占比（和为 1；都没有时全为 0）
+        /// 五行的占比（按g_emElementKind下标，None到Chaos；五行之和为 1；都没有时全为 0）
         /// </summary>
         public float[] GetElementProportion(int key)
         {
-            float[] arr = new float[5];
+            float[] arr = new float[(int)g_emElementKind.Chaos + 1];
             GetElement(key, ref arr);
             float sum = 0;
             for (int i = 0; i < arr.Length; i++)
