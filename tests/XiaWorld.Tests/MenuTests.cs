@@ -110,5 +110,48 @@ namespace XiaWorld.Tests
 			Assert.DoesNotContain("n26: Button", UITest.Dump());
 			Assert.Empty(Host.Exceptions);
 		}
+
+		[Fact]
+		public void TutorialLoadsItsSaveAndTheFirstLessonRuns()
+		{
+			BackToMenu();
+			Game.Click("Wnd_MainMenu/n32");
+			Assert.True(Game.RunUntil(() => Wnd_GameMain.Instance != null && Wnd_GameMain.Instance.isShowing && MainManager.Instance.Runing, 1000));
+			Assert.True(GameMain.Instance.TeachMode);
+			Assert.Equal(g_emGameError.None, GameWatch.Instance.Error);
+			// the opening's talk read, then the lesson's card closed
+			Assert.True(Game.RunUntil(() =>
+			{
+				if (Wnd_TalkPanel.Instance.isShowing)
+					UITest.Click("Wnd_TalkPanel/n75");
+				return Wnd_Teach.Instance.isShowing;
+			}, 500));
+			Game.Click("Wnd_Teach/n93");
+
+			// the lesson: its panel, the arrow at the junior sister; a click on her on the map selects her
+			Assert.True(Game.RunUntil(() => Wnd_Arrow.Instance.isShowing, 20));
+			Assert.Equal("查看情绪面板", Wnd_GameMain.Instance.UIInfo.m_TeachPanel.title);
+			Npc sister = (Npc)ThingMgr.Instance.FindThingByID(118757);
+			int[] p = GridMgr.Inst.Key2P(sister.Key);
+			Host.SetMouse(new Vector3(p[0] + 0.5f, p[1] + 0.5f, 0));
+			Host.Frame();
+			Host.Click(0);
+			Assert.True(Game.RunUntil(() => Wnd_TeachMash.Instance.isShowing, 20, 1f / 30f));
+			Assert.Same(sister, UILogicMode_Select.Instance.CurSelectThing);
+			Assert.False(Wnd_Arrow.Instance.isShowing);
+
+			// the mask leads through her info window's mood tab and closes with it
+			Game.Click("Wnd_GameMain/thinginfo/NpcInfoBnts/0");
+			Assert.True(Wnd_NpcInfo.Instance.isShowing);
+			Game.RunUntil(() => false, 10, 1f / 30f);
+			Game.Click("Wnd_NpcInfo/NpcInfoBnts/1");
+			Game.RunUntil(() => false, 10, 1f / 30f);
+			Game.Click("Wnd_NpcInfo/n116");
+			Game.RunUntil(() => false, 10, 1f / 30f);
+			Game.Click("Wnd_NpcInfo/frame/n5");
+			Assert.True(Game.RunUntil(() => !Wnd_GameMain.Instance.UIInfo.m_TeachPanel.visible && Wnd_TalkPanel.Instance.isShowing, 20, 1f / 30f));
+			Assert.False(Wnd_TeachMash.Instance.isShowing);
+			Assert.Empty(Host.Exceptions);
+		}
 	}
 }
