@@ -88,6 +88,7 @@ public class GameWatch : MonoBehaviour
         TFMgr.Instance.Init();
         Achievement = new AchievementMgr();
         Achievement.Init();
+        //玩家在系统设置里定的音乐音量
         MusicVolume = PlayerPrefs.GetFloat("MusicVolume", 1f);
     }
 
@@ -193,7 +194,6 @@ public class GameWatch : MonoBehaviour
     public void ChangeMusicVolume(float volume, bool fade = true)
     {
         MusicVolume = volume;
-        PlayerPrefs.SetFloat("MusicVolume", volume);
     }
 
     public void PlayUnder2(string name)

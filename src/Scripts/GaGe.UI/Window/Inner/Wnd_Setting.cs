@@ -23,6 +23,7 @@ public class Wnd_Setting : Window
         UIInfo.m_music.onChanged.Add(() =>
         {
             GameWatch.Instance.ChangeMusicVolume((float)UIInfo.m_music.value / 100f, false);
+            PlayerPrefs.SetFloat("MusicVolume", (float)UIInfo.m_music.value / 100f);
         });
         UIInfo.m_save.onChanged.Add(() =>
         {
