@@ -324,6 +324,8 @@ namespace XiaWorld
                 GameWatch.Instance.Error = g_emGameError.LoadFail;
                 yield break;
             }
+            if (loaddata.Mods != null)
+                GameWatch.Instance.TempMods = ModsMgr.Instance.CheckMods(loaddata.Mods.Mods);
             for (int i = 0; i < m_lisManagers.Count; i++)
             {
                 GameWatch.Instance.CoroutineTip = TFMgr.Get("读取存档:") + i;
@@ -335,7 +337,7 @@ namespace XiaWorld
             }
             if (loaddata.Mods != null)
             {
-                var s = ModsMgr.Instance.CheckMods(loaddata.Mods.Mods);
+                var s = GameWatch.Instance.TempMods;
 	            if (!string.IsNullOrEmpty(s))
                     Wnd_Message.Show(TFMgr.Get("以下模组出现问题：\n") + s, 1);
             }

@@ -1,6 +1,7 @@
 // Stand-in for xLua's XLua.LuaEnv (Tencent's Lua binding for Unity, served by no registry): a Lua state that hands on
 // to MoonSharp, a Lua interpreter in pure C#. C# objects go to Lua as MoonSharp user data (types registered
 // automatically), Lua tables and functions come back as LuaTable, LuaFunction or the delegate type asked for.
+// As in xLua, `print` goes to Debug.Log, and the global `CS` reaches the game's [LuaCallCSharp] classes by full name.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,6 +9,7 @@ using System.Linq.Expressions;
 using System.Reflection;
 using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Loaders;
+using MoonSharp.Interpreter.Platforms;
 
 namespace XLua
 {
@@ -22,6 +24,8 @@ namespace XLua
 
 		static LuaEnv()
 		{
+			// MoonSharp takes a process that has UnityEngine types for Unity and limits it (no io, no os); this one is plain .NET.
+			Script.GlobalOptions.Platform = new StandardPlatformAccessor();
 			UserData.RegistrationPolicy = MoonSharp.Interpreter.Interop.InteropRegistrationPolicy.Automatic;
 			// C# methods called from Lua that take a LuaTable or LuaFunction get them from the Lua values.
 			var converters = Script.GlobalOptions.CustomConverters;
@@ -35,12 +39,33 @@ namespace XLua
 		{
 			script = new Script(CoreModules.Preset_Complete);
 			script.Options.ScriptLoader = new Loader(this);
+			script.Options.DebugPrint = s => UnityEngine.Debug.Log(s);
+			script.Globals["CS"] = CS(script);
 			lock (envs)
 				envs[script] = this;
 			Global = new LuaTable(this, script.Globals);
 		}
 
 		public LuaTable Global { get; private set; }
+
+		// xLua's CS table: a table a namespace, holding each [LuaCallCSharp] class of the loaded assemblies for its static members.
+		static Table CS(Script script)
+		{
+			Table cs = new Table(script);
+			IEnumerable<Type> types = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a => a.GetTypes());
+			foreach (Type type in types.Where(t => t.IsDefined(typeof(LuaCallCSharpAttribute), false)))
+			{
+				Table t = cs;
+				foreach (string part in (type.Namespace ?? string.Empty).Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries))
+				{
+					if (t.Get(part).Type != DataType.Table)
+						t[part] = new Table(script);
+					t = t.Get(part).Table;
+				}
+				t[type.Name] = UserData.CreateStatic(type);
+			}
+			return cs;
+		}
 
 		static LuaEnv Of(Script script)
 		{

@@ -20,6 +20,8 @@ public class Wnd_LuaWindowBase : Window
 
     protected override void OnInit()
     {
+        UIInfo = UI_WindowEmpty.CreateInstance();
+        contentPane = UIInfo;
         LuaBase.CallFunctionNoRs("Init");
     }
 
