@@ -18,6 +18,9 @@ namespace UnityEngine
 		private static readonly Dictionary<string, Action<GameObject>> prefabs = new Dictionary<string, Action<GameObject>>();
 		private static string pendingScene;
 		private static bool inFrame;
+		private static readonly bool[] dragging = new bool[3];
+		private static readonly Vector3[] pressedAt = new Vector3[3];
+		private static Vector3 lastMouse;
 
 		// Set by Application.Quit: the host loop ends.
 		public static bool Quit { get; set; }
@@ -48,6 +51,8 @@ namespace UnityEngine
 			Exceptions.Clear();
 			pendingScene = null;
 			inFrame = false;
+			Array.Clear(dragging);
+			lastMouse = Vector3.zero;
 			Quit = false;
 			Application.dataPath = dataPath;
 			Application.persistentDataPath = persistentPath;
@@ -85,7 +90,7 @@ namespace UnityEngine
 			{
 				Time.Advance(dt);
 				Input.BeginFrame();
-				SendClicks();
+				SendPointerEvents();
 				foreach (MonoBehaviour mb in behaviours.ToArray())
 				{
 					if (!mb.started && Runs(mb))
@@ -143,28 +148,58 @@ namespace UnityEngine
 			}
 		}
 
-		// The event system's part: a click goes to the pointer-click handlers of the active behaviours.
-		private static void SendClicks()
+		// The event system's part, every active behaviour counting as under the pointer: a held button that moves from where
+		// it went down begins a drag, and drags each frame it moves; its release clicks, then ends the drag; the wheel scrolls.
+		private static void SendPointerEvents()
 		{
+			Vector3 pos = Input.mousePosition;
+			bool moved = pos != lastMouse;
+			lastMouse = pos;
 			for (int b = 0; b < 3; b++)
 			{
-				if (!Input.GetMouseButtonUp(b))
-					continue;
 				EventSystems.PointerEventData data = new EventSystems.PointerEventData();
 				data.button = (EventSystems.PointerEventData.InputButton)b;
-				foreach (MonoBehaviour mb in behaviours.ToArray())
+				if (Input.GetMouseButtonDown(b))
+					pressedAt[b] = pos;
+				if (Input.GetMouseButton(b) && moved && !dragging[b] && pos != pressedAt[b])
 				{
-					EventSystems.IPointerClickHandler handler = mb as EventSystems.IPointerClickHandler;
-					if (handler != null && mb.started && Runs(mb))
+					dragging[b] = true;
+					Send<EventSystems.IBeginDragHandler>(h => h.OnBeginDrag(data));
+				}
+				if (dragging[b] && moved)
+					Send<EventSystems.IDragHandler>(h => h.OnDrag(data));
+				if (Input.GetMouseButtonUp(b))
+				{
+					Send<EventSystems.IPointerClickHandler>(h => h.OnPointerClick(data));
+					if (dragging[b])
 					{
-						try
-						{
-							handler.OnPointerClick(data);
-						}
-						catch (Exception e)
-						{
-							Report(e);
-						}
+						dragging[b] = false;
+						Send<EventSystems.IEndDragHandler>(h => h.OnEndDrag(data));
+					}
+				}
+			}
+			if (Input.mouseScrollDelta != Vector2.zero)
+			{
+				EventSystems.PointerEventData data = new EventSystems.PointerEventData();
+				data.scrollDelta = Input.mouseScrollDelta;
+				Send<EventSystems.IScrollHandler>(h => h.OnScroll(data));
+			}
+		}
+
+		private static void Send<T>(Action<T> call) where T : class
+		{
+			foreach (MonoBehaviour mb in behaviours.ToArray())
+			{
+				T handler = mb as T;
+				if (handler != null && mb.started && Runs(mb))
+				{
+					try
+					{
+						call(handler);
+					}
+					catch (Exception e)
+					{
+						Report(e);
 					}
 				}
 			}
@@ -191,6 +226,24 @@ namespace UnityEngine
 		public static void Click(int button = 0)
 		{
 			Input.Click(button);
+		}
+
+		// The button goes down during the next frame and is held until released.
+		public static void PressButton(int button = 0)
+		{
+			Input.PressButton(button);
+		}
+
+		// The held button goes up during the next frame.
+		public static void ReleaseButton(int button = 0)
+		{
+			Input.ReleaseButton(button);
+		}
+
+		// The mouse wheel turns by delta (y: away from the player is positive) during the next frame.
+		public static void Scroll(Vector2 delta)
+		{
+			Input.Scroll(delta);
 		}
 
 		// ---- engine side ----

@@ -7,8 +7,15 @@ namespace UnityEngine
 	{
 		private static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
 		private static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
-		private static readonly HashSet<int> clicked = new HashSet<int>();
+		private static readonly HashSet<int> pressing = new HashSet<int>();
+		private static readonly HashSet<int> releasing = new HashSet<int>();
 		private static readonly HashSet<int> buttonsDown = new HashSet<int>();
+		private static readonly HashSet<int> buttonsHeld = new HashSet<int>();
+		private static readonly HashSet<int> buttonsUp = new HashSet<int>();
+		private static Vector2 turning;
+
+		// The wheel's turn during this frame (read by the event system in Host.Frame).
+		internal static Vector2 mouseScrollDelta { get; private set; }
 
 		public static Vector3 mousePosition { get; internal set; }
 
@@ -38,14 +45,15 @@ namespace UnityEngine
 			return buttonsDown.Contains(button);
 		}
 
+		// A button pressed through Host.PressButton is held until the frame Host.ReleaseButton feeds; a click is held for its one frame.
 		public static bool GetMouseButton(int button)
 		{
-			return buttonsDown.Contains(button);
+			return buttonsHeld.Contains(button);
 		}
 
 		public static bool GetMouseButtonUp(int button)
 		{
-			return buttonsDown.Contains(button);
+			return buttonsUp.Contains(button);
 		}
 
 		internal static void Press(KeyCode key)
@@ -55,29 +63,59 @@ namespace UnityEngine
 
 		internal static void Click(int button)
 		{
-			clicked.Add(button);
+			pressing.Add(button);
+			releasing.Add(button);
+		}
+
+		internal static void PressButton(int button)
+		{
+			pressing.Add(button);
+		}
+
+		internal static void ReleaseButton(int button)
+		{
+			releasing.Add(button);
+		}
+
+		internal static void Scroll(Vector2 delta)
+		{
+			turning += delta;
 		}
 
 		internal static void BeginFrame()
 		{
 			down.UnionWith(pressed);
 			pressed.Clear();
-			buttonsDown.UnionWith(clicked);
-			clicked.Clear();
+			buttonsDown.UnionWith(pressing);
+			buttonsUp.UnionWith(releasing);
+			buttonsHeld.ExceptWith(releasing);
+			buttonsHeld.UnionWith(pressing);
+			pressing.Clear();
+			releasing.Clear();
+			mouseScrollDelta = turning;
+			turning = Vector2.zero;
 		}
 
 		internal static void EndFrame()
 		{
 			down.Clear();
+			buttonsHeld.ExceptWith(buttonsUp);
 			buttonsDown.Clear();
+			buttonsUp.Clear();
+			mouseScrollDelta = Vector2.zero;
 		}
 
 		internal static void Reset()
 		{
 			pressed.Clear();
 			down.Clear();
-			clicked.Clear();
+			pressing.Clear();
+			releasing.Clear();
 			buttonsDown.Clear();
+			buttonsHeld.Clear();
+			buttonsUp.Clear();
+			turning = Vector2.zero;
+			mouseScrollDelta = Vector2.zero;
 			mousePosition = Vector3.zero;
 		}
 	}

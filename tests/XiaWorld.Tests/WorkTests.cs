@@ -162,13 +162,10 @@ namespace XiaWorld.Tests
 			return 0;
 		}
 
-		// The player drags over the map from one cell to another (the world layer's drag calls).
+		// The player drags over the map from one cell to another, as the host's drag-map does.
 		private static void DragMap(int from, int to)
 		{
-			UILogicMgr.Instance.OnMapDragBegin(GridMgr.Inst.Grid2Postion(from), from, 0);
-			UILogicMgr.Instance.OnMapDraging(GridMgr.Inst.Grid2Postion(to), to, 0);
-			UILogicMgr.Instance.OnMapDragEnd(GridMgr.Inst.Grid2Postion(to), to, 0);
-			Host.Frame();
+			Program.DragMap(GridMgr.Inst.Grid2Postion(from), GridMgr.Inst.Grid2Postion(to));
 		}
 
 		// An area chosen as the Areas menu's list does it (Wnd_GameMain.__clickSelectList: CMDType "Area").

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 
 //界面物体上的指针事件转交给它所在的UIWnd，UIWnd据发送者(名字)区分来源
-public class BaseEventSender : MonoBehaviour, IPointerClickHandler
+public class BaseEventSender : MonoBehaviour, IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
 {
     private UIWnd m_cWnd;
 
