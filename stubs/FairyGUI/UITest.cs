@@ -103,6 +103,8 @@ namespace FairyGUI
 						sb.Append(" '").Append(w.name).Append('\'');
 					if (w.contentPane != null)
 						sb.Append(" (").Append(ViewName(w.contentPane)).Append(')');
+					if (w.contentPane is GLabel && !string.IsNullOrEmpty(((GLabel)w.contentPane).title))
+						sb.Append(' ').Append(Quote(((GLabel)w.contentPane).title));
 					if (w.modal)
 						sb.Append(" modal");
 					if (w.isTop)
