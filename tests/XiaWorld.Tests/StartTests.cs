@@ -27,10 +27,13 @@ namespace XiaWorld.Tests
 			}
 		}
 
-		[Fact]
-		public void MainMenuAsksForAKeyAndTheUnreachableKeyServerRefusesIt()
+		// a made-up key, and the prompt left empty
+		[Theory]
+		[InlineData("12345-ABCDE")]
+		[InlineData("")]
+		public void MainMenuAsksForAKeyAndTheUnreachableKeyServerRefusesIt(string key)
 		{
-			string output = RunHost("frames 5\ndump\ntype Wnd_Message/input/title 12345-ABCDE\nclick Wnd_Message/n27\nframes 30\ndump\n"
+			string output = RunHost("frames 5\ndump\ntype Wnd_Message/input/title " + key + "\nclick Wnd_Message/n27\nframes 30\ndump\n"
 				+ "click Wnd_Message/n27\nframes 5\ndump\n");
 			// two screens: the third dump never comes, as the game has quit
 			string[] screens = output.Split("Window Wnd_MainMenu");

@@ -394,7 +394,7 @@ public class Wnd_MainMenu:Window
 		WWW w = new WWW(filename);
 		yield return w;
 		wnd.Close();
-		if (w == null || !w.isDone || w.text != GameKey)
+		if (w == null || !w.isDone || w.error != null || w.text != GameKey)
 		{
 			PlayerPrefs.DeleteKey("GameKey");
 			PlayerPrefs.Save();
