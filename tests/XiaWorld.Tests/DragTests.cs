@@ -77,5 +77,22 @@ namespace XiaWorld.Tests
 			Assert.Null(World.Instance.map.Things.GetThingAtGrid(GridMgr.Inst.P2Key(p[0] + 5, p[1]), g_emThingType.Building));
 			Assert.Empty(Host.Exceptions);
 		}
+
+		[Fact]
+		public void WheelZoomsTheMapAndMiddleButtonDragPansIt()
+		{
+			Game.NewGame();
+			Camera camera = MapCamera.Instance.MainCamera;
+			float size = camera.orthographicSize;
+			// the wheel turned toward the player over the middle of the map zooms out
+			Program.ScrollMap(new Vector3(64f, 64f, 0f), -4f);
+			Assert.Equal(Mathf.Clamp(size + 2f, 6f, 20f), camera.orthographicSize);
+			Assert.True(camera.orthographicSize > size);
+			// the map follows the middle button dragged to the right: the camera goes left
+			float x = MapCamera.Instance.transform.position.x;
+			Program.DragMap(new Vector3(64f, 64f, 0f), new Vector3(68f, 64f, 0f), 2);
+			Assert.True(MapCamera.Instance.transform.position.x < x - 4f, x + " " + MapCamera.Instance.transform.position);
+			Assert.Empty(Host.Exceptions);
+		}
 	}
 }
