@@ -1,6 +1,6 @@
 // Stand-in for xLua's XLua.LuaEnv (Tencent's Lua binding for Unity, served by no registry): a Lua state that hands on
 // to MoonSharp, a Lua interpreter in pure C#. C# objects go to Lua as MoonSharp user data (types registered
-// automatically), Lua tables and functions come back as LuaTable, LuaFunction or the delegate type asked for.
+// automatically), C# types as CS.Namespace.Type, Lua tables and functions come back as LuaTable, LuaFunction or the delegate type asked for.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,6 +38,23 @@ namespace XLua
 			lock (envs)
 				envs[script] = this;
 			Global = new LuaTable(this, script.Globals);
+			script.Globals["CS"] = Namespace("");
+		}
+
+		// xLua's CS: CS.Namespace.Type reaches a C# type's static members from Lua (CS.XiaWorld.ThingMgr.Instance).
+		DynValue Namespace(string prefix)
+		{
+			Table ns = new Table(script);
+			ns.MetaTable = new Table(script);
+			ns.MetaTable["__index"] = DynValue.NewCallback((ctx, args) =>
+			{
+				string name = prefix + args[1].String;
+				Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null);
+				DynValue v = type != null ? UserData.CreateStatic(type) : Namespace(name + ".");
+				args[0].Table.Set(args[1], v);
+				return v;
+			});
+			return DynValue.NewTable(ns);
 		}
 
 		public LuaTable Global { get; private set; }

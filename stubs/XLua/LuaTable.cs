@@ -20,9 +20,25 @@ namespace XLua
 			return Get<string, TValue>(key);
 		}
 
+		// As xLua's lua_gettable: a key the table lacks is looked up through its metatable's __index.
 		public TValue Get<TKey, TValue>(TKey key)
 		{
-			return (TValue)env.ToClr(table.Get(env.ToLua(key)), typeof(TValue));
+			DynValue k = env.ToLua(key);
+			DynValue v = table.Get(k);
+			for (Table t = table; v.IsNil() && t.MetaTable != null; )
+			{
+				DynValue index = t.MetaTable.Get("__index");
+				if (index.Type == DataType.Function)
+					v = env.script.Call(index, DynValue.NewTable(t), k);
+				else if (index.Type == DataType.Table)
+				{
+					t = index.Table;
+					v = t.Get(k);
+					continue;
+				}
+				break;
+			}
+			return (TValue)env.ToClr(v, typeof(TValue));
 		}
 
 		public void Get<TKey, TValue>(TKey key, out TValue value)

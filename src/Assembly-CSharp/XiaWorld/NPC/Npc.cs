@@ -1886,6 +1886,7 @@ namespace XiaWorld
 			this.JobEngine.AddBehaviour(new BehaviourAbsorbLing(g_emBehaviourKind.Magic, g_emBehaviourWorkKind.None, 3));
 			this.JobEngine.AddBehaviour(new BehaviourAbsorbGong(g_emBehaviourKind.Magic, g_emBehaviourWorkKind.None, 3));
 			this.JobEngine.AddBehaviour(new BehaviourTeachHim(g_emBehaviourKind.Magic, g_emBehaviourWorkKind.None, 3));
+			this.JobEngine.AddBehaviour(new BehaviourMagicNormal(g_emBehaviourKind.Magic, g_emBehaviourWorkKind.None, 3));
 			this.JobEngine.AddBehaviour(new BehaviourGoMapExplore(g_emBehaviourKind.Magic, g_emBehaviourWorkKind.None, 3));
 			this.JobEngine.AddBehaviour(new BehaviourMakeItem(g_emBehaviourKind.Magic, g_emBehaviourWorkKind.None, 3, g_emProduceKind.RefiningDan));
 			this.JobEngine.AddBehaviour(new BehaviourRefiningFabao(g_emBehaviourKind.Magic, g_emBehaviourWorkKind.None, 3));

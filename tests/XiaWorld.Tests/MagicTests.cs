@@ -1,0 +1,120 @@
+using System.Linq;
+using FairyGUI;
+using UnityEngine;
+using Xunit;
+
+namespace XiaWorld.Tests
+{
+	public class MagicTests
+	{
+		private static bool Run(System.Func<bool> done, int frames, float dt = 0.5f)
+		{
+			return Game.RunUntil(() =>
+			{
+				if (Wnd_TalkPanel.Instance.isShowing)
+					UITest.Click("Wnd_TalkPanel/Txt");
+				if (GRoot.inst.GetChildren().Any(w => w is Wnd_StorySelect))
+					UITest.Click("Wnd_StorySelect/selection/0");
+				return done();
+			}, frames, dt);
+		}
+
+		private static void ClickClosingTips(string path)
+		{
+			Game.Click(path);
+			Assert.True(Run(() => !Wnd_TalkPanel.Instance.isShowing, 10));
+		}
+
+		// A worker whose foundation is full (as an elixir fills it) taken into the inner sect from the practice tab.
+		private static Npc MakeDisciple(int index)
+		{
+			Npc npc = World.Instance.map.Things.GetPlayerActiveNpcs()[index];
+			npc.PropertyMgr.Practice.AddZhuJi(25000);
+			ClickClosingTips("Wnd_GameMain/lisNpcs/" + index);
+			ClickClosingTips("Wnd_GameMain/thinginfo/NpcInfoBnts/Parctice");
+			Game.Click("Wnd_NpcInfo/Practice/n149");
+			Game.Click("Wnd_SelectGongs2/list/0/n0");
+			Game.Click("Wnd_SelectGongs2/list/0/n39");
+			Game.Click("Wnd_Message/n30");
+			Assert.True(Run(() => npc.Rank == g_emNpcRank.Disciple, 400));
+			Assert.True(Run(() => !Wnd_TalkPanel.Instance.isShowing && !GRoot.inst.GetChildren().Any(w => w is Wnd_StorySelect), 20));
+			return npc;
+		}
+
+		// The pointer rests on the world position a frame, then clicks.
+		private static void ClickMap(Vector3 pos)
+		{
+			Host.SetMouse(pos);
+			Host.Frame();
+			Host.Click(0);
+			Host.Frame();
+		}
+
+		// The disciple's head in the list, then the magic's button in his panel: the game waits for a target.
+		private static void ChooseMagic(int index, string magic)
+		{
+			Assert.True(Run(() => !Wnd_TalkPanel.Instance.isShowing, 10));
+			ClickClosingTips("Wnd_GameMain/lisNpcs/" + index);
+			Npc npc = World.Instance.map.Things.GetPlayerActiveNpcs()[index];
+			Game.Click("Wnd_GameMain/thinginfo/magicbnts/" + npc.PropertyMgr.Practice.Magics.IndexOf(magic));
+			Assert.Equal(g_emUILogicMode.MagicCommand, UILogicMgr.Instance.Mode);
+		}
+
+		[Fact]
+		public void ADiscipleGivesHisLingToAFellowChosenOnTheMapButNotToAWorkerWhoHoldsNone()
+		{
+			Game.NewGame();
+			Npc caster = MakeDisciple(0);
+			Npc him = MakeDisciple(1);
+			Npc worker = World.Instance.map.Things.GetPlayerActiveNpcs().First(n => n.Rank == g_emNpcRank.Worker);
+			caster.PropertyMgr.Practice.AddMagic("Magic_GatherStone");
+			caster.PropertyMgr.Practice.AddMagic("Magic_GiveLing");
+			caster.AddLing(100);
+			float ling = caster.LingV, hisling = him.LingV;
+			ChooseMagic(0, "Magic_GiveLing");
+			Assert.Contains("渡灵术", UITest.Dump());
+			ClickMap(worker.view.transform.position);
+			Assert.Contains("HeadMsg: Label \"<font color=#FF0000>选择一名灵气未满的人", UITest.Dump());
+			Assert.Equal(g_emUILogicMode.MagicCommand, UILogicMgr.Instance.Mode);
+			Assert.Null(caster.CheckCommandSingle("MagicNormal"));
+			ClickMap(him.view.transform.position);
+			Assert.Equal(g_emUILogicMode.Select, UILogicMgr.Instance.Mode);
+			Assert.NotNull(caster.CheckCommandSingle("MagicNormal"));
+			// he takes up the command when his present job ends
+			Assert.True(Run(() => caster.JobEngine.CurJob is JobMagicNormal, 250, 2f));
+			Assert.True(Run(() => him.LingV >= hisling + 30, 400), "ling " + him.LingV);
+			Assert.True(caster.LingV <= ling - 30);
+			Assert.Null(caster.CheckCommandSingle("MagicNormal"));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void ADiscipleGathersStoneOnEmptyGroundChosenOnTheMapButNotWhereAnItemLies()
+		{
+			Game.NewGame();
+			Npc caster = MakeDisciple(0);
+			caster.PropertyMgr.Practice.AddMagic("Magic_GatherStone");
+			caster.AddLing(100);
+			Map map = World.Instance.map;
+			int[] p = GridMgr.Inst.Key2P(caster.Key);
+			int[] g = Enumerable.Range(3, 30).Select(d => new[] { p[0] + d, p[1] }).First(q =>
+				map.Things.GetThingsAtGrid(GridMgr.Inst.P2Key(q[0], q[1])) == null && map.CheckGridWalkAble(GridMgr.Inst.P2Key(q[0], q[1])));
+			int ground = GridMgr.Inst.P2Key(g[0], g[1]);
+			ItemThing wood = ThingMgr.Instance.AddItemThing(GridMgr.Inst.P2Key(g[0], g[1] + 1), "Item_Wood", map, 1);
+			ChooseMagic(0, "Magic_GatherStone");
+			ClickMap(wood.Pos + new Vector3(0.5f, 0.5f, 0));
+			Assert.Contains("HeadMsg: Label \"<font color=#FF0000>选择一块空地", UITest.Dump());
+			Assert.Equal(g_emUILogicMode.MagicCommand, UILogicMgr.Instance.Mode);
+			ClickMap(new Vector3(g[0] + 0.5f, g[1] + 0.5f, 0));
+			Assert.Equal(g_emUILogicMode.Select, UILogicMgr.Instance.Mode);
+			// he takes up the command when his present job ends
+			Assert.True(Run(() => caster.JobEngine.CurJob is JobMagicNormal, 250, 2f));
+			Assert.True(Run(() => map.Things.GetThingAtGrid(ground, g_emThingType.Item) != null, 400));
+			ItemThing stone = (ItemThing)map.Things.GetThingAtGrid(ground, g_emThingType.Item);
+			Assert.Equal("Item_Rock", stone.def.Name);
+			Assert.Equal(10, stone.Count);
+			Assert.Equal(1, wood.Count);
+			Assert.Empty(Host.Exceptions);
+		}
+	}
+}
