@@ -61,6 +61,46 @@ namespace XiaWorld.Tests
 		}
 
 		[Fact]
+		public void AWorkerWhoseBasePracticeFillsHisFoundationIsPromotedFromThePracticeTab()
+		{
+			Game.NewGame();
+			Npc worker = World.Instance.map.Things.GetPlayerActiveNpcs()[0];
+			NpcPractice p = worker.PropertyMgr.Practice;
+			// weeks of practice hours have left his foundation short of full
+			p.AddZhuJi(24000);
+			ClickClosingTips("Wnd_GameMain/lisNpcs/0");
+			ClickClosingTips("Wnd_GameMain/thinginfo/NpcInfoBnts/Parctice");
+			Assert.False(Wnd_NpcInfo.Instance.UIInfo.m_Practice.m_n149.visible);
+			Game.Click("Wnd_NpcInfo/frame/n5");
+			// the works window plans the coming hours for practice: he sits and his potential fills the rest, a second at a time
+			ClickClosingTips("Wnd_GameMain/MainMenu/Works");
+			for (int h = (int)World.Instance.DayHour; h < (int)World.Instance.DayHour + 10; h++)
+			{
+				Game.Click("Wnd_NpcWork/n24/n25/" + ((h + 23) % 24));
+				Game.Click("pop_selectTimePlan/n27/" + (int)g_emTimePlanning.Practice);
+			}
+			Game.Click("Wnd_NpcWork/frame/n5");
+			Assert.True(Run(() => worker.JobEngine.CurJob is JobBasePractice, 100));
+			float zhuji = p.ZhuJiValue, t = World.Instance.TolSecond;
+			Assert.True(Run(() => p.IsZhuJi, 200, 2f), "foundation " + p.ZhuJiValue);
+			Assert.True(World.Instance.TolSecond - t <= 1.5f * (25000 - zhuji) / p.Potential);
+			// he sat in practice today: the night keeps his foundation (NpcEvent takes some from a worker who did not)
+			int day = World.Instance.DayCount;
+			Assert.True(Run(() => World.Instance.DayCount > day, 300, 2f));
+			Assert.True(p.IsZhuJi);
+			ClickClosingTips("Wnd_GameMain/lisNpcs/0");
+			ClickClosingTips("Wnd_GameMain/thinginfo/NpcInfoBnts/Parctice");
+			Assert.Contains("n125: Text \"25000/25000\"", UITest.Dump());
+			Game.Click("Wnd_NpcInfo/Practice/n149");
+			Game.Click("Wnd_SelectGongs2/list/0/n0");
+			Game.Click("Wnd_SelectGongs2/list/0/n39");
+			Game.Click("Wnd_Message/n30");
+			Assert.True(Run(() => worker.Rank == g_emNpcRank.Disciple, 400));
+			Assert.NotNull(p.Gong);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
 		public void ADiscipleGivesHisLingToAFellowChosenOnTheMapButNotToAWorkerWhoHoldsNone()
 		{
 			Game.NewGame();

@@ -40,8 +40,9 @@ namespace XiaWorld
             }
             else
             {
-                //外门弟子打坐积累筑基值，满了才能晋升内门
+                //外门弟子打坐积累筑基值，满了才能晋升内门；当天打坐过的，过日时筑基值不减 (NpcEvent.OnDayChange)
                 npc.PropertyMgr.Practice.AddZhuJi(npc.PropertyMgr.Practice.Potential * dt);
+                npc.SetSpecialFlag((int)g_emNpcSpecailFlag.FLAG_BASEPRACTICE);
             }
             npc.PropertyMgr.Practice.AddTreeExp(dt * 0.5f);
             SetProgress(unit.keeptime / keeptime);
