@@ -1,13 +1,14 @@
--- 法术类: Magics.xml 里 Type="Class" 的法术由名为其 ClassName 的类施展。C# (XiaWorld.Magic.MagicBase.Init) 以
--- GameMain:GetMod('MagicHelper'):NewMagicClass(ClassName) 取一个实例, 设上 bind (施法者) 与 magic (MagicDef), 再调
--- Init, TargetCheck, EnableCheck, MagicEnter, MagicStep, MagicLeave, GetProgress, GetSaveData, LoadData。
+-- The magics' classes: a magic of Type="Class" in Magics.xml is cast by the class named by its ClassName. C#
+-- (XiaWorld.Magic.MagicBase.Init) takes an instance by GameMain:GetMod('MagicHelper'):NewMagicClass(ClassName), sets
+-- bind (the caster) and magic (the MagicDef) on it, then calls Init, TargetCheck, EnableCheck, MagicEnter, MagicStep,
+-- MagicLeave, GetProgress, GetSaveData and LoadData.
 local MagicHelper = GameMain:NewMod("MagicHelper")
 MagicHelper.Classes = MagicHelper.Classes or {}
 
 local MagicBase = {}
 MagicBase.__index = MagicBase
 
--- 名为 name 的法术类, 没有就建一个
+-- The class of the magic named name, made the first time it is asked for.
 function MagicHelper:GetMagic(name)
 	local class = self.Classes[name]
 	if class == nil then
@@ -29,24 +30,24 @@ end
 function MagicBase:Init()
 end
 
--- 能否对格子 key 上的目标 t 施法 (选目标时)
+-- Whether the magic can take the target t on the cell key (as the player aims it).
 function MagicBase:TargetCheck(key, t)
 	return true
 end
 
--- 施法者 npc 此时能否施这个法术 (面板上的按钮)
+-- Whether the caster npc can cast it now (its button in the panel).
 function MagicBase:EnableCheck(npc)
 	return true
 end
 
--- ids: 目标物体的 ID 或格子, isthing 说是哪种
+-- ids: the targets, things' IDs when isthing, else cells.
 function MagicBase:MagicEnter(ids, isthing)
 	self.ids = ids
 	self.isthing = isthing
 	self.progress = 0
 end
 
--- 施法 Param1 秒: 0 还在施, 1 成了, -1 失败
+-- The casting lasts Param1 seconds: 0 while it goes on, 1 done, -1 failed.
 function MagicBase:MagicStep(dt, keep)
 	self.progress = keep / self.magic.Param1
 	if keep >= self.magic.Param1 then
@@ -72,7 +73,7 @@ function MagicBase:LoadData(txt, ids, isthing)
 	self.progress = tonumber(txt) or 0
 end
 
--- 渡灵术: 施法者的灵气渡给目标, 灵气已满的人 (或施法者自己) 受不了
+-- Magic_GiveLing: Param2 ling to the target; one whose ling is full (or the caster himself) cannot take it.
 local GiveLing = MagicHelper:GetMagic("Magic_GiveLing")
 
 function GiveLing:TargetCheck(key, t)
@@ -85,7 +86,7 @@ function GiveLing:MagicLeave(success)
 	end
 end
 
--- 聚石术: 在目标格子上聚出 Param2 块 sParam1
+-- Magic_GatherStone: Param2 of the item sParam1 gathered on the target cell.
 local GatherStone = MagicHelper:GetMagic("Magic_GatherStone")
 
 function GatherStone:MagicLeave(success)
