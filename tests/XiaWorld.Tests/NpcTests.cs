@@ -352,10 +352,14 @@ namespace XiaWorld.Tests
 			World.Instance.map.AddWalker("Human", 1, null, 1, 0, null);
 			Npc walker = ThingMgr.Instance.NpcList.Last();
 			Assert.True(Game.RunUntil(() => walker.JobEngine.CurJob is JobWaitHelp && walker.JobEngine.CurJob.GetCurToil() is ToilIdle, 400));
-			ReadHints();
-			UILogicMode_Select.Instance.SelectThing(walker);
+			// the player closes what the game put up, then clicks the walker on the map
+			Game.CloseDialogs();
+			Host.SetMouse(walker.Pos);
+			Host.Frame();
+			Host.Click(0);
 			Host.Frame();
 			ReadHints();
+			Assert.Same(walker, UILogicMode_Select.Instance.CurSelectThing);
 			return walker;
 		}
 

@@ -552,5 +552,21 @@ namespace XiaWorld.Tests
 			Assert.Equal(g_emUILogicMode.Select, UILogicMgr.Instance.Mode);
 			Assert.Empty(Host.Exceptions);
 		}
+
+		[Fact]
+		public void AWorldMessageShowsInTheMessageListAndAClickOnItSelectsWhomItIsAbout()
+		{
+			Start();
+			// a disciple starves: the game's message about him (MessageMgr) is handed to the main window's list
+			Npc npc = World.Instance.map.Things.GetPlayerActiveNpcs()[0];
+			npc.Needs.AddNeedValue(g_emNeedType.Food, -npc.Needs.GetNeedValue(g_emNeedType.Food));
+			Host.Frame();
+			GList msg = Wnd_GameMain.Instance.UIInfo.m_msg;
+			Assert.Equal(1, msg.numItems);
+			Assert.Contains(npc.GetName(), UITest.Dump());
+			Click("Wnd_GameMain/msg/0/n2/0");
+			Assert.Same(npc, UILogicMode_Select.Instance.CurSelectThing);
+			Assert.Empty(Host.Exceptions);
+		}
 	}
 }

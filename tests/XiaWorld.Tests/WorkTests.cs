@@ -331,10 +331,13 @@ namespace XiaWorld.Tests
 			Assert.True(Game.RunUntil(() => stove.BuildingState == g_emBuildingState.Working, 1200), stove.BuildingState.ToString());
 			Assert.NotNull(stove.ProduceMachine);
 			int rice = ItemCount("Item_Rice");
-			// the stove selected, its produce button opens the produce window (ThingUIProduceItem), the player clicks the dish
-			UILogicMode_Select.Instance.SelectThing(stove);
-			Wnd_BuildingProduce.Instance.ShowOrUpdate();
-			Host.Frame();
+			// the player clicks the stove on the map, then its produce button (ThingUIProduceItem), then the dish
+			Game.CloseDialogs();
+			ClickMap(stove.Key);
+			Assert.Same(stove, UILogicMode_Select.Instance.CurSelectThing);
+			GList bnts = Wnd_GameMain.Instance.UIInfo.m_thinginfo.m_cmdbnts;
+			Game.Click("Wnd_GameMain/thinginfo/cmdbnts/" + Enumerable.Range(0, bnts.numChildren).Single(i => bnts.GetChildAt(i).text == "生产"));
+			Assert.True(Wnd_BuildingProduce.Instance.isShowing);
 			Game.Click("Wnd_BuildingProduce/SelectList/0");
 			Assert.Equal(1, stove.ProduceMachine.GetTaskCount());
 			CloseHelp();
