@@ -789,7 +789,7 @@ namespace XiaWorld
 
         public float GetSunLight(int key)
         {
-            if (World == null || World.Weather == null)
+            if (World == null || World.Weather == null || !World.IsStart)
             {
                 return 0;
             }
