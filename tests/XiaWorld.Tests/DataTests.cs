@@ -50,5 +50,22 @@ namespace XiaWorld.Tests
 			Assert.True(rabbit.IsDeath);
 			Assert.Empty(Host.Exceptions);
 		}
+
+		[Fact]
+		public void ASpiritFollowsItsDemonLeaderWhoPatrols()
+		{
+			Game.NewGame();
+			Map map = World.Instance.map;
+			int key = map.Things.GetPlayerActiveNpcs()[0].Key;
+			Npc zhuyao = ThingMgr.Instance.AddNpc("Zhuyao", map.GetWalkableAround(key + 10, 3), map, Fight.g_emFightCamp.None);
+			zhuyao.AddSpecialFlag(g_emNpcSpecailFlag.FLAG_NYFOLLOW, 1);
+			Npc jingguai = ThingMgr.Instance.AddNpc("Jingguai", map.GetWalkableAround(key - 10, 3), map, Fight.g_emFightCamp.None);
+			Assert.True(Game.RunUntil(() => zhuyao.JobEngine.IsInJob("JobFreePatrol") && jingguai.JobEngine.IsInJob("JobFreeFollow"), 20));
+			// the player selects the spirit on the map: its panel says it follows, and it comes to the demon's side
+			ClickMap(jingguai.Key);
+			Assert.Contains("count: Text \"跟随\"", UITest.Dump());
+			Assert.True(Game.RunUntil(() => GridMgr.Inst.sqrDistance(zhuyao.Key, jingguai.Key) <= 9, 100));
+			Assert.Empty(Host.Exceptions);
+		}
 	}
 }
