@@ -25,8 +25,20 @@ namespace XiaWorld.Tests
 			return ThingMgr.Instance.GetThingList(g_emThingType.Item).Where(t => t.IsValid && t.def.Name == def).Sum(t => t.Count);
 		}
 
+		// Hints (the talk panel) come up as windows first open; a click anywhere reads them through.
+		private static void ReadHints()
+		{
+			Assert.True(Game.RunUntil(() =>
+			{
+				if (Wnd_TalkPanel.Instance.isShowing)
+					UITest.Click("Wnd_TalkPanel/Txt");
+				return !Wnd_TalkPanel.Instance.isShowing;
+			}, 20));
+		}
+
 		private static void ClickCommand(string title)
 		{
+			ReadHints();
 			GList bnts = Wnd_GameMain.Instance.UIInfo.m_thinginfo.m_cmdbnts;
 			Game.Click("Wnd_GameMain/thinginfo/cmdbnts/" + Enumerable.Range(0, bnts.numChildren).Single(i => bnts.GetChildAt(i).text == title));
 		}
@@ -65,6 +77,26 @@ namespace XiaWorld.Tests
 			ClickMap(jingguai.Key);
 			Assert.Contains("count: Text \"跟随\"", UITest.Dump());
 			Assert.True(Game.RunUntil(() => GridMgr.Inst.sqrDistance(zhuyao.Key, jingguai.Key) <= 9, 100));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void ADiscipleWokenUpShowsTheBuffInHisPanelUntilItEnds()
+		{
+			Game.NewGame();
+			Npc npc = World.Instance.map.Things.GetPlayerActiveNpcs()[0];
+			npc.Needs.AddNeedValue(g_emNeedType.Rest, -npc.Needs.GetNeedValue(g_emNeedType.Rest));
+			Assert.True(Game.RunUntil(() => npc.IsSleeping, 40));
+			// the player selects the sleeper and clicks 叫醒: the buff shows in his panel
+			ClickMap(npc.Key);
+			ClickCommand("叫醒");
+			Assert.NotNull(npc.PropertyMgr.FindModifier("SysCallUp"));
+			GList buffs = Wnd_GameMain.Instance.UIInfo.m_thinginfo.m_buffs;
+			Assert.Contains(Enumerable.Range(0, buffs.numChildren), i => buffs.GetChildAt(i).tooltips.Contains("被叫醒"));
+			// it ends after its duration, and leaves the list
+			Assert.True(Game.RunUntil(() => npc.PropertyMgr.FindModifier("SysCallUp") == null, 40, 10f));
+			Host.Frame();
+			Assert.DoesNotContain(Enumerable.Range(0, buffs.numChildren), i => buffs.GetChildAt(i).tooltips.Contains("被叫醒"));
 			Assert.Empty(Host.Exceptions);
 		}
 	}
