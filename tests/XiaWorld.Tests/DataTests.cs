@@ -99,5 +99,28 @@ namespace XiaWorld.Tests
 			Assert.DoesNotContain(Enumerable.Range(0, buffs.numChildren), i => buffs.GetChildAt(i).tooltips.Contains("被叫醒"));
 			Assert.Empty(Host.Exceptions);
 		}
+
+		[Fact]
+		public void TheFengShuiViewTogglesFromItsButtonOnceAFengShuiBuildingIsBuilt()
+		{
+			Game.NewGame();
+			Map map = World.Instance.map;
+			GButton guanxing = Wnd_GameMain.Instance.UIInfo.m_guanxing;
+			GObject legend = Wnd_GameMain.Instance.UIInfo.m_ElementShow;
+			Assert.False(guanxing.visible);
+			Assert.False(legend.visible);
+			BuildingThing fengshui = ThingMgr.Instance.AddBuildingThing(map.GetWalkableAround(map.Things.GetPlayerActiveNpcs()[0].Key + 8, 2), "FengShui", map);
+			fengshui.BuildFinish(false);
+			Assert.True(Game.RunUntil(() => guanxing.visible, 20));
+			ReadHints();
+			// the player opens the view from its button: the element legend shows; a second click closes it
+			Game.Click("Wnd_GameMain/guanxing");
+			Assert.True(Wnd_GameMain.Instance.openFengshui);
+			Assert.True(legend.visible);
+			Game.Click("Wnd_GameMain/guanxing");
+			Assert.False(Wnd_GameMain.Instance.openFengshui);
+			Assert.False(legend.visible);
+			Assert.Empty(Host.Exceptions);
+		}
 	}
 }
