@@ -5,7 +5,8 @@ namespace XiaWorld
     /// </summary>
     public enum g_emAchievementCountKind
     {
-        _CountBegin = 0,
+        _CountBegin = 1000,     //计数在1000到2000之间(成就窗口以此显示进度与统计, 统计从God_Count起)
+        God_Count,              //飞升
         Kill_Count,             //击杀
         KillDisciple_Count,     //击杀内门
         Die_Count,              //死亡
@@ -21,7 +22,6 @@ namespace XiaWorld
         Esoterica_Count,        //参悟秘籍
         ArtItem_Count,          //艺术品
         ClosedDoor_Count,       //闭关
-        God_Count,              //飞升
         Ghost_Count,            //化鬼
         Parasitic_Count,        //夺舍
         Sacrifice_Count,        //献祭
@@ -33,7 +33,7 @@ namespace XiaWorld
         _CountEnd,
 
         //条件检查
-        YearChange,             //年份
+        YearChange = 2000,      //年份
         GameSchoolOwn,          //门派人数
         GameSchoolDiscipleOwn,  //内门人数
         SchoolScore,            //门派评分

@@ -25,14 +25,16 @@ namespace XiaWorld.Tests
 			return ThingMgr.Instance.GetThingList(g_emThingType.Item).Where(t => t.IsValid && t.def.Name == def).Sum(t => t.Count);
 		}
 
-		// Hints (the talk panel) come up as windows first open; a click anywhere reads them through.
+		// Hints (the talk panel) come up as windows first open, and stories as things happen; the player reads them through.
 		private static void ReadHints()
 		{
 			Assert.True(Game.RunUntil(() =>
 			{
 				if (Wnd_TalkPanel.Instance.isShowing)
 					UITest.Click("Wnd_TalkPanel/Txt");
-				return !Wnd_TalkPanel.Instance.isShowing;
+				if (GRoot.inst.GetChildren().Any(w => w is Wnd_StorySelect))
+					UITest.Click("Wnd_StorySelect/selection/0");
+				return !Wnd_TalkPanel.Instance.isShowing && !GRoot.inst.GetChildren().Any(w => w is Wnd_StorySelect);
 			}, 20));
 		}
 
@@ -120,6 +122,35 @@ namespace XiaWorld.Tests
 			Game.Click("Wnd_GameMain/guanxing");
 			Assert.False(Wnd_GameMain.Instance.openFengshui);
 			Assert.False(legend.visible);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void AWorkerTakenAsDiscipleInAHardCoreGameUnlocksAnAchievementCountedInItsWindow()
+		{
+			Game.NewGame(g_emGameMode.HardCore);
+			Npc npc = World.Instance.map.Things.GetPlayerActiveNpcs()[0];
+			npc.PropertyMgr.Practice.AddZhuJi(25000);
+			Assert.False(GameWatch.Instance.Achievement.IsUnLockAchievement(2000));
+			// the player takes the worker into the inner sect with the sect's gong (the practice tab, "become disciple")
+			Game.Click("Wnd_GameMain/lisNpcs/0");
+			ReadHints();
+			Game.Click("Wnd_GameMain/thinginfo/NpcInfoBnts/Parctice");
+			ReadHints();
+			Game.Click("Wnd_NpcInfo/Practice/n149");
+			Game.Click("Wnd_SelectGongs2/list/0/n0");
+			Game.Click("Wnd_SelectGongs2/list/0/n39");
+			Game.Click("Wnd_Message/n30");
+			// it unlocks 初入仙途, shown at once
+			Assert.True(Game.RunUntil(() => GRoot.inst.GetChildren().Any(w => w is Wnd_AchievementShow), 400));
+			Window shown = GRoot.inst.GetChildren().OfType<Wnd_AchievementShow>().Single();
+			Assert.Equal("初入仙途", shown.contentPane.GetChild("title").text);
+			Assert.True(GameWatch.Instance.Achievement.IsUnLockAchievement(2000));
+			// the system menu's 数据与成就 counts it
+			ReadHints();
+			Game.Click("Wnd_GameMain/MainMenu/System");
+			Game.Click("PopupMenu/list/数据与成就");
+			Assert.Contains("成就 (1/18)", UITest.Dump());
 			Assert.Empty(Host.Exceptions);
 		}
 	}
