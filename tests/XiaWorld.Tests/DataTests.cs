@@ -128,7 +128,7 @@ namespace XiaWorld.Tests
 		[Fact]
 		public void AWorkerTakenAsDiscipleInAHardCoreGameUnlocksAnAchievementCountedInItsWindow()
 		{
-			Game.NewGame(g_emGameMode.HardCore);
+			Game.NewGame(mode: g_emGameMode.HardCore);
 			Npc npc = World.Instance.map.Things.GetPlayerActiveNpcs()[0];
 			npc.PropertyMgr.Practice.AddZhuJi(25000);
 			Assert.False(GameWatch.Instance.Achievement.IsUnLockAchievement(2000));
