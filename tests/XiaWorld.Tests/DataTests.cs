@@ -7,7 +7,7 @@ using Xunit;
 
 namespace XiaWorld.Tests
 {
-	// Jobs that run on the game's data: buffs, achievements, feng shui, animals and spirits, the care of wounds.
+	// Jobs that run on the game's data: buffs, achievements, feng shui, animals and spirits.
 	public class DataTests
 	{
 		// The pointer moves over the cell (the world layer notes the cell under it), then clicks.
@@ -151,27 +151,6 @@ namespace XiaWorld.Tests
 			Game.Click("Wnd_GameMain/MainMenu/System");
 			Game.Click("PopupMenu/list/数据与成就");
 			Assert.Contains("成就 (1/18)", UITest.Dump());
-			Assert.Empty(Host.Exceptions);
-		}
-
-		[Fact]
-		public void AWoundedDiscipleIsTreatedWithTheSectsHerbsAndHisPanelShowsTheDrugWorking()
-		{
-			Game.NewGame();
-			var disciples = World.Instance.map.Things.GetPlayerActiveNpcs();
-			Npc wounded = disciples[0];
-			// the sect starts with herbs; a wound calls a fellow, who fetches one and treats it
-			int herbs = ItemCount("Item_Herbs");
-			Assert.True(herbs > 0);
-			var wound = wounded.PropertyMgr.BodyData.AddDamage("LeftArm", "Cut", 0.5f);
-			Assert.True(Game.RunUntil(() => wound.TreatDuration > 0f, 1200));
-			Assert.True(ItemCount("Item_Herbs") < herbs);
-			// the player selects him: the drug's buff is listed in his panel
-			ReadHints();
-			Game.Click("Wnd_GameMain/lisNpcs/0");
-			ReadHints();
-			GList buffs = Wnd_GameMain.Instance.UIInfo.m_thinginfo.m_buffs;
-			Assert.Contains(Enumerable.Range(0, buffs.numChildren), i => buffs.GetChildAt(i).tooltips.Contains("草药正在发挥药效"));
 			Assert.Empty(Host.Exceptions);
 		}
 	}

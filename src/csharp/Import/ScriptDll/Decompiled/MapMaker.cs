@@ -88,6 +88,8 @@ public class MapMaker
 			{
 				PlaceAnimals(map, a);
 			}
+			//动物的年龄名字用去的随机数不影响之后的世界
+			World.SetRandomSeed(map.GetSeedValue());
 		}
 		yield return null;
 	}
