@@ -24,9 +24,10 @@ namespace XiaWorld.Tests
 			return npc;
 		}
 
-		// A click that may bring up a tip talk, closed at once.
+		// A click, with the tip talks before and after it closed at once.
 		private static void Click(string path)
 		{
+			Assert.True(Run(() => !Wnd_TalkPanel.Instance.isShowing, 10));
 			Game.Click(path);
 			Assert.True(Run(() => !Wnd_TalkPanel.Instance.isShowing, 10));
 		}
@@ -73,6 +74,52 @@ namespace XiaWorld.Tests
 			Assert.Equal(g_emSchoolLevel.Zhai, SchoolMgr.Instance.Level);
 			Assert.Equal("青云派", SchoolMgr.Instance.Name);
 			Assert.Contains("\"青云派\"", Shown("Wnd_School", "frame"));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		// The pointer rests over the cell a frame, then clicks.
+		private static void ClickMap(int key)
+		{
+			int[] p = GridMgr.Inst.Key2P(key);
+			Host.SetMouse(new Vector3(p[0] + 0.5f, p[1] + 0.5f, 0));
+			Host.Frame();
+			Host.Click(0);
+			Host.Frame();
+		}
+
+		// The disciple's practice tab: his head in the list, the NPC panel's practice button.
+		private static void OpenPractice(int index)
+		{
+			Click("Wnd_GameMain/lisNpcs/" + index);
+			Click("Wnd_GameMain/thinginfo/NpcInfoBnts/Parctice");
+		}
+
+		[Fact]
+		public void BreakthroughIsChosenAtTheNeckAndRunAtThePlaceClicked()
+		{
+			Game.NewGame();
+			Npc npc = Disciple(0);
+			NpcPractice p = npc.PropertyMgr.Practice;
+			GongStageNeck neck = p.CurStage.Necks[0];
+			float lingmax = npc.GetProperty("NpcLingMaxValue");
+			p.AddPractice(p.CurStage.Value);
+			Assert.True(p.TouchNeck);
+			// his ling is full and his mind calm, so the breakthrough can be tried and is sure
+			npc.AddLing(npc.MaxLing);
+			npc.Needs.AddNeedValue(g_emNeedType.MindState, 100);
+			// the neck's flag on the practice tab opens the breakthrough window; its button asks for a place on the map
+			OpenPractice(0);
+			Click("Wnd_NpcInfo/Practice/n106/nick1/right");
+			Assert.Contains(neck.DisplayName, Shown("Wnd_BrokenNeck", "neckname"));
+			Assert.DoesNotContain("grayed", Shown("Wnd_BrokenNeck", "n145"));
+			Click("Wnd_BrokenNeck/n145");
+			ClickMap(World.Instance.map.GetWalkableAround(npc.Key + 3, 2));
+			Click("Wnd_Message/n30");
+			Assert.True(Run(() => npc.JobEngine.CurJob is JobBrokenNeck, 20));
+			Assert.True(Run(() => !p.TouchNeck, 200));
+			Assert.Equal(0, p.NeckTryCount);
+			Assert.Equal(lingmax + neck.AddLingMax, npc.GetProperty("NpcLingMaxValue"));
+			Assert.False(Wnd_BrokenNeck.Instance.isShowing);
 			Assert.Empty(Host.Exceptions);
 		}
 	}
