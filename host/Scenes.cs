@@ -93,6 +93,7 @@ public static class Scenes
 		render.LineView = Add<LineView>("LineView");
 		render.Fog = Add<FogOfWar>("Fog");
 		render.PainRender = Add<SpriteRenderer>("PaintRender");
+		render.PainRender.sharedMaterial = new Material(Shader.Find("Sprites/Default"));
 		render.PaintPanel = Add<InkCanvas>("PaintPanel");
 		render.MousePainter = Add<MousePainterDORROTIX>("MousePainter");
 		render.MouseLight = new GameObject("MouseLight");

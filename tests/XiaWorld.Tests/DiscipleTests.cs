@@ -77,6 +77,17 @@ namespace XiaWorld.Tests
 			Assert.Empty(Host.Exceptions);
 		}
 
+		// Setup: the disciple's practice brought past his first neck (which raises his ling's limit), his ling full.
+		private static void PastFirstNeck(Npc npc)
+		{
+			NpcPractice p = npc.PropertyMgr.Practice;
+			p.AddPractice(p.CurStage.Value);
+			npc.Needs.AddNeedValue(g_emNeedType.MindState, 100);
+			Assert.True(p.TryBrokenNeck(1));
+			npc.AddLing(npc.MaxLing);
+			Game.Click("Wnd_Message/n27");
+		}
+
 		// The pointer rests over the cell a frame, then clicks.
 		private static void ClickMap(int key)
 		{
@@ -120,6 +131,42 @@ namespace XiaWorld.Tests
 			Assert.Equal(0, p.NeckTryCount);
 			Assert.Equal(lingmax + neck.AddLingMax, npc.GetProperty("NpcLingMaxValue"));
 			Assert.False(Wnd_BrokenNeck.Instance.isShowing);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void TalismanIsPaintedOnSpellPaperChosenOnTheMap()
+		{
+			Game.NewGame();
+			Npc npc = Disciple(0);
+			PastFirstNeck(npc);
+			Map map = World.Instance.map;
+			ItemThing paper = ThingMgr.Instance.AddItemThing(map.GetWalkableAround(npc.Key + 3, 2), "Item_SpellPaper", map, 1);
+			// the disciple's "paint a talisman" command, the paper clicked on the map, a few strokes in the painter, done
+			Click("Wnd_GameMain/lisNpcs/0");
+			Assert.Contains("[3]: Button \"画符\"", UITest.Dump());
+			Click("Wnd_GameMain/thinginfo/cmdbnts/3");
+			ClickMap(paper.Key);
+			for (int i = 0; i < 5; i++)
+			{
+				Host.SetMouse(new Vector3(100 + i * 10, 100 + i * 5, 0));
+				Host.Click(0);
+				Host.Frame();
+			}
+			Click("Wnd_FuPatinter/n51");
+			CommandPaintCharm cmd = npc.CheckCommandSingle("PaintCharm") as CommandPaintCharm;
+			Assert.Equal(paper.ID, cmd.ItemId);
+			// he fetches the paper and paints: the paper is used up, the talisman lies beside him, his ling spent
+			float ling = npc.LingV;
+			Assert.True(Run(() => npc.JobEngine.CurJob is JobPaintCharm, 100));
+			Assert.True(Run(() => !(npc.JobEngine.CurJob is JobPaintCharm), 100));
+			ItemThing charm = ThingMgr.Instance.FindThingByID(cmd.CharmItemId) as ItemThing;
+			Assert.Equal(g_emItemLable.Spell, charm.def.Item.Lable);
+			Assert.Equal(npc.GetName(), charm.Author);
+			Assert.True(charm.InWhoseBag <= 0 && charm.IsValid);
+			Assert.False(paper.IsValid);
+			Assert.Equal(ling - 200, npc.LingV, 1f);
+			Assert.Equal(1, SchoolMgr.Instance.GetSchoolData(g_emSchoolData.Fu));
 			Assert.Empty(Host.Exceptions);
 		}
 	}
