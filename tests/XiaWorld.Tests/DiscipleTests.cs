@@ -77,15 +77,22 @@ namespace XiaWorld.Tests
 			Assert.Empty(Host.Exceptions);
 		}
 
-		// Setup: the disciple's practice brought past his first neck (which raises his ling's limit), his ling full.
-		private static void PastFirstNeck(Npc npc)
+		// Setup: the disciple's practice brought up to the stage of that index and past its neck (each neck raises his ling's
+		// limit), his ling full.
+		private static void Rise(Npc npc, int stage)
 		{
 			NpcPractice p = npc.PropertyMgr.Practice;
-			p.AddPractice(p.CurStage.Value);
-			npc.Needs.AddNeedValue(g_emNeedType.MindState, 100);
-			Assert.True(p.TryBrokenNeck(1));
+			while (true)
+			{
+				p.AddPractice(p.CurStage.Value);
+				npc.Needs.AddNeedValue(g_emNeedType.MindState, 100);
+				Assert.True(p.TryBrokenNeck(1));
+				Game.Click("Wnd_Message/n27");
+				if (p.Gong.Stages.IndexOf(p.CurStage) >= stage)
+					break;
+				p.AddPractice(p.CurStage.Value);
+			}
 			npc.AddLing(npc.MaxLing);
-			Game.Click("Wnd_Message/n27");
 		}
 
 		// The pointer rests over the cell a frame, then clicks.
@@ -139,7 +146,7 @@ namespace XiaWorld.Tests
 		{
 			Game.NewGame();
 			Npc npc = Disciple(0);
-			PastFirstNeck(npc);
+			Rise(npc, 0);
 			Map map = World.Instance.map;
 			ItemThing paper = ThingMgr.Instance.AddItemThing(map.GetWalkableAround(npc.Key + 3, 2), "Item_SpellPaper", map, 1);
 			// the disciple's "paint a talisman" command, the paper clicked on the map, a few strokes in the painter, done
@@ -167,6 +174,44 @@ namespace XiaWorld.Tests
 			Assert.False(paper.IsValid);
 			Assert.Equal(ling - 200, npc.LingV, 1f);
 			Assert.Equal(1, SchoolMgr.Instance.GetSchoolData(g_emSchoolData.Fu));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void MasterTakesAnApprenticeAndTeachesHimAnEsoterica()
+		{
+			Game.NewGame();
+			Npc master = Disciple(0);
+			Npc him = Disciple(1);
+			// a master needs the golden core (the third stage)
+			Rise(master, 2);
+			// the pupil's "take a master" command lists the disciples who can be one; the master receives him
+			Click("Wnd_GameMain/lisNpcs/1");
+			Click("Wnd_GameMain/thinginfo/cmdbnts/2");
+			Assert.Contains(master.GetName(), Shown("Wnd_SelectNpc", "[0]"));
+			Click("Wnd_SelectNpc/n25/0");
+			Click("Wnd_SelectNpc/n27");
+			Assert.Equal(master.ID, him.PropertyMgr.Practice.MasterID);
+			Assert.True(Run(() => master.PropertyMgr.Practice.ApprenticeList != null && master.PropertyMgr.Practice.ApprenticeList.Contains(him.ID), 600));
+			// the master has learnt an esoterica from a book; the pupil has the insight that half of it takes
+			EsotericaData eso = EsotericaMgr.Instance.RandomEsoterica(1);
+			master.PropertyMgr.Practice.AddEsotericaList(eso.Name);
+			NpcPractice p = him.PropertyMgr.Practice;
+			float half = p.GetTreeExpNeed(eso.Difficulty) / 2;
+			p.AddTreeExp(half, true);
+			// the master's "teach" command, the pupil clicked on the map, the esoterica chosen: he walks to him and teaches it
+			Click("Wnd_GameMain/lisNpcs/0");
+			Assert.Contains("[5]: Button \"传授\"", UITest.Dump());
+			Click("Wnd_GameMain/thinginfo/cmdbnts/5");
+			ClickMap(him.Key);
+			Assert.Contains(eso.DisplayName, Shown("Wnd_SelectCommon", "[0]"));
+			Click("Wnd_SelectCommon/n25/0");
+			Click("Wnd_SelectCommon/n27");
+			Click("Wnd_Message/n27");
+			Assert.True(Run(() => master.JobEngine.CurJob is JobTeachHim, 900));
+			Assert.True(Run(() => p.EsotericaList != null && p.EsotericaList.Contains(eso.Name), 400));
+			Assert.True(p.TreeExp < half);
+			Assert.Null(master.CheckCommandSingle("TeachHim"));
 			Assert.Empty(Host.Exceptions);
 		}
 	}
