@@ -214,5 +214,24 @@ namespace XiaWorld.Tests
 			Assert.Null(master.CheckCommandSingle("TeachHim"));
 			Assert.Empty(Host.Exceptions);
 		}
+
+		[Fact]
+		public void DemonMindRisingBringsADemonFitThatPasses()
+		{
+			Game.NewGame();
+			Npc npc = Disciple(0);
+			// his demon mind leaps (as a bad mood drives it up): he falls into a fit
+			npc.Needs.AddNeedValue(g_emNeedType.Demons, 50);
+			Assert.NotNull(npc.CheckCommandSingle("IamDemon"));
+			Assert.True(Run(() => npc.JobEngine.CurJob != null && npc.JobEngine.CurJob.GetType().Name.StartsWith("JobDemon"), 20));
+			Assert.True(npc.CheckHealthState(g_emNpcHealthState.Demon));
+			// the sect's list shows him in it
+			Assert.Contains("\"" + npc.JobEngine.CurJob.jobdef.DisplayName + "\"", Shown("Wnd_GameMain", "n11"));
+			// the fit passes: he is himself again, and a while passes before the next
+			Assert.True(Run(() => npc.CheckCommandSingle("IamDemon") == null, 400, 5f));
+			Assert.False(npc.CheckHealthState(g_emNpcHealthState.Demon));
+			Assert.NotNull(npc.PropertyMgr.FindModifier("SysDemonColdDown"));
+			Assert.Empty(Host.Exceptions);
+		}
 	}
 }
