@@ -233,5 +233,32 @@ namespace XiaWorld.Tests
 			Assert.NotNull(npc.PropertyMgr.FindModifier("SysDemonColdDown"));
 			Assert.Empty(Host.Exceptions);
 		}
+
+		[Fact]
+		public void AbsorbLingMagicIsCarriedOutAtThePlaceClicked()
+		{
+			Game.NewGame();
+			Npc npc = Disciple(0);
+			NpcPractice p = npc.PropertyMgr.Practice;
+			// he knows the magic, his ling is spent, and a place nearby is rich in ling
+			p.AddMagic("Magic_AbsorbLing");
+			npc.AddLing(-npc.LingV);
+			Map map = World.Instance.map;
+			int key = map.GetWalkableAround(npc.Key + 3, 2);
+			map.Ling.AddLing(key, 500);
+			// the magic's button in his panel, then the place on the map
+			Click("Wnd_GameMain/lisNpcs/0");
+			Assert.Contains("[0]: Button \"" + PracticeMgr.Instance.GetMagicDef("Magic_AbsorbLing").DisplayName + "\"", UITest.Dump());
+			Click("Wnd_GameMain/thinginfo/magicbnts/0");
+			ClickMap(key);
+			Assert.Equal("Magic_AbsorbLing", npc.CheckCommandSingle("AbsorbLing").WorkParam3);
+			// he sits there and draws the ling into himself until he is full
+			Assert.True(Run(() => npc.JobEngine.CurJob is JobAbsorbLing, 100));
+			Assert.True(Run(() => !(npc.JobEngine.CurJob is JobAbsorbLing), 200));
+			Assert.Equal(key, npc.Key);
+			Assert.Equal(npc.MaxLing, npc.LingV);
+			Assert.Null(npc.CheckCommandSingle("AbsorbLing"));
+			Assert.Empty(Host.Exceptions);
+		}
 	}
 }

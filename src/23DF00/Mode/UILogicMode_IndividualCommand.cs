@@ -75,7 +75,7 @@ namespace XiaWorld
 
             //AbsorbLing
             if (Type >= g_emIndividualCommandType.AbsorbLing
-                && Type <= g_emIndividualCommandType.EatItem)
+                && Type < g_emIndividualCommandType._MAGIC_END)
             {
                 szParam = (string)objs[2];
                 if (objs.Length > 3)
