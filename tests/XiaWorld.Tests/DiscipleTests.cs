@@ -2,19 +2,11 @@ using System.Linq;
 using FairyGUI;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace XiaWorld.Tests
 {
 	public class DiscipleTests
 	{
-		private readonly ITestOutputHelper output;
-
-		public DiscipleTests(ITestOutputHelper output)
-		{
-			this.output = output;
-		}
-
 		// A worker taken into the inner sect as setup, with the sect's gong (the promotion through the UI is PracticeTests').
 		private static Npc Disciple(int index)
 		{
@@ -52,31 +44,6 @@ namespace XiaWorld.Tests
 			return lines.First(l => l.TrimStart().StartsWith(child + ":"));
 		}
 
-		[Fact]
-		public void SectIsFoundedOnceItHasAnInnerDisciple()
-		{
-			Game.NewGame();
-			// with no inner disciple the create button is greyed
-			Click("Wnd_GameMain/MainMenu/School");
-			Assert.Contains("grayed", Shown("Wnd_School", "create"));
-			Click("Wnd_School/frame/n5");
-			Disciple(0);
-			// with one, the player names the sect, picks its suffix and founds it
-			Click("Wnd_GameMain/MainMenu/School");
-			Assert.DoesNotContain("grayed", Shown("Wnd_School", "create"));
-			Click("Wnd_School/create");
-			Game.Type("Wnd_Message/input/title", "青云");
-			Click("Wnd_Message/SuffixBnt");
-			Click("Wnd_SelectCommon/n25/0");
-			Click("Wnd_SelectCommon/n27");
-			Click("Wnd_Message/n27");
-			Assert.True(SchoolMgr.Instance.Created);
-			Assert.Equal(g_emSchoolLevel.Zhai, SchoolMgr.Instance.Level);
-			Assert.Equal("青云派", SchoolMgr.Instance.Name);
-			Assert.Contains("\"青云派\"", Shown("Wnd_School", "frame"));
-			Assert.Empty(Host.Exceptions);
-		}
-
 		// Setup: the disciple's practice brought up to the stage of that index and past its neck (each neck raises his ling's
 		// limit), his ling full.
 		private static void Rise(Npc npc, int stage)
@@ -110,6 +77,31 @@ namespace XiaWorld.Tests
 		{
 			Click("Wnd_GameMain/lisNpcs/" + index);
 			Click("Wnd_GameMain/thinginfo/NpcInfoBnts/Parctice");
+		}
+
+		[Fact]
+		public void SectIsFoundedOnceItHasAnInnerDisciple()
+		{
+			Game.NewGame();
+			// with no inner disciple the create button is greyed
+			Click("Wnd_GameMain/MainMenu/School");
+			Assert.Contains("grayed", Shown("Wnd_School", "create"));
+			Click("Wnd_School/frame/n5");
+			Disciple(0);
+			// with one, the player names the sect, picks its suffix and founds it
+			Click("Wnd_GameMain/MainMenu/School");
+			Assert.DoesNotContain("grayed", Shown("Wnd_School", "create"));
+			Click("Wnd_School/create");
+			Game.Type("Wnd_Message/input/title", "青云");
+			Click("Wnd_Message/SuffixBnt");
+			Click("Wnd_SelectCommon/n25/0");
+			Click("Wnd_SelectCommon/n27");
+			Click("Wnd_Message/n27");
+			Assert.True(SchoolMgr.Instance.Created);
+			Assert.Equal(g_emSchoolLevel.Zhai, SchoolMgr.Instance.Level);
+			Assert.Equal("青云派", SchoolMgr.Instance.Name);
+			Assert.Contains("\"青云派\"", Shown("Wnd_School", "frame"));
+			Assert.Empty(Host.Exceptions);
 		}
 
 		[Fact]
