@@ -47,20 +47,25 @@ namespace XiaWorld
             }
         }
 
+        //进入当前状态(已进入的不再进入)
+        public void Enter()
+        {
+            KStateQUnit unit = CurState;
+            if (unit == null || unit.Entered)
+                return;
+            unit.Entered = true;
+            unit.Left = false;
+            unit.IsFinished = false;
+            unit.keeptime = 0;
+            if (unit.EnterState != null) unit.EnterState(unit);
+        }
+
         public void Step(float dt)
         {
+            Enter();
             KStateQUnit unit = CurState;
             if (unit == null)
                 return;
-
-            if (!unit.Entered)
-            {
-                unit.Entered = true;
-                unit.Left = false;
-                unit.IsFinished = false;
-                unit.keeptime = 0;
-                if (unit.EnterState != null) unit.EnterState(unit);
-            }
 
             if (!unit.IsFinished)
             {

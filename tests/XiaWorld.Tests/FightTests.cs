@@ -68,13 +68,14 @@ namespace XiaWorld.Tests
 			Assert.Equal(ling - 20f, enemy.LingV, 1);
 			Assert.Empty(disciple.PropertyMgr.BodyData.DamageParts);
 			Assert.True(Game.RunUntil(() => disciple.PropertyMgr.BodyData.DamageParts.SelectMany(p => p.Damages).Any(d => d.From != null && d.From.Contains("金弹术")), 20));
-			// cooling down (60 s): it fights on without a second cast
-			Assert.False(Game.RunUntil(() => enemy.LingV < ling - 20f - 0.1f, 20));
+			// cooling down (60 s): it fights on without a second cast (the struck disciple strikes back at its ling shield)
+			float cast = enemy.FightBody.Skills["Skill_JinBullet"];
+			Assert.False(Game.RunUntil(() => enemy.FightBody.Skills["Skill_JinBullet"] != cast, 20));
 			Assert.Empty(Host.Exceptions);
 		}
 
 		[Fact]
-		public void ADiscipleWhoDiesInAFightLeavesHisBodyAndBothSidesStopFighting()
+		public void ADiscipleWhoDiesInAFightLeavesHisBodyAndTheEnemyLeavesHim()
 		{
 			Game.NewGame();
 			Map map = World.Instance.map;
@@ -90,10 +91,10 @@ namespace XiaWorld.Tests
 			Assert.True(disciple.IsDeath);
 			Assert.False(disciple.FightBody.IsFighting);
 			Assert.DoesNotContain(disciple, map.Things.GetPlayerActiveNpcs());
-			// the body stays where he fell; the enemy has nobody left to fight and stops
+			// the body stays where he fell; the enemy leaves him (a raider, it goes for the next of the sect)
 			Assert.True(disciple.IsValid && disciple.AtG);
 			Assert.Equal(pos, disciple.Pos);
-			Assert.True(Game.RunUntil(() => !enemy.FightBody.IsFighting && !enemy.JobEngine.IsInJob("JobFight"), 10));
+			Assert.True(Game.RunUntil(() => enemy.FightBody.Target != disciple, 10));
 			Assert.Empty(Host.Exceptions);
 		}
 

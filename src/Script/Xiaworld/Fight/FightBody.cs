@@ -284,6 +284,11 @@ namespace XiaWorld.Fight
             {
                 SetTarget(from);
             }
+            //挨打的还手(逃跑中的不还手)
+            if (RunAway <= 0f && !IsFighting && Npc != null)
+            {
+                Npc.FightWith(from);
+            }
         }
 
         public void OnPickUp()
@@ -369,6 +374,11 @@ namespace XiaWorld.Fight
                     {
                         InterruptFight();
                     }
+                    //闲着的进攻者找到了就打上去
+                    else if (target != null && !IsFighting && Npc != null)
+                    {
+                        Npc.FightWith(target);
+                    }
                 }
                 else if (!seek && IsFighting)
                 {
@@ -453,11 +463,11 @@ namespace XiaWorld.Fight
             }
         }
 
-        //警戒范围内最近的敌人
+        //警戒范围内最近的敌人(进攻者打上门来,找整张地图)
         private Thing FindEnemy()
         {
             Thing best = null;
-            float bestdis = WarningRange;
+            float bestdis = IsAttacker ? float.MaxValue : WarningRange;
             Vector3 pos = BindThing.ViewPos;
             for (g_emFightCamp camp = g_emFightCamp.Player; camp <= g_emFightCamp.Enemy; camp++)
             {
@@ -465,7 +475,7 @@ namespace XiaWorld.Fight
                 {
                     continue;
                 }
-                foreach (var body in FightMgr.Instance.GetFightBodyByRadius(camp, pos, WarningRange))
+                foreach (var body in FightMgr.Instance.GetFightBodyByRadius(camp, pos, bestdis))
                 {
                     if (!body.FB_IsVaild(Npc))
                     {
@@ -520,6 +530,11 @@ namespace XiaWorld.Fight
         {
             Thing t = BindThing;
             if (t == null || !t.IsValid || !t.AtG || t.IsDeath)
+            {
+                return false;
+            }
+            //倒地的不再是对手,要击杀由JobKill去做
+            if (Npc != null && Npc.HealthState != g_emNpcHealthState.Normal && Npc.HealthState != g_emNpcHealthState.Demon)
             {
                 return false;
             }

@@ -1169,6 +1169,7 @@ namespace XiaWorld
                 if (npc != null)
                 {
                     npc.EnemyType = i == 0 ? g_emEnemyType.Attacker : g_emEnemyType.Joiner;
+                    npc.FightBody.IsAttacker = true;
                     added++;
                 }
             }

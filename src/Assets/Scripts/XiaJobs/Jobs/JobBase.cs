@@ -158,6 +158,9 @@ namespace XiaWorld
 
         public void SetParentJob(JobBase parent)
         {
+            //还没走第一步的父工作先进入(排好要做的几步),子工作做完回来时要有当前的一步
+            if (parent != null)
+                parent.state.Enter();
             ParentJobID = parent != null ? parent.ID : 0;
             ToilBase toil = parent != null ? parent.GetCurToil() : null;
             ParentAni = toil != null ? toil.ToilAnimation : null;

@@ -32,9 +32,22 @@ namespace XiaWorld
             body.IsFighting = true;
         }
 
+        //第一步：开始时就排好,目标是给定的那个
         protected override List<ToilBase> GetToilList()
         {
-            return new List<ToilBase>();
+            return NextToils(TargetID > 0 ? ThingMgr.Instance.FindThingByID(TargetID) : Worker.FightBody.Target);
+        }
+
+        //远了就追，近了就站着打(后面垫一步等待,免得这一步做完工作就结束)
+        private List<ToilBase> NextToils(Thing target)
+        {
+            List<ToilBase> toils = new List<ToilBase>();
+            if (target != null && Vector3.Distance(Worker.ViewPos, target.ViewPos) > FightBody.MELEE_RANGE && Worker.FightBody.RunAway <= 0f)
+                toils.Add(ToilGoto.GotoThing(target, g_emPathEndMode.Touch));
+            else
+                toils.Add(new ToilIdle(0.5f, false, TFMgr.Get("战斗中")));
+            toils.Add(new ToilIdle(0.5f, false, TFMgr.Get("战斗中")));
+            return toils;
         }
 
         protected override void OnStepJob(float dt, KStateQUnit unit)
@@ -49,14 +62,10 @@ namespace XiaWorld
             if (GetCurToil() != null && curTolisIndex == 0)
                 return;
 
-            //上一步做完了：远了就追，近了就站着打(后面垫一步等待,免得这一步做完工作就结束)
+            //上一步做完了：排下一步
             m_lisToils.Clear();
             curTolisIndex = 0;
-            if (Vector3.Distance(Worker.ViewPos, target.ViewPos) > FightBody.MELEE_RANGE && body.RunAway <= 0f)
-                AddToil(ToilGoto.GotoThing(target, g_emPathEndMode.Touch));
-            else
-                AddToil(new ToilIdle(0.5f, false, TFMgr.Get("战斗中")));
-            AddToil(new ToilIdle(0.5f, false, TFMgr.Get("战斗中")));
+            NextToils(target).ForEach(AddToil);
         }
 
         protected override void OnLeaveJob(KStateQUnit unit)
