@@ -88,6 +88,8 @@ public class GameWatch : MonoBehaviour
         TFMgr.Instance.Init();
         Achievement = new AchievementMgr();
         Achievement.Init();
+        //玩家在系统设置里定的音乐音量
+        MusicVolume = PlayerPrefs.GetFloat("MusicVolume", 1f);
     }
 
     void Start()
