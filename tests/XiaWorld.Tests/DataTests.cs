@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using FairyGUI;
+using UnityEngine;
+using Xunit;
+
+namespace XiaWorld.Tests
+{
+	// Jobs that run on the game's data: buffs, achievements, feng shui, animals and spirits.
+	public class DataTests
+	{
+		// The pointer moves over the cell (the world layer notes the cell under it), then clicks.
+		private static void ClickMap(int key)
+		{
+			int[] p = GridMgr.Inst.Key2P(key);
+			Host.SetMouse(new Vector3(p[0] + 0.5f, p[1] + 0.5f, 0));
+			Host.Frame();
+			Host.Click(0);
+			Host.Frame();
+		}
+
+		private static int ItemCount(string def)
+		{
+			return ThingMgr.Instance.GetThingList(g_emThingType.Item).Where(t => t.IsValid && t.def.Name == def).Sum(t => t.Count);
+		}
+
+		// Hints (the talk panel) come up as windows first open, and stories as things happen; the player reads them through.
+		private static void ReadHints()
+		{
+			Assert.True(Game.RunUntil(() =>
+			{
+				if (Wnd_TalkPanel.Instance.isShowing)
+					UITest.Click("Wnd_TalkPanel/Txt");
+				if (GRoot.inst.GetChildren().Any(w => w is Wnd_StorySelect))
+					UITest.Click("Wnd_StorySelect/selection/0");
+				return !Wnd_TalkPanel.Instance.isShowing && !GRoot.inst.GetChildren().Any(w => w is Wnd_StorySelect);
+			}, 20));
+		}
+
+		private static void ClickCommand(string title)
+		{
+			ReadHints();
+			GList bnts = Wnd_GameMain.Instance.UIInfo.m_thinginfo.m_cmdbnts;
+			Game.Click("Wnd_GameMain/thinginfo/cmdbnts/" + Enumerable.Range(0, bnts.numChildren).Single(i => bnts.GetChildAt(i).text == title));
+		}
+
+		[Fact]
+		public void AnAnimalOfTheMapIsHuntedAndSlaughteredIntoMeat()
+		{
+			Game.NewGame();
+			Map map = World.Instance.map;
+			// the biome puts rabbits on the map as it is made; their own needs run
+			Npc rabbit = ThingMgr.Instance.NpcList.First(n => n.Race.Name == "Rabbit");
+			Assert.NotNull(rabbit.Needs.GetNeed(g_emNeedType.Food));
+			rabbit.SetPostion(map.GetWalkableAround(map.Things.GetPlayerActiveNpcs()[0].Key + 10, 3));
+			int meat = ItemCount("Item_Meat");
+			// the player selects it on the map and clicks its 狩猎 button; a disciple hunts it down and slaughters it
+			ClickMap(rabbit.Key);
+			ClickCommand("狩猎");
+			Assert.NotNull(rabbit.CheckCommandSingle("Hunting", false));
+			Assert.True(Game.RunUntil(() => map.Things.GetPlayerActiveNpcs().Any(n => n.JobEngine.IsInJob("JobHunting")), 200));
+			Assert.True(Game.RunUntil(() => ItemCount("Item_Meat") > meat, 1200));
+			Assert.True(rabbit.IsDeath);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void ASpiritFollowsItsDemonLeaderWhoPatrols()
+		{
+			Game.NewGame();
+			Map map = World.Instance.map;
+			int key = map.Things.GetPlayerActiveNpcs()[0].Key;
+			Npc zhuyao = ThingMgr.Instance.AddNpc("Zhuyao", map.GetWalkableAround(key + 10, 3), map, Fight.g_emFightCamp.None);
+			zhuyao.AddSpecialFlag(g_emNpcSpecailFlag.FLAG_NYFOLLOW, 1);
+			Npc jingguai = ThingMgr.Instance.AddNpc("Jingguai", map.GetWalkableAround(key - 10, 3), map, Fight.g_emFightCamp.None);
+			Assert.True(Game.RunUntil(() => zhuyao.JobEngine.IsInJob("JobFreePatrol") && jingguai.JobEngine.IsInJob("JobFreeFollow"), 20));
+			// the player selects the spirit on the map: its panel says it follows, and it comes to the demon's side
+			ClickMap(jingguai.Key);
+			Assert.Contains("count: Text \"跟随\"", UITest.Dump());
+			Assert.True(Game.RunUntil(() => GridMgr.Inst.sqrDistance(zhuyao.Key, jingguai.Key) <= 9, 100));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void ADiscipleWokenUpShowsTheBuffInHisPanelUntilItEnds()
+		{
+			Game.NewGame();
+			Npc npc = World.Instance.map.Things.GetPlayerActiveNpcs()[0];
+			npc.Needs.AddNeedValue(g_emNeedType.Rest, -npc.Needs.GetNeedValue(g_emNeedType.Rest));
+			Assert.True(Game.RunUntil(() => npc.IsSleeping, 40));
+			// the player selects the sleeper and clicks 叫醒: the buff shows in his panel
+			ClickMap(npc.Key);
+			ClickCommand("叫醒");
+			Assert.NotNull(npc.PropertyMgr.FindModifier("SysCallUp"));
+			GList buffs = Wnd_GameMain.Instance.UIInfo.m_thinginfo.m_buffs;
+			Assert.Contains(Enumerable.Range(0, buffs.numChildren), i => buffs.GetChildAt(i).tooltips.Contains("被叫醒"));
+			// it ends after its duration, and leaves the list
+			Assert.True(Game.RunUntil(() => npc.PropertyMgr.FindModifier("SysCallUp") == null, 40, 10f));
+			Host.Frame();
+			Assert.DoesNotContain(Enumerable.Range(0, buffs.numChildren), i => buffs.GetChildAt(i).tooltips.Contains("被叫醒"));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void TheFengShuiViewTogglesFromItsButtonOnceAFengShuiBuildingIsBuilt()
+		{
+			Game.NewGame();
+			Map map = World.Instance.map;
+			GButton guanxing = Wnd_GameMain.Instance.UIInfo.m_guanxing;
+			GObject legend = Wnd_GameMain.Instance.UIInfo.m_ElementShow;
+			Assert.False(guanxing.visible);
+			Assert.False(legend.visible);
+			BuildingThing fengshui = ThingMgr.Instance.AddBuildingThing(map.GetWalkableAround(map.Things.GetPlayerActiveNpcs()[0].Key + 8, 2), "FengShui", map);
+			fengshui.BuildFinish(false);
+			Assert.True(Game.RunUntil(() => guanxing.visible, 20));
+			ReadHints();
+			// the player opens the view from its button: the element legend shows; a second click closes it
+			Game.Click("Wnd_GameMain/guanxing");
+			Assert.True(Wnd_GameMain.Instance.openFengshui);
+			Assert.True(legend.visible);
+			Game.Click("Wnd_GameMain/guanxing");
+			Assert.False(Wnd_GameMain.Instance.openFengshui);
+			Assert.False(legend.visible);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void AWorkerTakenAsDiscipleInAHardCoreGameUnlocksAnAchievementCountedInItsWindow()
+		{
+			Game.NewGame(mode: g_emGameMode.HardCore);
+			Npc npc = World.Instance.map.Things.GetPlayerActiveNpcs()[0];
+			npc.PropertyMgr.Practice.AddZhuJi(25000);
+			Assert.False(GameWatch.Instance.Achievement.IsUnLockAchievement(2000));
+			// the player takes the worker into the inner sect with the sect's gong (the practice tab, "become disciple")
+			Game.Click("Wnd_GameMain/lisNpcs/0");
+			ReadHints();
+			Game.Click("Wnd_GameMain/thinginfo/NpcInfoBnts/Parctice");
+			ReadHints();
+			Game.Click("Wnd_NpcInfo/Practice/n149");
+			Game.Click("Wnd_SelectGongs2/list/0/n0");
+			Game.Click("Wnd_SelectGongs2/list/0/n39");
+			Game.Click("Wnd_Message/n30");
+			// it unlocks 初入仙途, shown at once
+			Assert.True(Game.RunUntil(() => GRoot.inst.GetChildren().Any(w => w is Wnd_AchievementShow), 400));
+			Window shown = GRoot.inst.GetChildren().OfType<Wnd_AchievementShow>().Single();
+			Assert.Equal("初入仙途", shown.contentPane.GetChild("title").text);
+			Assert.True(GameWatch.Instance.Achievement.IsUnLockAchievement(2000));
+			// the system menu's 数据与成就 counts it
+			ReadHints();
+			Game.Click("Wnd_GameMain/MainMenu/System");
+			Game.Click("PopupMenu/list/数据与成就");
+			Assert.Contains("成就 (1/18)", UITest.Dump());
+			Assert.Empty(Host.Exceptions);
+		}
+	}
+}
