@@ -171,11 +171,11 @@ namespace XiaWorld.Tests
 			Host.Frame();
 		}
 
-		// An area chosen as the Areas menu's list does it (Wnd_GameMain.__clickSelectList: CMDType "Area").
+		// An area chosen in the main menu's Areas list (Wnd_GameMain.__clickSelectList: CMDType "Area").
 		private static void ChooseArea(g_emUICommandType type)
 		{
-			UIMainMenuListDef_Data data = UILogicMgr.Instance.MainMenuListDatas["Areas"]["Main"].Find(d => d.ObjName == type.ToString());
-			UILogicMgr.Instance.ChangeMode(g_emUILogicMode.Area, data, false, type);
+			Game.Click("Wnd_GameMain/MainMenu/Areas");
+			Game.Click("Wnd_GameMain/MainList/List/" + UILogicMgr.Instance.MainMenuListDatas["Areas"]["Main"].FindIndex(d => d.ObjName == type.ToString()));
 			CloseHelp();
 		}
 
