@@ -1,0 +1,206 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using FairyGUI;
+using UnityEngine;
+using Xunit;
+
+namespace XiaWorld.Tests
+{
+	// The player's orders: the Areas menu, the command bar and its Ctrl keys (UILogicMode_Global), each carried out by the
+	// disciples to its result in the world.
+	public class OrderTests
+	{
+		private static List<Npc> Workers()
+		{
+			return World.Instance.map.Things.GetPlayerActiveNpcs();
+		}
+
+		private static int ItemCount(string def)
+		{
+			return ThingMgr.Instance.GetThingList(g_emThingType.Item).Where(t => t.IsValid && t.def.Name == def).Sum(t => t.Count);
+		}
+
+		// The nearest plant of that kind the first worker can see and reach.
+		private static PlantThing Nearest(string def)
+		{
+			Map map = World.Instance.map;
+			Npc npc = Workers()[0];
+			return ThingMgr.Instance.GetThingList(g_emThingType.Plant).OfType<PlantThing>()
+				.Where(p => p.IsValid && p.def.Name == def && !map.IsInDark(p.Key) && map.CheckPath(npc, p.Key) != 0)
+				.OrderBy(p => GridMgr.Inst.sqrDistance(p.Key, npc.Key)).First();
+		}
+
+		// A free walkable cell a few steps from the first worker, with nothing on it.
+		private static int FreeCellNear(int dx)
+		{
+			Map map = World.Instance.map;
+			Npc npc = Workers()[0];
+			int[] p = GridMgr.Inst.Key2P(npc.Key);
+			for (int r = 0; r < 20; r++)
+			{
+				int key = GridMgr.Inst.P2Key(p[0] + dx + r, p[1]);
+				List<Thing> things = map.Things.GetThingsAtGrid(key);
+				if (map.CheckGridWalkAble(key) && (things == null || things.Count == 0) && map.CheckPath(npc, key) != 0 && !map.IsInDark(key))
+					return key;
+			}
+			Assert.Fail("no free cell");
+			return 0;
+		}
+
+		// A mode's first use shows its mini help (a modal talk panel that holds the game): the player clicks it away.
+		private static void CloseHelp()
+		{
+			Assert.True(Game.RunUntil(() =>
+			{
+				if (Wnd_TalkPanel.Instance.isShowing)
+					Game.Click("Wnd_TalkPanel/Txt");
+				return !GRoot.inst.hasModalWindow && MainManager.Instance.Runing;
+			}, 20));
+		}
+
+		// Ctrl and the key pressed together, as UILogicMode_Global reads them.
+		private static void CtrlKey(KeyCode key)
+		{
+			Host.PressKey(KeyCode.LeftControl);
+			Host.PressKey(key);
+			Host.Frame();
+			CloseHelp();
+			Assert.Equal(g_emUILogicMode.Command, UILogicMgr.Instance.Mode);
+		}
+
+		// The command bar's icon of that command (Commands in MainList.xml, in order).
+		private static void ChooseCommand(string name)
+		{
+			Game.Click("Wnd_GameMain/cmds/" + UILogicMgr.Instance.MainMenuListDatas["Commands"]["Main"].FindIndex(d => d.ObjName == name));
+			CloseHelp();
+			Assert.Equal(g_emUILogicMode.Command, UILogicMgr.Instance.Mode);
+		}
+
+		// The pointer moves over the cell (the world layer notes the cell under it), then clicks.
+		private static void ClickMap(int key)
+		{
+			int[] p = GridMgr.Inst.Key2P(key);
+			Host.SetMouse(new Vector3(p[0] + 0.5f, p[1] + 0.5f, 0));
+			Host.Frame();
+			Host.Click(0);
+			Host.Frame();
+		}
+
+		[Fact]
+		public void HarvestOrderedWithCtrlGOnARipeBushYieldsItsProduce()
+		{
+			Game.NewGame();
+			PlantThing bush = Nearest("Plant_Berry");
+			bush.GrowProgress = 100;
+			bush.HarvestProgress = 100;
+			int cabbage = ItemCount("Item_Cabbage");
+			CtrlKey(KeyCode.G);
+			ClickMap(bush.Key);
+			Command cmd = bush.CheckCommandSingle("Harvest", true);
+			Assert.NotNull(cmd);
+			Assert.True(Game.RunUntil(() => !cmd.IsValid(), 600));
+			Assert.False(bush.IsValid);
+			Assert.Equal(cabbage + 4, ItemCount("Item_Cabbage"));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void CutoffOrderedWithCtrlEClearsABush()
+		{
+			Game.NewGame();
+			PlantThing bush = Nearest("Plant_Berry");
+			CtrlKey(KeyCode.E);
+			ClickMap(bush.Key);
+			Command cmd = bush.CheckCommandSingle("Cutoff", true);
+			Assert.NotNull(cmd);
+			Assert.True(Game.RunUntil(() => !bush.IsValid, 600));
+			Assert.Null(World.Instance.map.Things.GetThingAtGrid(bush.Key, g_emThingType.Plant));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void MeltingOrderedWithCtrlYOnAPileIsMeltedByADisciple()
+		{
+			Game.NewGame();
+			Npc npc = Workers()[0];
+			npc.ChangeRank(g_emNpcRank.Disciple);
+			int key = FreeCellNear(2);
+			ItemThing pile = World.Instance.map.DropItems("Item_Wood", null, 5, key)[0];
+			Host.Frame();
+			CtrlKey(KeyCode.Y);
+			ClickMap(pile.Key);
+			Command cmd = pile.CheckCommandSingle("Melting", true);
+			Assert.NotNull(cmd);
+			Assert.True(Game.RunUntil(() => !pile.IsValid, 600));
+			Assert.False(cmd.IsValid());
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void ExploreOrderedWithCtrlFSendsAWorkerIntoTheDark()
+		{
+			Game.NewGame();
+			Map map = World.Instance.map;
+			Npc npc = Workers()[0];
+			int key = Enumerable.Range(1, 30).Select(r => GridMgr.Inst.P2Key(GridMgr.Inst.Key2P(npc.Key)[0] + r, GridMgr.Inst.Key2P(npc.Key)[1]))
+				.First(k => map.IsInDark(k) && map.CheckGridWalkAble(k));
+			CtrlKey(KeyCode.F);
+			ClickMap(key);
+			Assert.True(Game.RunUntil(() => Workers().Any(n => n.JobEngine.CurJob is JobExplore), 100));
+			JobBase job = Workers().First(n => n.JobEngine.CurJob is JobExplore).JobEngine.CurJob;
+			Assert.True(Game.RunUntil(() => job.IsFinished, 600));
+			Assert.True(job.Did);
+			Assert.False(map.IsInDark(key));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void PutOutFireClickedOnABurningTreeQuenchesIt()
+		{
+			Game.NewGame();
+			Map map = World.Instance.map;
+			PlantThing tree = Nearest("Plant_Tree");
+			map.Spread.AddFireAtKey(tree.Key, 1, true);
+			ChooseCommand("OutFire");
+			ClickMap(tree.Key);
+			Assert.True(Game.RunUntil(() => Workers().Any(n => n.JobEngine.CurJob is JobOutFire), 100));
+			Assert.True(Game.RunUntil(() => map.Spread.GetSpreadPower(tree.Key, g_emSpreadKind.Fire) == 0, 600));
+			Assert.True(tree.IsValid);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void RemoveFloorOrderedWithCtrlUBaresTheGround()
+		{
+			Game.NewGame();
+			Map map = World.Instance.map;
+			int key = FreeCellNear(2);
+			TerrainDef ground = map.Terrain.GetTerrain(key);
+			map.Terrain.SetTerrain(key, "WoodFloor", true);
+			Assert.True(map.Terrain.GetTerrain(key).IsFloor > 0);
+			CtrlKey(KeyCode.U);
+			ClickMap(key);
+			Assert.True(Game.RunUntil(() => map.Terrain.GetTerrain(key) == ground, 600));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void RemoveStorageAreaChosenInTheAreasMenuTakesTheCellOut()
+		{
+			Game.NewGame();
+			int key = FreeCellNear(2);
+			AreaBase area = AreaMgr.Instance.CreateArea("Storage", key, World.Instance.map);
+			area.AddGrid(key);
+			area.AddGrid(GridMgr.Inst.GetGrid(key, g_emGridDir.Up, false));
+			Game.Click("Wnd_GameMain/MainMenu/Areas");
+			Game.Click("Wnd_GameMain/MainList/List/" + UILogicMgr.Instance.MainMenuListDatas["Areas"]["Main"].FindIndex(d => d.ObjName == "RemoveStorageArea"));
+			CloseHelp();
+			Assert.Equal(g_emUILogicMode.Command, UILogicMgr.Instance.Mode);
+			ClickMap(key);
+			Assert.Null(AreaMgr.Instance.CheckArea(key, "Storage"));
+			Assert.Single(area.m_lisGrids);
+			Assert.Empty(Host.Exceptions);
+		}
+	}
+}
