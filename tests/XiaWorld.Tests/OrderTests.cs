@@ -202,5 +202,59 @@ namespace XiaWorld.Tests
 			Assert.Single(area.m_lisGrids);
 			Assert.Empty(Host.Exceptions);
 		}
+
+		// The corner cell of a w x h block of free walkable cells near the worker (nothing on them, reachable, seen).
+		private static int FreeRectNear(int w, int h)
+		{
+			Map map = World.Instance.map;
+			Npc npc = Workers()[0];
+			int[] p = GridMgr.Inst.Key2P(npc.Key);
+			for (int r = 2; r < 30; r++)
+			{
+				foreach (int[] d in new[] { new[] { r, 0 }, new[] { -r, 0 }, new[] { 0, r }, new[] { 0, -r }, new[] { r, r }, new[] { -r, -r } })
+				{
+					int x0 = p[0] + d[0], y0 = p[1] + d[1];
+					bool ok = true;
+					for (int x = x0; x < x0 + w && ok; x++)
+						for (int y = y0; y < y0 + h && ok; y++)
+						{
+							int key = GridMgr.Inst.P2Key(x, y);
+							List<Thing> things = map.Things.GetThingsAtGrid(key);
+							ok = map.CheckGridWalkAble(key) && (things == null || things.Count == 0) && !map.IsInDark(key) && map.CheckPath(npc, key) != 0;
+						}
+					if (ok)
+						return GridMgr.Inst.P2Key(x0, y0);
+				}
+			}
+			Assert.Fail("no free block");
+			return 0;
+		}
+
+		[Fact]
+		public void StorageAreaFilterChangedInItsPanelKeepsOutTheUncheckedItems()
+		{
+			Game.NewGame();
+			Map map = World.Instance.map;
+			List<ItemThing> loose = ThingMgr.Instance.GetThingList(g_emThingType.Item).OfType<ItemThing>().Where(t => t.IsValid && t.AtG && t.CheckCommandSingle("Carry", true) != null).ToList();
+			Assert.Contains(loose, l => l.def.Name == "Item_Rice");
+			int corner = FreeRectNear(3, 3);
+			int[] c = GridMgr.Inst.Key2P(corner);
+			AreaBase area = AreaMgr.Instance.CreateArea("Storage", corner, map);
+			for (int x = 0; x < 3; x++)
+				for (int y = 0; y < 3; y++)
+					area.AddGrid(GridMgr.Inst.P2Key(c[0] + x, c[1] + y));
+			// the player selects the area, opens its filter (仓库筛选), unchecks ingredients (rice) among the consumables and closes it
+			ClickMap(corner);
+			Assert.Same(area, UILogicMode_Select.Instance.CurSelectArea);
+			Game.Click("Wnd_GameMain/thinginfo/cmdbnts/0");
+			Assert.True(Wnd_StorageArea.Instance.isShowing);
+			Game.Click("Wnd_StorageArea/n25/3/n17/2");
+			Game.Click("Wnd_StorageArea/frame/n5");
+			Assert.Contains((int)g_emItemLable.Ingredient, ((AreaStorage)area).ExcludeItemLable);
+			Func<List<Thing>> stored = () => ThingMgr.Instance.GetThingList(g_emThingType.Item).Where(t => t.IsValid && t.AtG && AreaMgr.Instance.CheckArea(t.Key, "Storage") == area).ToList();
+			Assert.True(Game.RunUntil(() => stored().Count > 0, 600));
+			Assert.DoesNotContain(stored(), t => t.def.Name == "Item_Rice");
+			Assert.Empty(Host.Exceptions);
+		}
 	}
 }

@@ -303,8 +303,13 @@ namespace XiaWorld.Tests
 			CloseHelp();
 			AreaPlant area = AreaMgr.Instance.CheckArea(corner, "Plant") as AreaPlant;
 			Assert.NotNull(area);
-			// the crop picked in the area's panel (ThingUIProduceItem: Wnd_SelectThing's answer goes to PlantName)
-			area.PlantName = "Plant_Rice";
+			// the crop picked in the area's panel: a right click back to selection, the area clicked, 种植物, 水稻 (Wnd_SelectThing)
+			Host.Click(1);
+			Host.Frame();
+			ClickMap(corner);
+			Game.Click("Wnd_GameMain/thinginfo/cmdbnts/0");
+			Game.Click("Wnd_SelectThing/things/0");
+			Assert.Equal("Plant_Rice", area.PlantName);
 			Func<PlantThing> crop = () => World.Instance.map.Things.GetThingAtGrid(corner, g_emThingType.Plant) as PlantThing;
 			Assert.True(Game.RunUntil(() => crop() != null && crop().def.Name == "Plant_Rice", 600));
 			PlantThing rice = crop();
