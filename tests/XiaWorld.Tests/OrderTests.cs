@@ -88,19 +88,29 @@ namespace XiaWorld.Tests
 		}
 
 		[Fact]
-		public void HarvestOrderedWithCtrlGOnARipeBushYieldsItsProduce()
+		public void HarvestOrderedWithCtrlGOnARipeBushYieldsItsProduceCarriedToStorage()
 		{
 			Game.NewGame();
 			PlantThing bush = Nearest("Plant_Berry");
 			bush.GrowProgress = 100;
 			bush.HarvestProgress = 100;
 			int cabbage = ItemCount("Item_Cabbage");
+			// the sect's storage, drawn before
+			int corner = FreeRectNear(3, 3);
+			int[] c = GridMgr.Inst.Key2P(corner);
+			AreaBase area = AreaMgr.Instance.CreateArea("Storage", corner, World.Instance.map);
+			for (int x = 0; x < 3; x++)
+				for (int y = 0; y < 3; y++)
+					area.AddGrid(GridMgr.Inst.P2Key(c[0] + x, c[1] + y));
 			CtrlKey(KeyCode.G);
 			ClickMap(bush.Key);
 			Command cmd = bush.CheckCommandSingle("Harvest", true);
 			Assert.NotNull(cmd);
 			Assert.True(Game.RunUntil(() => !cmd.IsValid(), 600));
 			Assert.False(bush.IsValid);
+			Assert.Equal(cabbage + 4, ItemCount("Item_Cabbage"));
+			// the whole pile is carried into the sect's storage
+			Assert.True(Game.RunUntil(() => ThingMgr.Instance.GetThingList(g_emThingType.Item).Any(t => t.IsValid && t.AtG && t.def.Name == "Item_Cabbage" && AreaMgr.Instance.CheckArea(t.Key, "Storage") == area), 600));
 			Assert.Equal(cabbage + 4, ItemCount("Item_Cabbage"));
 			Assert.Empty(Host.Exceptions);
 		}

@@ -77,6 +77,13 @@ namespace XiaWorld
             return list;
         }
 
+        protected override void OnToilBegin(ToilBase toil)
+        {
+            //整堆拿起时物品上的搬运命令随之移除（ItemThing.Split），拿在手上后不再需要它
+            if (toil is ToilPickUp)
+                NeedCMD = false;
+        }
+
         protected override void OnLeaveJob(KStateQUnit unit)
         {
             ItemThing item = Item;
