@@ -48,6 +48,50 @@ namespace XiaWorld.Tests
 			return 0;
 		}
 
+		// The corner cell of a w x h block of free walkable cells near the worker (nothing on them, reachable, seen).
+		private static int FreeRectNear(int w, int h)
+		{
+			Map map = World.Instance.map;
+			Npc npc = Workers()[0];
+			int[] p = GridMgr.Inst.Key2P(npc.Key);
+			for (int r = 2; r < 30; r++)
+			{
+				foreach (int[] d in new[] { new[] { r, 0 }, new[] { -r, 0 }, new[] { 0, r }, new[] { 0, -r }, new[] { r, r }, new[] { -r, -r } })
+				{
+					int x0 = p[0] + d[0], y0 = p[1] + d[1];
+					bool ok = true;
+					for (int x = x0; x < x0 + w && ok; x++)
+						for (int y = y0; y < y0 + h && ok; y++)
+						{
+							int key = GridMgr.Inst.P2Key(x, y);
+							List<Thing> things = map.Things.GetThingsAtGrid(key);
+							ok = map.CheckGridWalkAble(key) && (things == null || things.Count == 0) && !map.IsInDark(key) && map.CheckPath(npc, key) != 0;
+						}
+					if (ok)
+						return GridMgr.Inst.P2Key(x0, y0);
+				}
+			}
+			Assert.Fail("no free block");
+			return 0;
+		}
+
+		// A 3 x 3 storage area the player drew before, near the workers.
+		private static AreaBase StorageArea()
+		{
+			int corner = FreeRectNear(3, 3);
+			int[] c = GridMgr.Inst.Key2P(corner);
+			AreaBase area = AreaMgr.Instance.CreateArea("Storage", corner, World.Instance.map);
+			for (int x = 0; x < 3; x++)
+				for (int y = 0; y < 3; y++)
+					area.AddGrid(GridMgr.Inst.P2Key(c[0] + x, c[1] + y));
+			return area;
+		}
+
+		private static List<Thing> Stored(AreaBase area)
+		{
+			return ThingMgr.Instance.GetThingList(g_emThingType.Item).Where(t => t.IsValid && t.AtG && AreaMgr.Instance.CheckArea(t.Key, "Storage") == area).ToList();
+		}
+
 		// A mode's first use shows its mini help (a modal talk panel that holds the game): the player clicks it away.
 		private static void CloseHelp()
 		{
@@ -95,13 +139,7 @@ namespace XiaWorld.Tests
 			bush.GrowProgress = 100;
 			bush.HarvestProgress = 100;
 			int cabbage = ItemCount("Item_Cabbage");
-			// the sect's storage, drawn before
-			int corner = FreeRectNear(3, 3);
-			int[] c = GridMgr.Inst.Key2P(corner);
-			AreaBase area = AreaMgr.Instance.CreateArea("Storage", corner, World.Instance.map);
-			for (int x = 0; x < 3; x++)
-				for (int y = 0; y < 3; y++)
-					area.AddGrid(GridMgr.Inst.P2Key(c[0] + x, c[1] + y));
+			AreaBase area = StorageArea();
 			CtrlKey(KeyCode.G);
 			ClickMap(bush.Key);
 			Command cmd = bush.CheckCommandSingle("Harvest", true);
@@ -110,7 +148,7 @@ namespace XiaWorld.Tests
 			Assert.False(bush.IsValid);
 			Assert.Equal(cabbage + 4, ItemCount("Item_Cabbage"));
 			// the whole pile is carried into the sect's storage
-			Assert.True(Game.RunUntil(() => ThingMgr.Instance.GetThingList(g_emThingType.Item).Any(t => t.IsValid && t.AtG && t.def.Name == "Item_Cabbage" && AreaMgr.Instance.CheckArea(t.Key, "Storage") == area), 600));
+			Assert.True(Game.RunUntil(() => Stored(area).Any(t => t.def.Name == "Item_Cabbage"), 600));
 			Assert.Equal(cabbage + 4, ItemCount("Item_Cabbage"));
 			Assert.Empty(Host.Exceptions);
 		}
@@ -172,6 +210,7 @@ namespace XiaWorld.Tests
 			Map map = World.Instance.map;
 			PlantThing tree = Nearest("Plant_Tree");
 			map.Spread.AddFireAtKey(tree.Key, 1, true);
+			Assert.Contains("\"灭火\"", UITest.Dump());
 			ChooseCommand("OutFire");
 			ClickMap(tree.Key);
 			Assert.True(Game.RunUntil(() => Workers().Any(n => n.JobEngine.CurJob is JobOutFire), 100));
@@ -204,7 +243,9 @@ namespace XiaWorld.Tests
 			area.AddGrid(key);
 			area.AddGrid(GridMgr.Inst.GetGrid(key, g_emGridDir.Up, false));
 			Game.Click("Wnd_GameMain/MainMenu/Areas");
-			Game.Click("Wnd_GameMain/MainList/List/" + UILogicMgr.Instance.MainMenuListDatas["Areas"]["Main"].FindIndex(d => d.ObjName == "RemoveStorageArea"));
+			int index = UILogicMgr.Instance.MainMenuListDatas["Areas"]["Main"].FindIndex(d => d.ObjName == "RemoveStorageArea");
+			Assert.Equal("取消仓库区", Wnd_GameMain.Instance.UIInfo.m_MainList.m_List.GetChildAt(index).asButton.title);
+			Game.Click("Wnd_GameMain/MainList/List/" + index);
 			CloseHelp();
 			Assert.Equal(g_emUILogicMode.Command, UILogicMgr.Instance.Mode);
 			ClickMap(key);
@@ -213,57 +254,24 @@ namespace XiaWorld.Tests
 			Assert.Empty(Host.Exceptions);
 		}
 
-		// The corner cell of a w x h block of free walkable cells near the worker (nothing on them, reachable, seen).
-		private static int FreeRectNear(int w, int h)
-		{
-			Map map = World.Instance.map;
-			Npc npc = Workers()[0];
-			int[] p = GridMgr.Inst.Key2P(npc.Key);
-			for (int r = 2; r < 30; r++)
-			{
-				foreach (int[] d in new[] { new[] { r, 0 }, new[] { -r, 0 }, new[] { 0, r }, new[] { 0, -r }, new[] { r, r }, new[] { -r, -r } })
-				{
-					int x0 = p[0] + d[0], y0 = p[1] + d[1];
-					bool ok = true;
-					for (int x = x0; x < x0 + w && ok; x++)
-						for (int y = y0; y < y0 + h && ok; y++)
-						{
-							int key = GridMgr.Inst.P2Key(x, y);
-							List<Thing> things = map.Things.GetThingsAtGrid(key);
-							ok = map.CheckGridWalkAble(key) && (things == null || things.Count == 0) && !map.IsInDark(key) && map.CheckPath(npc, key) != 0;
-						}
-					if (ok)
-						return GridMgr.Inst.P2Key(x0, y0);
-				}
-			}
-			Assert.Fail("no free block");
-			return 0;
-		}
-
 		[Fact]
 		public void StorageAreaFilterChangedInItsPanelKeepsOutTheUncheckedItems()
 		{
 			Game.NewGame();
-			Map map = World.Instance.map;
 			List<ItemThing> loose = ThingMgr.Instance.GetThingList(g_emThingType.Item).OfType<ItemThing>().Where(t => t.IsValid && t.AtG && t.CheckCommandSingle("Carry", true) != null).ToList();
 			Assert.Contains(loose, l => l.def.Name == "Item_Rice");
-			int corner = FreeRectNear(3, 3);
-			int[] c = GridMgr.Inst.Key2P(corner);
-			AreaBase area = AreaMgr.Instance.CreateArea("Storage", corner, map);
-			for (int x = 0; x < 3; x++)
-				for (int y = 0; y < 3; y++)
-					area.AddGrid(GridMgr.Inst.P2Key(c[0] + x, c[1] + y));
+			AreaBase area = StorageArea();
 			// the player selects the area, opens its filter (仓库筛选), unchecks ingredients (rice) among the consumables and closes it
-			ClickMap(corner);
+			ClickMap(area.m_lisGrids[0]);
 			Assert.Same(area, UILogicMode_Select.Instance.CurSelectArea);
 			Game.Click("Wnd_GameMain/thinginfo/cmdbnts/0");
 			Assert.True(Wnd_StorageArea.Instance.isShowing);
 			Game.Click("Wnd_StorageArea/n25/3/n17/2");
+			Assert.Contains("[2]: Button \"食物原料\"\n", UITest.Dump());
 			Game.Click("Wnd_StorageArea/frame/n5");
 			Assert.Contains((int)g_emItemLable.Ingredient, ((AreaStorage)area).ExcludeItemLable);
-			Func<List<Thing>> stored = () => ThingMgr.Instance.GetThingList(g_emThingType.Item).Where(t => t.IsValid && t.AtG && AreaMgr.Instance.CheckArea(t.Key, "Storage") == area).ToList();
-			Assert.True(Game.RunUntil(() => stored().Count > 0, 600));
-			Assert.DoesNotContain(stored(), t => t.def.Name == "Item_Rice");
+			Assert.True(Game.RunUntil(() => Stored(area).Count > 0, 600));
+			Assert.DoesNotContain(Stored(area), t => t.def.Name == "Item_Rice");
 			Assert.Empty(Host.Exceptions);
 		}
 	}
