@@ -168,6 +168,25 @@ namespace XiaWorld.Tests
 		}
 
 		[Fact]
+		public void HuntingOrderedWithCtrlHOnARabbitKillsIt()
+		{
+			Game.NewGame();
+			// one of the rabbits the biome put on the map, come near the sect where the player sees it
+			Npc rabbit = ThingMgr.Instance.NpcList.First(n => n.Race.Name == "Rabbit");
+			rabbit.SetPostion(FreeCellNear(3));
+			CtrlKey(KeyCode.H);
+			// the pointer on the rabbit where it is drawn, then the click
+			Host.SetMouse(rabbit.view.transform.position);
+			Host.Frame();
+			Host.Click(0);
+			Host.Frame();
+			Assert.NotNull(rabbit.CheckCommandSingle("Hunting", false));
+			Assert.True(Game.RunUntil(() => Workers().Any(n => n.JobEngine.IsInJob("JobHunting")), 200));
+			Assert.True(Game.RunUntil(() => rabbit.IsDeath, 1200));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
 		public void MeltingOrderedWithCtrlYOnAPileIsMeltedByADisciple()
 		{
 			Game.NewGame();
