@@ -168,11 +168,11 @@ namespace XiaWorld.Tests
 			Program.DragMap(GridMgr.Inst.Grid2Postion(from), GridMgr.Inst.Grid2Postion(to));
 		}
 
-		// An area chosen as the Areas menu's list does it (Wnd_GameMain.__clickSelectList: CMDType "Area").
+		// An area chosen in the main menu's Areas list (Wnd_GameMain.__clickSelectList: CMDType "Area").
 		private static void ChooseArea(g_emUICommandType type)
 		{
-			UIMainMenuListDef_Data data = UILogicMgr.Instance.MainMenuListDatas["Areas"]["Main"].Find(d => d.ObjName == type.ToString());
-			UILogicMgr.Instance.ChangeMode(g_emUILogicMode.Area, data, false, type);
+			Game.Click("Wnd_GameMain/MainMenu/Areas");
+			Game.Click("Wnd_GameMain/MainList/List/" + UILogicMgr.Instance.MainMenuListDatas["Areas"]["Main"].FindIndex(d => d.ObjName == type.ToString()));
 			CloseHelp();
 		}
 
@@ -300,8 +300,13 @@ namespace XiaWorld.Tests
 			CloseHelp();
 			AreaPlant area = AreaMgr.Instance.CheckArea(corner, "Plant") as AreaPlant;
 			Assert.NotNull(area);
-			// the crop picked in the area's panel (ThingUIProduceItem: Wnd_SelectThing's answer goes to PlantName)
-			area.PlantName = "Plant_Rice";
+			// the crop picked in the area's panel: a right click back to selection, the area clicked, 种植物, 水稻 (Wnd_SelectThing)
+			Host.Click(1);
+			Host.Frame();
+			ClickMap(corner);
+			Game.Click("Wnd_GameMain/thinginfo/cmdbnts/0");
+			Game.Click("Wnd_SelectThing/things/0");
+			Assert.Equal("Plant_Rice", area.PlantName);
 			Func<PlantThing> crop = () => World.Instance.map.Things.GetThingAtGrid(corner, g_emThingType.Plant) as PlantThing;
 			Assert.True(Game.RunUntil(() => crop() != null && crop().def.Name == "Plant_Rice", 600));
 			PlantThing rice = crop();

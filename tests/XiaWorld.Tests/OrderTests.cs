@@ -1,0 +1,297 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using FairyGUI;
+using UnityEngine;
+using Xunit;
+
+namespace XiaWorld.Tests
+{
+	// The player's orders: the Areas menu, the command bar and its Ctrl keys (UILogicMode_Global), each carried out by the
+	// disciples to its result in the world.
+	public class OrderTests
+	{
+		private static List<Npc> Workers()
+		{
+			return World.Instance.map.Things.GetPlayerActiveNpcs();
+		}
+
+		private static int ItemCount(string def)
+		{
+			return ThingMgr.Instance.GetThingList(g_emThingType.Item).Where(t => t.IsValid && t.def.Name == def).Sum(t => t.Count);
+		}
+
+		// The nearest plant of that kind the first worker can see and reach.
+		private static PlantThing Nearest(string def)
+		{
+			Map map = World.Instance.map;
+			Npc npc = Workers()[0];
+			return ThingMgr.Instance.GetThingList(g_emThingType.Plant).OfType<PlantThing>()
+				.Where(p => p.IsValid && p.def.Name == def && !map.IsInDark(p.Key) && map.CheckPath(npc, p.Key) != 0)
+				.OrderBy(p => GridMgr.Inst.sqrDistance(p.Key, npc.Key)).First();
+		}
+
+		// A free walkable cell a few steps from the first worker, with nothing on it.
+		private static int FreeCellNear(int dx)
+		{
+			Map map = World.Instance.map;
+			Npc npc = Workers()[0];
+			int[] p = GridMgr.Inst.Key2P(npc.Key);
+			for (int r = 0; r < 20; r++)
+			{
+				int key = GridMgr.Inst.P2Key(p[0] + dx + r, p[1]);
+				List<Thing> things = map.Things.GetThingsAtGrid(key);
+				if (map.CheckGridWalkAble(key) && (things == null || things.Count == 0) && map.CheckPath(npc, key) != 0 && !map.IsInDark(key))
+					return key;
+			}
+			Assert.Fail("no free cell");
+			return 0;
+		}
+
+		// The corner cell of a w x h block of free walkable cells near the worker (nothing on them, reachable, seen).
+		private static int FreeRectNear(int w, int h)
+		{
+			Map map = World.Instance.map;
+			Npc npc = Workers()[0];
+			int[] p = GridMgr.Inst.Key2P(npc.Key);
+			for (int r = 2; r < 30; r++)
+			{
+				foreach (int[] d in new[] { new[] { r, 0 }, new[] { -r, 0 }, new[] { 0, r }, new[] { 0, -r }, new[] { r, r }, new[] { -r, -r } })
+				{
+					int x0 = p[0] + d[0], y0 = p[1] + d[1];
+					bool ok = true;
+					for (int x = x0; x < x0 + w && ok; x++)
+						for (int y = y0; y < y0 + h && ok; y++)
+						{
+							int key = GridMgr.Inst.P2Key(x, y);
+							List<Thing> things = map.Things.GetThingsAtGrid(key);
+							ok = map.CheckGridWalkAble(key) && (things == null || things.Count == 0) && !map.IsInDark(key) && map.CheckPath(npc, key) != 0;
+						}
+					if (ok)
+						return GridMgr.Inst.P2Key(x0, y0);
+				}
+			}
+			Assert.Fail("no free block");
+			return 0;
+		}
+
+		// A 3 x 3 storage area the player drew before, near the workers.
+		private static AreaBase StorageArea()
+		{
+			int corner = FreeRectNear(3, 3);
+			int[] c = GridMgr.Inst.Key2P(corner);
+			AreaBase area = AreaMgr.Instance.CreateArea("Storage", corner, World.Instance.map);
+			for (int x = 0; x < 3; x++)
+				for (int y = 0; y < 3; y++)
+					area.AddGrid(GridMgr.Inst.P2Key(c[0] + x, c[1] + y));
+			return area;
+		}
+
+		private static List<Thing> Stored(AreaBase area)
+		{
+			return ThingMgr.Instance.GetThingList(g_emThingType.Item).Where(t => t.IsValid && t.AtG && AreaMgr.Instance.CheckArea(t.Key, "Storage") == area).ToList();
+		}
+
+		// A mode's first use shows its mini help (a modal talk panel that holds the game): the player clicks it away.
+		private static void CloseHelp()
+		{
+			Assert.True(Game.RunUntil(() =>
+			{
+				if (Wnd_TalkPanel.Instance.isShowing)
+					Game.Click("Wnd_TalkPanel/Txt");
+				return !GRoot.inst.hasModalWindow && MainManager.Instance.Runing;
+			}, 20));
+		}
+
+		// Ctrl and the key pressed together, as UILogicMode_Global reads them.
+		private static void CtrlKey(KeyCode key)
+		{
+			Host.PressKey(KeyCode.LeftControl);
+			Host.PressKey(key);
+			Host.Frame();
+			CloseHelp();
+			Assert.Equal(g_emUILogicMode.Command, UILogicMgr.Instance.Mode);
+		}
+
+		// The command bar's icon of that command (Commands in MainList.xml, in order).
+		private static void ChooseCommand(string name)
+		{
+			Game.Click("Wnd_GameMain/cmds/" + UILogicMgr.Instance.MainMenuListDatas["Commands"]["Main"].FindIndex(d => d.ObjName == name));
+			CloseHelp();
+			Assert.Equal(g_emUILogicMode.Command, UILogicMgr.Instance.Mode);
+		}
+
+		// The pointer moves over the cell (the world layer notes the cell under it), then clicks.
+		private static void ClickMap(int key)
+		{
+			int[] p = GridMgr.Inst.Key2P(key);
+			Host.SetMouse(new Vector3(p[0] + 0.5f, p[1] + 0.5f, 0));
+			Host.Frame();
+			Host.Click(0);
+			Host.Frame();
+		}
+
+		[Fact]
+		public void HarvestOrderedWithCtrlGOnARipeBushYieldsItsProduceCarriedToStorage()
+		{
+			Game.NewGame();
+			PlantThing bush = Nearest("Plant_Berry");
+			bush.GrowProgress = 100;
+			bush.HarvestProgress = 100;
+			int cabbage = ItemCount("Item_Cabbage");
+			AreaBase area = StorageArea();
+			CtrlKey(KeyCode.G);
+			ClickMap(bush.Key);
+			Command cmd = bush.CheckCommandSingle("Harvest", true);
+			Assert.NotNull(cmd);
+			Assert.True(Game.RunUntil(() => !cmd.IsValid(), 600));
+			Assert.False(bush.IsValid);
+			Assert.Equal(cabbage + 4, ItemCount("Item_Cabbage"));
+			// the whole pile is carried into the sect's storage
+			Assert.True(Game.RunUntil(() => Stored(area).Any(t => t.def.Name == "Item_Cabbage"), 600));
+			Assert.Equal(cabbage + 4, ItemCount("Item_Cabbage"));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void CutoffOrderedWithCtrlEClearsABush()
+		{
+			Game.NewGame();
+			PlantThing bush = Nearest("Plant_Berry");
+			CtrlKey(KeyCode.E);
+			ClickMap(bush.Key);
+			Command cmd = bush.CheckCommandSingle("Cutoff", true);
+			Assert.NotNull(cmd);
+			Assert.True(Game.RunUntil(() => !bush.IsValid, 600));
+			Assert.Null(World.Instance.map.Things.GetThingAtGrid(bush.Key, g_emThingType.Plant));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void HuntingOrderedWithCtrlHOnARabbitKillsIt()
+		{
+			Game.NewGame();
+			// one of the rabbits the biome put on the map, come near the sect where the player sees it
+			Npc rabbit = ThingMgr.Instance.NpcList.First(n => n.Race.Name == "Rabbit");
+			rabbit.SetPostion(FreeCellNear(3));
+			CtrlKey(KeyCode.H);
+			// the pointer on the rabbit where it is drawn, then the click
+			Host.SetMouse(rabbit.view.transform.position);
+			Host.Frame();
+			Host.Click(0);
+			Host.Frame();
+			Assert.NotNull(rabbit.CheckCommandSingle("Hunting", false));
+			Assert.True(Game.RunUntil(() => Workers().Any(n => n.JobEngine.IsInJob("JobHunting")), 200));
+			Assert.True(Game.RunUntil(() => rabbit.IsDeath, 1200));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void MeltingOrderedWithCtrlYOnAPileIsMeltedByADisciple()
+		{
+			Game.NewGame();
+			Npc npc = Workers()[0];
+			npc.ChangeRank(g_emNpcRank.Disciple);
+			int key = FreeCellNear(2);
+			ItemThing pile = World.Instance.map.DropItems("Item_Wood", null, 5, key)[0];
+			Host.Frame();
+			CtrlKey(KeyCode.Y);
+			ClickMap(pile.Key);
+			Command cmd = pile.CheckCommandSingle("Melting", true);
+			Assert.NotNull(cmd);
+			Assert.True(Game.RunUntil(() => !pile.IsValid, 600));
+			Assert.False(cmd.IsValid());
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void ExploreOrderedWithCtrlFSendsAWorkerIntoTheDark()
+		{
+			Game.NewGame();
+			Map map = World.Instance.map;
+			Npc npc = Workers()[0];
+			int key = Enumerable.Range(1, 30).Select(r => GridMgr.Inst.P2Key(GridMgr.Inst.Key2P(npc.Key)[0] + r, GridMgr.Inst.Key2P(npc.Key)[1]))
+				.First(k => map.IsInDark(k) && map.CheckGridWalkAble(k));
+			CtrlKey(KeyCode.F);
+			ClickMap(key);
+			Assert.True(Game.RunUntil(() => Workers().Any(n => n.JobEngine.CurJob is JobExplore), 100));
+			JobBase job = Workers().First(n => n.JobEngine.CurJob is JobExplore).JobEngine.CurJob;
+			Assert.True(Game.RunUntil(() => job.IsFinished, 600));
+			Assert.True(job.Did);
+			Assert.False(map.IsInDark(key));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void PutOutFireClickedOnABurningTreeQuenchesIt()
+		{
+			Game.NewGame();
+			Map map = World.Instance.map;
+			PlantThing tree = Nearest("Plant_Tree");
+			map.Spread.AddFireAtKey(tree.Key, 1, true);
+			Assert.Contains("\"灭火\"", UITest.Dump());
+			ChooseCommand("OutFire");
+			ClickMap(tree.Key);
+			Assert.True(Game.RunUntil(() => Workers().Any(n => n.JobEngine.CurJob is JobOutFire), 100));
+			Assert.True(Game.RunUntil(() => map.Spread.GetSpreadPower(tree.Key, g_emSpreadKind.Fire) == 0, 600));
+			Assert.True(tree.IsValid);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void RemoveFloorOrderedWithCtrlUBaresTheGround()
+		{
+			Game.NewGame();
+			Map map = World.Instance.map;
+			int key = FreeCellNear(2);
+			TerrainDef ground = map.Terrain.GetTerrain(key);
+			map.Terrain.SetTerrain(key, "WoodFloor", true);
+			Assert.True(map.Terrain.GetTerrain(key).IsFloor > 0);
+			CtrlKey(KeyCode.U);
+			ClickMap(key);
+			Assert.True(Game.RunUntil(() => map.Terrain.GetTerrain(key) == ground, 600));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void RemoveStorageAreaChosenInTheAreasMenuTakesTheCellOut()
+		{
+			Game.NewGame();
+			int key = FreeCellNear(2);
+			AreaBase area = AreaMgr.Instance.CreateArea("Storage", key, World.Instance.map);
+			area.AddGrid(key);
+			area.AddGrid(GridMgr.Inst.GetGrid(key, g_emGridDir.Up, false));
+			Game.Click("Wnd_GameMain/MainMenu/Areas");
+			int index = UILogicMgr.Instance.MainMenuListDatas["Areas"]["Main"].FindIndex(d => d.ObjName == "RemoveStorageArea");
+			Assert.Equal("取消仓库区", Wnd_GameMain.Instance.UIInfo.m_MainList.m_List.GetChildAt(index).asButton.title);
+			Game.Click("Wnd_GameMain/MainList/List/" + index);
+			CloseHelp();
+			Assert.Equal(g_emUILogicMode.Command, UILogicMgr.Instance.Mode);
+			ClickMap(key);
+			Assert.Null(AreaMgr.Instance.CheckArea(key, "Storage"));
+			Assert.Single(area.m_lisGrids);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void StorageAreaFilterChangedInItsPanelKeepsOutTheUncheckedItems()
+		{
+			Game.NewGame();
+			List<ItemThing> loose = ThingMgr.Instance.GetThingList(g_emThingType.Item).OfType<ItemThing>().Where(t => t.IsValid && t.AtG && t.CheckCommandSingle("Carry", true) != null).ToList();
+			Assert.Contains(loose, l => l.def.Name == "Item_Rice");
+			AreaBase area = StorageArea();
+			// the player selects the area, opens its filter (仓库筛选), unchecks ingredients (rice) among the consumables and closes it
+			ClickMap(area.m_lisGrids[0]);
+			Assert.Same(area, UILogicMode_Select.Instance.CurSelectArea);
+			Game.Click("Wnd_GameMain/thinginfo/cmdbnts/0");
+			Assert.True(Wnd_StorageArea.Instance.isShowing);
+			Game.Click("Wnd_StorageArea/n25/3/n17/2");
+			Assert.Contains("[2]: Button \"食物原料\"\n", UITest.Dump());
+			Game.Click("Wnd_StorageArea/frame/n5");
+			Assert.Contains((int)g_emItemLable.Ingredient, ((AreaStorage)area).ExcludeItemLable);
+			Assert.True(Game.RunUntil(() => Stored(area).Count > 0, 600));
+			Assert.DoesNotContain(Stored(area), t => t.def.Name == "Item_Rice");
+			Assert.Empty(Host.Exceptions);
+		}
+	}
+}
