@@ -10,21 +10,6 @@ namespace XiaWorld.Tests
 	// Jobs that run on the game's data: buffs, achievements, feng shui, animals and spirits.
 	public class DataTests
 	{
-		// The pointer moves over the cell (the world layer notes the cell under it), then clicks.
-		private static void ClickMap(int key)
-		{
-			int[] p = GridMgr.Inst.Key2P(key);
-			Host.SetMouse(new Vector3(p[0] + 0.5f, p[1] + 0.5f, 0));
-			Host.Frame();
-			Host.Click(0);
-			Host.Frame();
-		}
-
-		private static int ItemCount(string def)
-		{
-			return ThingMgr.Instance.GetThingList(g_emThingType.Item).Where(t => t.IsValid && t.def.Name == def).Sum(t => t.Count);
-		}
-
 		// Hints (the talk panel) come up as windows first open, and stories as things happen; the player reads them through.
 		private static void ReadHints()
 		{
@@ -54,13 +39,13 @@ namespace XiaWorld.Tests
 			Npc rabbit = ThingMgr.Instance.NpcList.First(n => n.Race.Name == "Rabbit");
 			Assert.NotNull(rabbit.Needs.GetNeed(g_emNeedType.Food));
 			rabbit.SetPostion(map.GetWalkableAround(map.Things.GetPlayerActiveNpcs()[0].Key + 10, 3));
-			int meat = ItemCount("Item_Meat");
+			int meat = Game.ItemCount("Item_Meat");
 			// the player selects it on the map and clicks its 狩猎 button; a disciple hunts it down and slaughters it
-			ClickMap(rabbit.Key);
+			Game.ClickMap(rabbit.Key);
 			ClickCommand("狩猎");
 			Assert.NotNull(rabbit.CheckCommandSingle("Hunting", false));
 			Assert.True(Game.RunUntil(() => map.Things.GetPlayerActiveNpcs().Any(n => n.JobEngine.IsInJob("JobHunting")), 200));
-			Assert.True(Game.RunUntil(() => ItemCount("Item_Meat") > meat, 1200));
+			Assert.True(Game.RunUntil(() => Game.ItemCount("Item_Meat") > meat, 1200));
 			Assert.True(rabbit.IsDeath);
 			Assert.Empty(Host.Exceptions);
 		}
@@ -76,7 +61,7 @@ namespace XiaWorld.Tests
 			Npc jingguai = ThingMgr.Instance.AddNpc("Jingguai", map.GetWalkableAround(key - 10, 3), map, Fight.g_emFightCamp.None);
 			Assert.True(Game.RunUntil(() => zhuyao.JobEngine.IsInJob("JobFreePatrol") && jingguai.JobEngine.IsInJob("JobFreeFollow"), 20));
 			// the player selects the spirit on the map: its panel says it follows, and it comes to the demon's side
-			ClickMap(jingguai.Key);
+			Game.ClickMap(jingguai.Key);
 			Assert.Contains("count: Text \"跟随\"", UITest.Dump());
 			Assert.True(Game.RunUntil(() => GridMgr.Inst.sqrDistance(zhuyao.Key, jingguai.Key) <= 9, 100));
 			Assert.Empty(Host.Exceptions);
@@ -90,7 +75,7 @@ namespace XiaWorld.Tests
 			npc.Needs.AddNeedValue(g_emNeedType.Rest, -npc.Needs.GetNeedValue(g_emNeedType.Rest));
 			Assert.True(Game.RunUntil(() => npc.IsSleeping, 40));
 			// the player selects the sleeper and clicks 叫醒: the buff shows in his panel
-			ClickMap(npc.Key);
+			Game.ClickMap(npc.Key);
 			ClickCommand("叫醒");
 			Assert.NotNull(npc.PropertyMgr.FindModifier("SysCallUp"));
 			GList buffs = Wnd_GameMain.Instance.UIInfo.m_thinginfo.m_buffs;

@@ -62,16 +62,6 @@ namespace XiaWorld.Tests
 			npc.AddLing(npc.MaxLing);
 		}
 
-		// The pointer rests over the cell a frame, then clicks.
-		private static void ClickMap(int key)
-		{
-			int[] p = GridMgr.Inst.Key2P(key);
-			Host.SetMouse(new Vector3(p[0] + 0.5f, p[1] + 0.5f, 0));
-			Host.Frame();
-			Host.Click(0);
-			Host.Frame();
-		}
-
 		// The disciple's practice tab: his head in the list, the NPC panel's practice button.
 		private static void OpenPractice(int index)
 		{
@@ -123,7 +113,7 @@ namespace XiaWorld.Tests
 			Assert.Contains(neck.DisplayName, Shown("Wnd_BrokenNeck", "neckname"));
 			Assert.DoesNotContain("grayed", Shown("Wnd_BrokenNeck", "n145"));
 			Click("Wnd_BrokenNeck/n145");
-			ClickMap(World.Instance.map.GetWalkableAround(npc.Key + 3, 2));
+			Game.ClickMap(World.Instance.map.GetWalkableAround(npc.Key + 3, 2));
 			Click("Wnd_Message/n30");
 			Assert.True(Run(() => npc.JobEngine.CurJob is JobBrokenNeck, 20));
 			Assert.True(Run(() => !p.TouchNeck, 200));
@@ -145,7 +135,7 @@ namespace XiaWorld.Tests
 			Click("Wnd_GameMain/lisNpcs/0");
 			Assert.Contains("[3]: Button \"画符\"", UITest.Dump());
 			Click("Wnd_GameMain/thinginfo/cmdbnts/3");
-			ClickMap(paper.Key);
+			Game.ClickMap(paper.Key);
 			for (int i = 0; i < 5; i++)
 			{
 				Host.SetMouse(new Vector3(100 + i * 10, 100 + i * 5, 0));
@@ -195,7 +185,7 @@ namespace XiaWorld.Tests
 			Click("Wnd_GameMain/lisNpcs/0");
 			Assert.Contains("[5]: Button \"传授\"", UITest.Dump());
 			Click("Wnd_GameMain/thinginfo/cmdbnts/5");
-			ClickMap(him.Key);
+			Game.ClickMap(him.Key);
 			Assert.Contains(eso.DisplayName, Shown("Wnd_SelectCommon", "[0]"));
 			Click("Wnd_SelectCommon/n25/0");
 			Click("Wnd_SelectCommon/n27");
@@ -242,7 +232,7 @@ namespace XiaWorld.Tests
 			Click("Wnd_GameMain/lisNpcs/0");
 			Assert.Contains("[0]: Button \"" + PracticeMgr.Instance.GetMagicDef("Magic_AbsorbLing").DisplayName + "\"", UITest.Dump());
 			Click("Wnd_GameMain/thinginfo/magicbnts/0");
-			ClickMap(key);
+			Game.ClickMap(key);
 			Assert.Equal("Magic_AbsorbLing", npc.CheckCommandSingle("AbsorbLing").WorkParam3);
 			// he sits there and draws the ling into himself until he is full
 			Assert.True(Run(() => npc.JobEngine.CurJob is JobAbsorbLing, 100));

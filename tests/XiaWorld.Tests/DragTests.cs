@@ -10,17 +10,6 @@ namespace XiaWorld.Tests
 	// event system to the world layer and on to the mode the player chose.
 	public class DragTests
 	{
-		// A mode's first use shows its mini help (a modal talk panel that holds the game): the player clicks it away.
-		private static void CloseHelp()
-		{
-			Assert.True(Game.RunUntil(() =>
-			{
-				if (Wnd_TalkPanel.Instance.isShowing)
-					Game.Click("Wnd_TalkPanel/Txt");
-				return !GRoot.inst.hasModalWindow && MainManager.Instance.Runing;
-			}, 20));
-		}
-
 		// The first of five free walkable cells in a row near the first disciple.
 		private static int FreeRowNear(Npc npc)
 		{
@@ -47,10 +36,10 @@ namespace XiaWorld.Tests
 			int first = FreeRowNear(World.Instance.map.Things.GetPlayerActiveNpcs()[0]);
 			int[] p = GridMgr.Inst.Key2P(first);
 			Game.Click("Wnd_GameMain/buildbnt");
-			CloseHelp();
+			Game.CloseHelp();
 			Game.Click("Wnd_GameMain/MainList/List/0");
 			Game.Click("Wnd_GameMain/MainList/StuffList/0");
-			CloseHelp();
+			Game.CloseHelp();
 			// the left button held down on the first cell and moved, a cell a frame, to the fifth: the size label follows
 			Host.SetMouse(new Vector3(p[0], p[1], 0f));
 			Host.Frame();

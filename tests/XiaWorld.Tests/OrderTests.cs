@@ -11,31 +11,11 @@ namespace XiaWorld.Tests
 	// disciples to its result in the world.
 	public class OrderTests
 	{
-		private static List<Npc> Workers()
-		{
-			return World.Instance.map.Things.GetPlayerActiveNpcs();
-		}
-
-		private static int ItemCount(string def)
-		{
-			return ThingMgr.Instance.GetThingList(g_emThingType.Item).Where(t => t.IsValid && t.def.Name == def).Sum(t => t.Count);
-		}
-
-		// The nearest plant of that kind the first worker can see and reach.
-		private static PlantThing Nearest(string def)
-		{
-			Map map = World.Instance.map;
-			Npc npc = Workers()[0];
-			return ThingMgr.Instance.GetThingList(g_emThingType.Plant).OfType<PlantThing>()
-				.Where(p => p.IsValid && p.def.Name == def && !map.IsInDark(p.Key) && map.CheckPath(npc, p.Key) != 0)
-				.OrderBy(p => GridMgr.Inst.sqrDistance(p.Key, npc.Key)).First();
-		}
-
 		// A free walkable cell a few steps from the first worker, with nothing on it.
 		private static int FreeCellNear(int dx)
 		{
 			Map map = World.Instance.map;
-			Npc npc = Workers()[0];
+			Npc npc = Game.Workers()[0];
 			int[] p = GridMgr.Inst.Key2P(npc.Key);
 			for (int r = 0; r < 20; r++)
 			{
@@ -52,7 +32,7 @@ namespace XiaWorld.Tests
 		private static int FreeRectNear(int w, int h)
 		{
 			Map map = World.Instance.map;
-			Npc npc = Workers()[0];
+			Npc npc = Game.Workers()[0];
 			int[] p = GridMgr.Inst.Key2P(npc.Key);
 			for (int r = 2; r < 30; r++)
 			{
@@ -92,24 +72,13 @@ namespace XiaWorld.Tests
 			return ThingMgr.Instance.GetThingList(g_emThingType.Item).Where(t => t.IsValid && t.AtG && AreaMgr.Instance.CheckArea(t.Key, "Storage") == area).ToList();
 		}
 
-		// A mode's first use shows its mini help (a modal talk panel that holds the game): the player clicks it away.
-		private static void CloseHelp()
-		{
-			Assert.True(Game.RunUntil(() =>
-			{
-				if (Wnd_TalkPanel.Instance.isShowing)
-					Game.Click("Wnd_TalkPanel/Txt");
-				return !GRoot.inst.hasModalWindow && MainManager.Instance.Runing;
-			}, 20));
-		}
-
 		// Ctrl and the key pressed together, as UILogicMode_Global reads them.
 		private static void CtrlKey(KeyCode key)
 		{
 			Host.PressKey(KeyCode.LeftControl);
 			Host.PressKey(key);
 			Host.Frame();
-			CloseHelp();
+			Game.CloseHelp();
 			Assert.Equal(g_emUILogicMode.Command, UILogicMgr.Instance.Mode);
 		}
 
@@ -117,39 +86,29 @@ namespace XiaWorld.Tests
 		private static void ChooseCommand(string name)
 		{
 			Game.Click("Wnd_GameMain/cmds/" + UILogicMgr.Instance.MainMenuListDatas["Commands"]["Main"].FindIndex(d => d.ObjName == name));
-			CloseHelp();
+			Game.CloseHelp();
 			Assert.Equal(g_emUILogicMode.Command, UILogicMgr.Instance.Mode);
-		}
-
-		// The pointer moves over the cell (the world layer notes the cell under it), then clicks.
-		private static void ClickMap(int key)
-		{
-			int[] p = GridMgr.Inst.Key2P(key);
-			Host.SetMouse(new Vector3(p[0] + 0.5f, p[1] + 0.5f, 0));
-			Host.Frame();
-			Host.Click(0);
-			Host.Frame();
 		}
 
 		[Fact]
 		public void HarvestOrderedWithCtrlGOnARipeBushYieldsItsProduceCarriedToStorage()
 		{
 			Game.NewGame();
-			PlantThing bush = Nearest("Plant_Berry");
+			PlantThing bush = Game.Nearest("Plant_Berry");
 			bush.GrowProgress = 100;
 			bush.HarvestProgress = 100;
-			int cabbage = ItemCount("Item_Cabbage");
+			int cabbage = Game.ItemCount("Item_Cabbage");
 			AreaBase area = StorageArea();
 			CtrlKey(KeyCode.G);
-			ClickMap(bush.Key);
+			Game.ClickMap(bush.Key);
 			Command cmd = bush.CheckCommandSingle("Harvest", true);
 			Assert.NotNull(cmd);
 			Assert.True(Game.RunUntil(() => !cmd.IsValid(), 600));
 			Assert.False(bush.IsValid);
-			Assert.Equal(cabbage + 4, ItemCount("Item_Cabbage"));
+			Assert.Equal(cabbage + 4, Game.ItemCount("Item_Cabbage"));
 			// the whole pile is carried into the sect's storage
 			Assert.True(Game.RunUntil(() => Stored(area).Any(t => t.def.Name == "Item_Cabbage"), 600));
-			Assert.Equal(cabbage + 4, ItemCount("Item_Cabbage"));
+			Assert.Equal(cabbage + 4, Game.ItemCount("Item_Cabbage"));
 			Assert.Empty(Host.Exceptions);
 		}
 
@@ -157,9 +116,9 @@ namespace XiaWorld.Tests
 		public void CutoffOrderedWithCtrlEClearsABush()
 		{
 			Game.NewGame();
-			PlantThing bush = Nearest("Plant_Berry");
+			PlantThing bush = Game.Nearest("Plant_Berry");
 			CtrlKey(KeyCode.E);
-			ClickMap(bush.Key);
+			Game.ClickMap(bush.Key);
 			Command cmd = bush.CheckCommandSingle("Cutoff", true);
 			Assert.NotNull(cmd);
 			Assert.True(Game.RunUntil(() => !bush.IsValid, 600));
@@ -181,7 +140,7 @@ namespace XiaWorld.Tests
 			Host.Click(0);
 			Host.Frame();
 			Assert.NotNull(rabbit.CheckCommandSingle("Hunting", false));
-			Assert.True(Game.RunUntil(() => Workers().Any(n => n.JobEngine.IsInJob("JobHunting")), 200));
+			Assert.True(Game.RunUntil(() => Game.Workers().Any(n => n.JobEngine.IsInJob("JobHunting")), 200));
 			Assert.True(Game.RunUntil(() => rabbit.IsDeath, 1200));
 			Assert.Empty(Host.Exceptions);
 		}
@@ -190,13 +149,13 @@ namespace XiaWorld.Tests
 		public void MeltingOrderedWithCtrlYOnAPileIsMeltedByADisciple()
 		{
 			Game.NewGame();
-			Npc npc = Workers()[0];
+			Npc npc = Game.Workers()[0];
 			npc.ChangeRank(g_emNpcRank.Disciple);
 			int key = FreeCellNear(2);
 			ItemThing pile = World.Instance.map.DropItems("Item_Wood", null, 5, key)[0];
 			Host.Frame();
 			CtrlKey(KeyCode.Y);
-			ClickMap(pile.Key);
+			Game.ClickMap(pile.Key);
 			Command cmd = pile.CheckCommandSingle("Melting", true);
 			Assert.NotNull(cmd);
 			Assert.True(Game.RunUntil(() => !pile.IsValid, 600));
@@ -209,13 +168,13 @@ namespace XiaWorld.Tests
 		{
 			Game.NewGame();
 			Map map = World.Instance.map;
-			Npc npc = Workers()[0];
+			Npc npc = Game.Workers()[0];
 			int key = Enumerable.Range(1, 30).Select(r => GridMgr.Inst.P2Key(GridMgr.Inst.Key2P(npc.Key)[0] + r, GridMgr.Inst.Key2P(npc.Key)[1]))
 				.First(k => map.IsInDark(k) && map.CheckGridWalkAble(k));
 			CtrlKey(KeyCode.F);
-			ClickMap(key);
-			Assert.True(Game.RunUntil(() => Workers().Any(n => n.JobEngine.CurJob is JobExplore), 100));
-			JobBase job = Workers().First(n => n.JobEngine.CurJob is JobExplore).JobEngine.CurJob;
+			Game.ClickMap(key);
+			Assert.True(Game.RunUntil(() => Game.Workers().Any(n => n.JobEngine.CurJob is JobExplore), 100));
+			JobBase job = Game.Workers().First(n => n.JobEngine.CurJob is JobExplore).JobEngine.CurJob;
 			Assert.True(Game.RunUntil(() => job.IsFinished, 600));
 			Assert.True(job.Did);
 			Assert.False(map.IsInDark(key));
@@ -227,12 +186,12 @@ namespace XiaWorld.Tests
 		{
 			Game.NewGame();
 			Map map = World.Instance.map;
-			PlantThing tree = Nearest("Plant_Tree");
+			PlantThing tree = Game.Nearest("Plant_Tree");
 			map.Spread.AddFireAtKey(tree.Key, 1, true);
 			Assert.Contains("\"灭火\"", UITest.Dump());
 			ChooseCommand("OutFire");
-			ClickMap(tree.Key);
-			Assert.True(Game.RunUntil(() => Workers().Any(n => n.JobEngine.CurJob is JobOutFire), 100));
+			Game.ClickMap(tree.Key);
+			Assert.True(Game.RunUntil(() => Game.Workers().Any(n => n.JobEngine.CurJob is JobOutFire), 100));
 			Assert.True(Game.RunUntil(() => map.Spread.GetSpreadPower(tree.Key, g_emSpreadKind.Fire) == 0, 600));
 			Assert.True(tree.IsValid);
 			Assert.Empty(Host.Exceptions);
@@ -248,7 +207,7 @@ namespace XiaWorld.Tests
 			map.Terrain.SetTerrain(key, "WoodFloor", true);
 			Assert.True(map.Terrain.GetTerrain(key).IsFloor > 0);
 			CtrlKey(KeyCode.U);
-			ClickMap(key);
+			Game.ClickMap(key);
 			Assert.True(Game.RunUntil(() => map.Terrain.GetTerrain(key) == ground, 600));
 			Assert.Empty(Host.Exceptions);
 		}
@@ -265,9 +224,9 @@ namespace XiaWorld.Tests
 			int index = UILogicMgr.Instance.MainMenuListDatas["Areas"]["Main"].FindIndex(d => d.ObjName == "RemoveStorageArea");
 			Assert.Equal("取消仓库区", Wnd_GameMain.Instance.UIInfo.m_MainList.m_List.GetChildAt(index).asButton.title);
 			Game.Click("Wnd_GameMain/MainList/List/" + index);
-			CloseHelp();
+			Game.CloseHelp();
 			Assert.Equal(g_emUILogicMode.Command, UILogicMgr.Instance.Mode);
-			ClickMap(key);
+			Game.ClickMap(key);
 			Assert.Null(AreaMgr.Instance.CheckArea(key, "Storage"));
 			Assert.Single(area.m_lisGrids);
 			Assert.Empty(Host.Exceptions);
@@ -281,7 +240,7 @@ namespace XiaWorld.Tests
 			Assert.Contains(loose, l => l.def.Name == "Item_Rice");
 			AreaBase area = StorageArea();
 			// the player selects the area, opens its filter (仓库筛选), unchecks ingredients (rice) among the consumables and closes it
-			ClickMap(area.m_lisGrids[0]);
+			Game.ClickMap(area.m_lisGrids[0]);
 			Assert.Same(area, UILogicMode_Select.Instance.CurSelectArea);
 			Game.Click("Wnd_GameMain/thinginfo/cmdbnts/0");
 			Assert.True(Wnd_StorageArea.Instance.isShowing);

@@ -11,72 +11,31 @@ namespace XiaWorld.Tests
 	// window switches UILogicMgr into its mode, a click on the map puts it on the thing, a worker's behaviour takes it.
 	public class WorkTests
 	{
-		private static List<Npc> Workers()
-		{
-			return World.Instance.map.Things.GetPlayerActiveNpcs();
-		}
-
-		private static int ItemCount(string def)
-		{
-			return ThingMgr.Instance.GetThingList(g_emThingType.Item).Where(t => t.IsValid && t.def.Name == def).Sum(t => t.Count);
-		}
-
-		// The nearest plant of that kind the first worker can see and reach.
-		private static PlantThing Nearest(string def)
-		{
-			Map map = World.Instance.map;
-			Npc npc = Workers()[0];
-			return ThingMgr.Instance.GetThingList(g_emThingType.Plant).OfType<PlantThing>()
-				.Where(p => p.IsValid && p.def.Name == def && !map.IsInDark(p.Key) && map.CheckPath(npc, p.Key) != 0)
-				.OrderBy(p => GridMgr.Inst.sqrDistance(p.Key, npc.Key)).First();
-		}
-
-		// A mode's first use shows its mini help (a modal talk panel that holds the game): the player clicks it away.
-		private static void CloseHelp()
-		{
-			Assert.True(Game.RunUntil(() =>
-			{
-				if (Wnd_TalkPanel.Instance.isShowing)
-					Game.Click("Wnd_TalkPanel/Txt");
-				return !GRoot.inst.hasModalWindow && MainManager.Instance.Runing;
-			}, 20));
-		}
-
 		// The command bar of the main window: 0 砍伐 (Log), 1 采矿 (Mine), 2 采摘 (Harvest), 3 拆除 (Dismantle), 4 取消 (CancelCMD).
 		private static void ChooseCommand(int index)
 		{
 			Game.Click("Wnd_GameMain/cmds/" + index);
-			CloseHelp();
+			Game.CloseHelp();
 			Assert.Equal(g_emUILogicMode.Command, UILogicMgr.Instance.Mode);
-		}
-
-		// The pointer moves over the cell (the world layer notes the cell under it), then clicks.
-		private static void ClickMap(int key)
-		{
-			int[] p = GridMgr.Inst.Key2P(key);
-			Host.SetMouse(new Vector3(p[0] + 0.5f, p[1] + 0.5f, 0));
-			Host.Frame();
-			Host.Click(0);
-			Host.Frame();
 		}
 
 		private static Npc WorkerOn(Command cmd)
 		{
-			return Workers().FirstOrDefault(n => n.JobEngine.CurJob != null && n.JobEngine.CurJob.CMD == cmd);
+			return Game.Workers().FirstOrDefault(n => n.JobEngine.CurJob != null && n.JobEngine.CurJob.CMD == cmd);
 		}
 
 		[Fact]
 		public void MineCommandClickedOnARockIsMinedIntoStone()
 		{
 			Game.NewGame();
-			PlantThing rock = Nearest("Plant_StoneMine");
-			int stones = ItemCount("Item_Rock");
+			PlantThing rock = Game.Nearest("Plant_StoneMine");
+			int stones = Game.ItemCount("Item_Rock");
 			ChooseCommand(1);
-			ClickMap(rock.Key);
+			Game.ClickMap(rock.Key);
 			Command cmd = rock.CheckCommandSingle("Mine", false);
 			Assert.NotNull(cmd);
 			Assert.True(Game.RunUntil(() => !rock.IsValid, 600));
-			Assert.Equal(stones + 10, ItemCount("Item_Rock"));
+			Assert.Equal(stones + 10, Game.ItemCount("Item_Rock"));
 			Assert.False(cmd.IsValid());
 			Assert.Empty(Host.Exceptions);
 		}
@@ -85,14 +44,14 @@ namespace XiaWorld.Tests
 		public void LogCommandClickedOnATreeIsFelledIntoWood()
 		{
 			Game.NewGame();
-			PlantThing tree = Nearest("Plant_Tree");
-			int wood = ItemCount("Item_Wood");
+			PlantThing tree = Game.Nearest("Plant_Tree");
+			int wood = Game.ItemCount("Item_Wood");
 			ChooseCommand(0);
-			ClickMap(tree.Key);
+			Game.ClickMap(tree.Key);
 			Command cmd = tree.CheckCommandSingle("Log", false);
 			Assert.NotNull(cmd);
 			Assert.True(Game.RunUntil(() => !cmd.IsValid(), 1200));
-			Assert.True(ItemCount("Item_Wood") > wood);
+			Assert.True(Game.ItemCount("Item_Wood") > wood);
 			Assert.True(!tree.IsValid || tree.PlantState == g_emPlantState.HarvestedDie || !tree.IsAlive);
 			Assert.Empty(Host.Exceptions);
 		}
@@ -117,22 +76,22 @@ namespace XiaWorld.Tests
 		public void WallChosenInTheBuildMenuIsBuiltFromWood()
 		{
 			Game.NewGame();
-			int key = FreeCellNear(Workers()[0], 3, 0);
-			int wood = ItemCount("Item_Wood");
+			int key = FreeCellNear(Game.Workers()[0], 3, 0);
+			int wood = Game.ItemCount("Item_Wood");
 			Game.Click("Wnd_GameMain/buildbnt");
-			CloseHelp();
+			Game.CloseHelp();
 			Game.Click("Wnd_GameMain/MainList/List/0");
 			Game.Click("Wnd_GameMain/MainList/StuffList/0");
-			CloseHelp();
+			Game.CloseHelp();
 			Assert.Equal(g_emUILogicMode.Build, UILogicMgr.Instance.Mode);
-			ClickMap(key);
+			Game.ClickMap(key);
 			Host.Frame(0.1f);
 			BuildingThing wall = World.Instance.map.Things.GetThingAtGrid(key, g_emThingType.Building) as BuildingThing;
 			Assert.NotNull(wall);
 			Assert.Equal("Building_Wall", wall.def.Name);
 			Assert.True(wall.BuildingState < g_emBuildingState.Working);
 			Assert.True(Game.RunUntil(() => wall.BuildingState == g_emBuildingState.Working, 1200), wall.BuildingState.ToString());
-			Assert.Equal(wood - 5, ItemCount("Item_Wood"));
+			Assert.Equal(wood - 5, Game.ItemCount("Item_Wood"));
 			Assert.Empty(Host.Exceptions);
 		}
 
@@ -173,7 +132,7 @@ namespace XiaWorld.Tests
 		{
 			Game.Click("Wnd_GameMain/MainMenu/Areas");
 			Game.Click("Wnd_GameMain/MainList/List/" + UILogicMgr.Instance.MainMenuListDatas["Areas"]["Main"].FindIndex(d => d.ObjName == type.ToString()));
-			CloseHelp();
+			Game.CloseHelp();
 		}
 
 		[Fact]
@@ -182,11 +141,11 @@ namespace XiaWorld.Tests
 			Game.NewGame();
 			List<ItemThing> loose = ThingMgr.Instance.GetThingList(g_emThingType.Item).OfType<ItemThing>().Where(t => t.IsValid && t.AtG && t.CheckCommandSingle("Carry", true) != null).ToList();
 			Assert.NotEmpty(loose);
-			int corner = FreeRectNear(Workers()[0], 3, 3);
+			int corner = FreeRectNear(Game.Workers()[0], 3, 3);
 			int[] c = GridMgr.Inst.Key2P(corner);
 			ChooseArea(g_emUICommandType.AreaStorage);
 			DragMap(corner, GridMgr.Inst.P2Key(c[0] + 2, c[1] + 2));
-			CloseHelp();
+			Game.CloseHelp();
 			AreaBase area = AreaMgr.Instance.CheckArea(corner, "Storage");
 			Assert.NotNull(area);
 			Assert.Equal(9, area.m_lisGrids.Count);
@@ -204,7 +163,7 @@ namespace XiaWorld.Tests
 			Game.NewGame();
 			// a rock walled in by eight finished walls, set up with the game's own calls
 			Map map = World.Instance.map;
-			int corner = FreeRectNear(Workers()[0], 3, 3);
+			int corner = FreeRectNear(Game.Workers()[0], 3, 3);
 			int[] c = GridMgr.Inst.Key2P(corner);
 			for (int x = 0; x < 3; x++)
 				for (int y = 0; y < 3; y++)
@@ -214,7 +173,7 @@ namespace XiaWorld.Tests
 				}
 			PlantThing rock = ThingMgr.Instance.AddPlantThing(GridMgr.Inst.P2Key(c[0] + 1, c[1] + 1), "Plant_StoneMine", map);
 			Host.Frame();
-			Assert.All(Workers(), n => Assert.Equal(0, map.CheckPath(n, rock.Key)));
+			Assert.All(Game.Workers(), n => Assert.Equal(0, map.CheckPath(n, rock.Key)));
 			Command cmd = rock.AddCommandIfNotExist("Mine");
 			Assert.NotNull(cmd);
 			for (int i = 0; i < 120; i++)
@@ -232,15 +191,15 @@ namespace XiaWorld.Tests
 		public void LockedCommandIsTakenByOneWorkerOnly()
 		{
 			Game.NewGame();
-			PlantThing rock = Nearest("Plant_StoneMine");
+			PlantThing rock = Game.Nearest("Plant_StoneMine");
 			Command cmd = rock.AddCommandIfNotExist("Mine");
 			Assert.True(Game.RunUntil(() => WorkerOn(cmd) != null, 60));
 			Npc miner = WorkerOn(cmd);
 			Assert.True(cmd.m_cLock.IsLockedBy(miner));
-			Assert.All(Workers().Where(n => n != miner), n => Assert.Null(CommandMgr.Instance.FindCommand("Mine", n.Key, 10000, n)));
+			Assert.All(Game.Workers().Where(n => n != miner), n => Assert.Null(CommandMgr.Instance.FindCommand("Mine", n.Key, 10000, n)));
 			Assert.True(Game.RunUntil(() =>
 			{
-				Assert.True(Workers().Count(n => n.JobEngine.CurJob != null && n.JobEngine.CurJob.CMD == cmd) <= 1);
+				Assert.True(Game.Workers().Count(n => n.JobEngine.CurJob != null && n.JobEngine.CurJob.CMD == cmd) <= 1);
 				return !rock.IsValid;
 			}, 600));
 			Assert.Empty(Host.Exceptions);
@@ -250,23 +209,23 @@ namespace XiaWorld.Tests
 		public void CancelClickedOnAMinedRockStopsTheMiner()
 		{
 			Game.NewGame();
-			PlantThing rock = Nearest("Plant_StoneMine");
+			PlantThing rock = Game.Nearest("Plant_StoneMine");
 			Command cmd = rock.AddCommandIfNotExist("Mine");
 			Assert.True(Game.RunUntil(() => WorkerOn(cmd) != null && WorkerOn(cmd).JobEngine.CurJob.GetCurToil() is ToilMine, 200));
 			Npc miner = WorkerOn(cmd);
 			JobBase job = miner.JobEngine.CurJob;
 			ChooseCommand(4);
-			ClickMap(rock.Key);
+			Game.ClickMap(rock.Key);
 			Assert.False(cmd.IsValid());
 			Assert.Null(rock.CheckCommandSingle("Mine", true));
 			Assert.True(Game.RunUntil(() => job.IsFinished, 10));
 			Assert.False(job.Did);
 			Assert.NotSame(job, miner.JobEngine.CurJob);
-			int stones = ItemCount("Item_Rock");
+			int stones = Game.ItemCount("Item_Rock");
 			for (int i = 0; i < 100; i++)
 				Host.Frame(0.5f);
 			Assert.True(rock.IsValid);
-			Assert.Equal(stones, ItemCount("Item_Rock"));
+			Assert.Equal(stones, Game.ItemCount("Item_Rock"));
 			Assert.Null(WorkerOn(cmd));
 			Assert.Empty(Host.Exceptions);
 		}
@@ -275,17 +234,17 @@ namespace XiaWorld.Tests
 		public void DismantleClickedOnABuiltWallGivesItsWoodBack()
 		{
 			Game.NewGame();
-			int key = FreeCellNear(Workers()[0], 3, 0);
+			int key = FreeCellNear(Game.Workers()[0], 3, 0);
 			BuildingThing wall = ThingMgr.Instance.AddBuildingThing(key, "Building_Wall", World.Instance.map, "Item_Wood", g_emThingDir.Down, XiaWorld.Fight.g_emFightCamp.Player);
 			Assert.True(Game.RunUntil(() => wall.BuildingState == g_emBuildingState.Working, 1200), wall.BuildingState.ToString());
-			int wood = ItemCount("Item_Wood");
+			int wood = Game.ItemCount("Item_Wood");
 			ChooseCommand(3);
-			ClickMap(key);
+			Game.ClickMap(key);
 			Command cmd = wall.CheckCommandSingle("Dismantle", true);
 			Assert.NotNull(cmd);
 			Assert.True(Game.RunUntil(() => !wall.IsValid, 600));
 			Assert.Null(World.Instance.map.Things.GetThingAtGrid(key, g_emThingType.Building));
-			Assert.True(ItemCount("Item_Wood") > wood);
+			Assert.True(Game.ItemCount("Item_Wood") > wood);
 			Assert.Empty(Host.Exceptions);
 		}
 
@@ -293,17 +252,17 @@ namespace XiaWorld.Tests
 		public void PlantAreaIsSownAndItsRipeCropHarvested()
 		{
 			Game.NewGame();
-			int corner = FreeRectNear(Workers()[0], 2, 2);
+			int corner = FreeRectNear(Game.Workers()[0], 2, 2);
 			int[] c = GridMgr.Inst.Key2P(corner);
 			ChooseArea(g_emUICommandType.AreaPlant);
 			DragMap(corner, GridMgr.Inst.P2Key(c[0] + 1, c[1] + 1));
-			CloseHelp();
+			Game.CloseHelp();
 			AreaPlant area = AreaMgr.Instance.CheckArea(corner, "Plant") as AreaPlant;
 			Assert.NotNull(area);
 			// the crop picked in the area's panel: a right click back to selection, the area clicked, 种植物, 水稻 (Wnd_SelectThing)
 			Host.Click(1);
 			Host.Frame();
-			ClickMap(corner);
+			Game.ClickMap(corner);
 			Game.Click("Wnd_GameMain/thinginfo/cmdbnts/0");
 			Game.Click("Wnd_SelectThing/things/0");
 			Assert.Equal("Plant_Rice", area.PlantName);
@@ -315,9 +274,9 @@ namespace XiaWorld.Tests
 			// days of growing later
 			rice.GrowProgress = 100;
 			rice.HarvestProgress = 100;
-			int grain = ItemCount("Item_Rice");
+			int grain = Game.ItemCount("Item_Rice");
 			Assert.True(Game.RunUntil(() => rice.CheckCommandSingle("Harvest", true) != null, 20));
-			Assert.True(Game.RunUntil(() => ItemCount("Item_Rice") >= grain + 10, 600), ItemCount("Item_Rice") + "/" + grain);
+			Assert.True(Game.RunUntil(() => Game.ItemCount("Item_Rice") >= grain + 10, 600), Game.ItemCount("Item_Rice") + "/" + grain);
 			Assert.Empty(Host.Exceptions);
 		}
 	
@@ -325,28 +284,28 @@ namespace XiaWorld.Tests
 		public void HomeFoodOrderedAtAStoveIsCookedFromRice()
 		{
 			Game.NewGame();
-			Npc worker = Workers()[0];
+			Npc worker = Game.Workers()[0];
 			int key = FreeCellNear(worker, 3, 0);
 			// a stove planned in stone, the stone for it lying by the worker: the workers build it
 			BuildingThing stove = ThingMgr.Instance.AddBuildingThing(key, "Building_Stove", World.Instance.map, "Item_Rock", g_emThingDir.Down, XiaWorld.Fight.g_emFightCamp.Player);
 			World.Instance.map.DropItems("Item_Rock", null, 15, worker.Key);
 			Assert.True(Game.RunUntil(() => stove.BuildingState == g_emBuildingState.Working, 1200), stove.BuildingState.ToString());
 			Assert.NotNull(stove.ProduceMachine);
-			int rice = ItemCount("Item_Rice");
+			int rice = Game.ItemCount("Item_Rice");
 			// the player clicks the stove on the map, then its produce button (ThingUIProduceItem), then the dish
 			Game.CloseDialogs();
-			ClickMap(stove.Key);
+			Game.ClickMap(stove.Key);
 			Assert.Same(stove, UILogicMode_Select.Instance.CurSelectThing);
 			GList bnts = Wnd_GameMain.Instance.UIInfo.m_thinginfo.m_cmdbnts;
 			Game.Click("Wnd_GameMain/thinginfo/cmdbnts/" + Enumerable.Range(0, bnts.numChildren).Single(i => bnts.GetChildAt(i).text == "生产"));
 			Assert.True(Wnd_BuildingProduce.Instance.isShowing);
 			Game.Click("Wnd_BuildingProduce/SelectList/0");
 			Assert.Equal(1, stove.ProduceMachine.GetTaskCount());
-			CloseHelp();
+			Game.CloseHelp();
 			// a dish cooked well, or spoilt into a horrible meal by an unskilled cook (ToilMakeItem)
-			Func<int> meals = () => ItemCount("Item_HomeFood") + ItemCount("Item_HorribleMeal") + ItemCount("Item_DeliciousFood");
+			Func<int> meals = () => Game.ItemCount("Item_HomeFood") + Game.ItemCount("Item_HorribleMeal") + Game.ItemCount("Item_DeliciousFood");
 			Assert.True(Game.RunUntil(() => meals() > 0, 1200), "tasks " + stove.ProduceMachine.GetTaskCount());
-			Assert.True(ItemCount("Item_Rice") <= rice - 4);
+			Assert.True(Game.ItemCount("Item_Rice") <= rice - 4);
 			Assert.Equal(0, stove.ProduceMachine.GetTaskCount());
 			Assert.Empty(Host.Exceptions);
 		}
