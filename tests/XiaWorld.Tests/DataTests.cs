@@ -23,13 +23,6 @@ namespace XiaWorld.Tests
 			}, 20));
 		}
 
-		private static void ClickCommand(string title)
-		{
-			ReadHints();
-			GList bnts = Wnd_GameMain.Instance.UIInfo.m_thinginfo.m_cmdbnts;
-			Game.Click("Wnd_GameMain/thinginfo/cmdbnts/" + Enumerable.Range(0, bnts.numChildren).Single(i => bnts.GetChildAt(i).text == title));
-		}
-
 		[Fact]
 		public void AnAnimalOfTheMapIsHuntedAndSlaughteredIntoMeat()
 		{
@@ -42,7 +35,8 @@ namespace XiaWorld.Tests
 			int meat = Game.ItemCount("Item_Meat");
 			// the player selects it on the map and clicks its 狩猎 button; a disciple hunts it down and slaughters it
 			Game.ClickMap(rabbit.Key);
-			ClickCommand("狩猎");
+			ReadHints();
+			Game.ClickCommand("狩猎");
 			Assert.NotNull(rabbit.CheckCommandSingle("Hunting", false));
 			Assert.True(Game.RunUntil(() => map.Things.GetPlayerActiveNpcs().Any(n => n.JobEngine.IsInJob("JobHunting")), 200));
 			Assert.True(Game.RunUntil(() => Game.ItemCount("Item_Meat") > meat, 1200));
@@ -76,7 +70,8 @@ namespace XiaWorld.Tests
 			Assert.True(Game.RunUntil(() => npc.IsSleeping, 40));
 			// the player selects the sleeper and clicks 叫醒: the buff shows in his panel
 			Game.ClickMap(npc.Key);
-			ClickCommand("叫醒");
+			ReadHints();
+			Game.ClickCommand("叫醒");
 			Assert.NotNull(npc.PropertyMgr.FindModifier("SysCallUp"));
 			GList buffs = Wnd_GameMain.Instance.UIInfo.m_thinginfo.m_buffs;
 			Assert.Contains(Enumerable.Range(0, buffs.numChildren), i => buffs.GetChildAt(i).tooltips.Contains("被叫醒"));

@@ -12,29 +12,16 @@ namespace XiaWorld.Tests
 		{
 			Npc npc = World.Instance.map.Things.GetPlayerActiveNpcs()[index];
 			npc.PropertyMgr.Practice.Up2Disciple(SchoolMgr.Instance.GongList[0]);
-			Assert.True(Run(() => !Wnd_TalkPanel.Instance.isShowing && !GRoot.inst.GetChildren().Any(w => w is Wnd_StorySelect), 20));
+			Assert.True(Game.RunClosingTalks(() => !Wnd_TalkPanel.Instance.isShowing && !GRoot.inst.GetChildren().Any(w => w is Wnd_StorySelect), 20));
 			return npc;
 		}
 
 		// A click, with the tip talks before and after it closed at once.
 		private static void Click(string path)
 		{
-			Assert.True(Run(() => !Wnd_TalkPanel.Instance.isShowing, 10));
+			Assert.True(Game.RunClosingTalks(() => !Wnd_TalkPanel.Instance.isShowing, 10));
 			Game.Click(path);
-			Assert.True(Run(() => !Wnd_TalkPanel.Instance.isShowing, 10));
-		}
-
-		// Runs frames closing the tip talks and story windows that stop the game, as the player would.
-		private static bool Run(System.Func<bool> done, int frames, float dt = 0.5f)
-		{
-			return Game.RunUntil(() =>
-			{
-				if (Wnd_TalkPanel.Instance.isShowing)
-					UITest.Click("Wnd_TalkPanel/Txt");
-				if (GRoot.inst.GetChildren().Any(w => w is Wnd_StorySelect))
-					UITest.Click("Wnd_StorySelect/selection/0");
-				return done();
-			}, frames, dt);
+			Assert.True(Game.RunClosingTalks(() => !Wnd_TalkPanel.Instance.isShowing, 10));
 		}
 
 		// The line of the screen (UITest.Dump) that shows the named child of a window.
@@ -115,8 +102,8 @@ namespace XiaWorld.Tests
 			Click("Wnd_BrokenNeck/n145");
 			Game.ClickMap(World.Instance.map.GetWalkableAround(npc.Key + 3, 2));
 			Click("Wnd_Message/n30");
-			Assert.True(Run(() => npc.JobEngine.CurJob is JobBrokenNeck, 20));
-			Assert.True(Run(() => !p.TouchNeck, 200));
+			Assert.True(Game.RunClosingTalks(() => npc.JobEngine.CurJob is JobBrokenNeck, 20));
+			Assert.True(Game.RunClosingTalks(() => !p.TouchNeck, 200));
 			Assert.Equal(0, p.NeckTryCount);
 			Assert.Equal(lingmax + neck.AddLingMax, npc.GetProperty("NpcLingMaxValue"));
 			Assert.False(Wnd_BrokenNeck.Instance.isShowing);
@@ -147,8 +134,8 @@ namespace XiaWorld.Tests
 			Assert.Equal(paper.ID, cmd.ItemId);
 			// he fetches the paper and paints: the paper is used up, the talisman lies beside him, his ling spent
 			float ling = npc.LingV;
-			Assert.True(Run(() => npc.JobEngine.CurJob is JobPaintCharm, 100));
-			Assert.True(Run(() => !(npc.JobEngine.CurJob is JobPaintCharm), 100));
+			Assert.True(Game.RunClosingTalks(() => npc.JobEngine.CurJob is JobPaintCharm, 100));
+			Assert.True(Game.RunClosingTalks(() => !(npc.JobEngine.CurJob is JobPaintCharm), 100));
 			ItemThing charm = ThingMgr.Instance.FindThingByID(cmd.CharmItemId) as ItemThing;
 			Assert.Equal(g_emItemLable.Spell, charm.def.Item.Lable);
 			Assert.Equal(npc.GetName(), charm.Author);
@@ -174,7 +161,7 @@ namespace XiaWorld.Tests
 			Click("Wnd_SelectNpc/n25/0");
 			Click("Wnd_SelectNpc/n27");
 			Assert.Equal(master.ID, him.PropertyMgr.Practice.MasterID);
-			Assert.True(Run(() => master.PropertyMgr.Practice.ApprenticeList != null && master.PropertyMgr.Practice.ApprenticeList.Contains(him.ID), 600));
+			Assert.True(Game.RunClosingTalks(() => master.PropertyMgr.Practice.ApprenticeList != null && master.PropertyMgr.Practice.ApprenticeList.Contains(him.ID), 600));
 			// the master has learnt an esoterica from a book; the pupil has the insight that half of it takes
 			EsotericaData eso = EsotericaMgr.Instance.RandomEsoterica(1);
 			master.PropertyMgr.Practice.AddEsotericaList(eso.Name);
@@ -190,8 +177,8 @@ namespace XiaWorld.Tests
 			Click("Wnd_SelectCommon/n25/0");
 			Click("Wnd_SelectCommon/n27");
 			Click("Wnd_Message/n27");
-			Assert.True(Run(() => master.JobEngine.CurJob is JobTeachHim, 900));
-			Assert.True(Run(() => p.EsotericaList != null && p.EsotericaList.Contains(eso.Name), 400));
+			Assert.True(Game.RunClosingTalks(() => master.JobEngine.CurJob is JobTeachHim, 900));
+			Assert.True(Game.RunClosingTalks(() => p.EsotericaList != null && p.EsotericaList.Contains(eso.Name), 400));
 			Assert.True(p.TreeExp < half);
 			Assert.Null(master.CheckCommandSingle("TeachHim"));
 			Assert.Empty(Host.Exceptions);
@@ -205,12 +192,12 @@ namespace XiaWorld.Tests
 			// his demon mind leaps (as a bad mood drives it up): he falls into a fit
 			npc.Needs.AddNeedValue(g_emNeedType.Demons, 50);
 			Assert.NotNull(npc.CheckCommandSingle("IamDemon"));
-			Assert.True(Run(() => npc.JobEngine.CurJob != null && npc.JobEngine.CurJob.GetType().Name.StartsWith("JobDemon"), 20));
+			Assert.True(Game.RunClosingTalks(() => npc.JobEngine.CurJob != null && npc.JobEngine.CurJob.GetType().Name.StartsWith("JobDemon"), 20));
 			Assert.True(npc.CheckHealthState(g_emNpcHealthState.Demon));
 			// the sect's list shows him in it
 			Assert.Contains("\"" + npc.JobEngine.CurJob.jobdef.DisplayName + "\"", Shown("Wnd_GameMain", "n11"));
 			// the fit passes: he is himself again, and a while passes before the next
-			Assert.True(Run(() => npc.CheckCommandSingle("IamDemon") == null, 400, 5f));
+			Assert.True(Game.RunClosingTalks(() => npc.CheckCommandSingle("IamDemon") == null, 400, 5f));
 			Assert.False(npc.CheckHealthState(g_emNpcHealthState.Demon));
 			Assert.NotNull(npc.PropertyMgr.FindModifier("SysDemonColdDown"));
 			Assert.Empty(Host.Exceptions);
@@ -235,8 +222,8 @@ namespace XiaWorld.Tests
 			Game.ClickMap(key);
 			Assert.Equal("Magic_AbsorbLing", npc.CheckCommandSingle("AbsorbLing").WorkParam3);
 			// he sits there and draws the ling into himself until he is full
-			Assert.True(Run(() => npc.JobEngine.CurJob is JobAbsorbLing, 100));
-			Assert.True(Run(() => !(npc.JobEngine.CurJob is JobAbsorbLing), 200));
+			Assert.True(Game.RunClosingTalks(() => npc.JobEngine.CurJob is JobAbsorbLing, 100));
+			Assert.True(Game.RunClosingTalks(() => !(npc.JobEngine.CurJob is JobAbsorbLing), 200));
 			Assert.Equal(key, npc.Key);
 			Assert.Equal(npc.MaxLing, npc.LingV);
 			Assert.Null(npc.CheckCommandSingle("AbsorbLing"));

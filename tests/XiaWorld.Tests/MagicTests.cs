@@ -7,54 +7,11 @@ namespace XiaWorld.Tests
 {
 	public class MagicTests
 	{
-		private static bool Run(System.Func<bool> done, int frames, float dt = 0.5f)
-		{
-			return Game.RunUntil(() =>
-			{
-				if (Wnd_TalkPanel.Instance.isShowing)
-					UITest.Click("Wnd_TalkPanel/Txt");
-				if (GRoot.inst.GetChildren().Any(w => w is Wnd_StorySelect))
-					UITest.Click("Wnd_StorySelect/selection/0");
-				return done();
-			}, frames, dt);
-		}
-
-		private static void ClickClosingTips(string path)
-		{
-			Game.Click(path);
-			Assert.True(Run(() => !Wnd_TalkPanel.Instance.isShowing, 10));
-		}
-
-		// A worker whose foundation is full (as an elixir fills it) taken into the inner sect from the practice tab.
-		private static Npc MakeDisciple(int index)
-		{
-			Npc npc = World.Instance.map.Things.GetPlayerActiveNpcs()[index];
-			npc.PropertyMgr.Practice.AddZhuJi(25000);
-			ClickClosingTips("Wnd_GameMain/lisNpcs/" + index);
-			ClickClosingTips("Wnd_GameMain/thinginfo/NpcInfoBnts/Parctice");
-			Game.Click("Wnd_NpcInfo/Practice/n149");
-			Game.Click("Wnd_SelectGongs2/list/0/n0");
-			Game.Click("Wnd_SelectGongs2/list/0/n39");
-			Game.Click("Wnd_Message/n30");
-			Assert.True(Run(() => npc.Rank == g_emNpcRank.Disciple, 400));
-			Assert.True(Run(() => !Wnd_TalkPanel.Instance.isShowing && !GRoot.inst.GetChildren().Any(w => w is Wnd_StorySelect), 20));
-			return npc;
-		}
-
-		// The pointer rests on the world position a frame, then clicks.
-		private static void ClickMap(Vector3 pos)
-		{
-			Host.SetMouse(pos);
-			Host.Frame();
-			Host.Click(0);
-			Host.Frame();
-		}
-
 		// The disciple's head in the list, then the magic's button in his panel: the game waits for a target.
 		private static void ChooseMagic(int index, string magic)
 		{
-			Assert.True(Run(() => !Wnd_TalkPanel.Instance.isShowing, 10));
-			ClickClosingTips("Wnd_GameMain/lisNpcs/" + index);
+			Assert.True(Game.RunClosingTalks(() => !Wnd_TalkPanel.Instance.isShowing, 10));
+			Game.ClickClosingTips("Wnd_GameMain/lisNpcs/" + index);
 			Npc npc = World.Instance.map.Things.GetPlayerActiveNpcs()[index];
 			Game.Click("Wnd_GameMain/thinginfo/magicbnts/" + npc.PropertyMgr.Practice.Magics.IndexOf(magic));
 			Assert.Equal(g_emUILogicMode.MagicCommand, UILogicMgr.Instance.Mode);
@@ -68,34 +25,34 @@ namespace XiaWorld.Tests
 			NpcPractice p = worker.PropertyMgr.Practice;
 			// weeks of practice hours have left his foundation short of full
 			p.AddZhuJi(24000);
-			ClickClosingTips("Wnd_GameMain/lisNpcs/0");
-			ClickClosingTips("Wnd_GameMain/thinginfo/NpcInfoBnts/Parctice");
+			Game.ClickClosingTips("Wnd_GameMain/lisNpcs/0");
+			Game.ClickClosingTips("Wnd_GameMain/thinginfo/NpcInfoBnts/Parctice");
 			Assert.False(Wnd_NpcInfo.Instance.UIInfo.m_Practice.m_n149.visible);
 			Game.Click("Wnd_NpcInfo/frame/n5");
 			// the works window plans the coming hours for practice: he sits and his potential fills the rest, a second at a time
-			ClickClosingTips("Wnd_GameMain/MainMenu/Works");
+			Game.ClickClosingTips("Wnd_GameMain/MainMenu/Works");
 			for (int h = (int)World.Instance.DayHour; h < (int)World.Instance.DayHour + 10; h++)
 			{
 				Game.Click("Wnd_NpcWork/n24/n25/" + ((h + 23) % 24));
 				Game.Click("pop_selectTimePlan/n27/" + (int)g_emTimePlanning.Practice);
 			}
 			Game.Click("Wnd_NpcWork/frame/n5");
-			Assert.True(Run(() => worker.JobEngine.CurJob is JobBasePractice, 100));
+			Assert.True(Game.RunClosingTalks(() => worker.JobEngine.CurJob is JobBasePractice, 100));
 			float zhuji = p.ZhuJiValue, t = World.Instance.TolSecond;
-			Assert.True(Run(() => p.IsZhuJi, 200, 2f), "foundation " + p.ZhuJiValue);
+			Assert.True(Game.RunClosingTalks(() => p.IsZhuJi, 200, 2f), "foundation " + p.ZhuJiValue);
 			Assert.True(World.Instance.TolSecond - t <= 1.5f * (25000 - zhuji) / p.Potential);
 			// he sat in practice today: the night keeps his foundation (NpcEvent takes some from a worker who did not)
 			int day = World.Instance.DayCount;
-			Assert.True(Run(() => World.Instance.DayCount > day, 300, 2f));
+			Assert.True(Game.RunClosingTalks(() => World.Instance.DayCount > day, 300, 2f));
 			Assert.True(p.IsZhuJi);
-			ClickClosingTips("Wnd_GameMain/lisNpcs/0");
-			ClickClosingTips("Wnd_GameMain/thinginfo/NpcInfoBnts/Parctice");
+			Game.ClickClosingTips("Wnd_GameMain/lisNpcs/0");
+			Game.ClickClosingTips("Wnd_GameMain/thinginfo/NpcInfoBnts/Parctice");
 			Assert.Contains("n125: Text \"25000/25000\"", UITest.Dump());
 			Game.Click("Wnd_NpcInfo/Practice/n149");
 			Game.Click("Wnd_SelectGongs2/list/0/n0");
 			Game.Click("Wnd_SelectGongs2/list/0/n39");
 			Game.Click("Wnd_Message/n30");
-			Assert.True(Run(() => worker.Rank == g_emNpcRank.Disciple, 400));
+			Assert.True(Game.RunClosingTalks(() => worker.Rank == g_emNpcRank.Disciple, 400));
 			Assert.NotNull(p.Gong);
 			Assert.Empty(Host.Exceptions);
 		}
@@ -104,8 +61,8 @@ namespace XiaWorld.Tests
 		public void ADiscipleGivesHisLingToAFellowChosenOnTheMapButNotToAWorkerWhoHoldsNone()
 		{
 			Game.NewGame();
-			Npc caster = MakeDisciple(0);
-			Npc him = MakeDisciple(1);
+			Npc caster = Game.MakeDisciple(0);
+			Npc him = Game.MakeDisciple(1);
 			Npc worker = World.Instance.map.Things.GetPlayerActiveNpcs().First(n => n.Rank == g_emNpcRank.Worker);
 			caster.PropertyMgr.Practice.AddMagic("Magic_GatherStone");
 			caster.PropertyMgr.Practice.AddMagic("Magic_GiveLing");
@@ -113,16 +70,16 @@ namespace XiaWorld.Tests
 			float ling = caster.LingV, hisling = him.LingV;
 			ChooseMagic(0, "Magic_GiveLing");
 			Assert.Contains("渡灵术", UITest.Dump());
-			ClickMap(worker.view.transform.position);
+			Game.ClickMap(worker.view.transform.position);
 			Assert.Contains("HeadMsg: Label \"<font color=#FF0000>选择一名灵气未满的人", UITest.Dump());
 			Assert.Equal(g_emUILogicMode.MagicCommand, UILogicMgr.Instance.Mode);
 			Assert.Null(caster.CheckCommandSingle("MagicNormal"));
-			ClickMap(him.view.transform.position);
+			Game.ClickMap(him.view.transform.position);
 			Assert.Equal(g_emUILogicMode.Select, UILogicMgr.Instance.Mode);
 			Assert.NotNull(caster.CheckCommandSingle("MagicNormal"));
 			// he takes up the command when his present job ends
-			Assert.True(Run(() => caster.JobEngine.CurJob is JobMagicNormal, 250, 2f));
-			Assert.True(Run(() => him.LingV >= hisling + 30, 400), "ling " + him.LingV);
+			Assert.True(Game.RunClosingTalks(() => caster.JobEngine.CurJob is JobMagicNormal, 250, 2f));
+			Assert.True(Game.RunClosingTalks(() => him.LingV >= hisling + 30, 400), "ling " + him.LingV);
 			Assert.True(caster.LingV <= ling - 30);
 			Assert.Null(caster.CheckCommandSingle("MagicNormal"));
 			Assert.Empty(Host.Exceptions);
@@ -132,7 +89,7 @@ namespace XiaWorld.Tests
 		public void ADiscipleGathersStoneOnEmptyGroundChosenOnTheMapButNotWhereAnItemLies()
 		{
 			Game.NewGame();
-			Npc caster = MakeDisciple(0);
+			Npc caster = Game.MakeDisciple(0);
 			caster.PropertyMgr.Practice.AddMagic("Magic_GatherStone");
 			caster.AddLing(100);
 			Map map = World.Instance.map;
@@ -142,14 +99,14 @@ namespace XiaWorld.Tests
 			int ground = GridMgr.Inst.P2Key(g[0], g[1]);
 			ItemThing wood = ThingMgr.Instance.AddItemThing(GridMgr.Inst.P2Key(g[0], g[1] + 1), "Item_Wood", map, 1);
 			ChooseMagic(0, "Magic_GatherStone");
-			ClickMap(wood.Pos + new Vector3(0.5f, 0.5f, 0));
+			Game.ClickMap(wood.Pos + new Vector3(0.5f, 0.5f, 0));
 			Assert.Contains("HeadMsg: Label \"<font color=#FF0000>选择一块空地", UITest.Dump());
 			Assert.Equal(g_emUILogicMode.MagicCommand, UILogicMgr.Instance.Mode);
-			ClickMap(new Vector3(g[0] + 0.5f, g[1] + 0.5f, 0));
+			Game.ClickMap(new Vector3(g[0] + 0.5f, g[1] + 0.5f, 0));
 			Assert.Equal(g_emUILogicMode.Select, UILogicMgr.Instance.Mode);
 			// he takes up the command when his present job ends
-			Assert.True(Run(() => caster.JobEngine.CurJob is JobMagicNormal, 250, 2f));
-			Assert.True(Run(() => map.Things.GetThingAtGrid(ground, g_emThingType.Item) != null, 400));
+			Assert.True(Game.RunClosingTalks(() => caster.JobEngine.CurJob is JobMagicNormal, 250, 2f));
+			Assert.True(Game.RunClosingTalks(() => map.Things.GetThingAtGrid(ground, g_emThingType.Item) != null, 400));
 			ItemThing stone = (ItemThing)map.Things.GetThingAtGrid(ground, g_emThingType.Item);
 			Assert.Equal("Item_Rock", stone.def.Name);
 			Assert.Equal(10, stone.Count);

@@ -354,19 +354,10 @@ namespace XiaWorld.Tests
 			Assert.True(Game.RunUntil(() => walker.JobEngine.CurJob is JobWaitHelp && walker.JobEngine.CurJob.GetCurToil() is ToilIdle, 400));
 			// the player closes what the game put up, then clicks the walker on the map
 			Game.CloseDialogs();
-			Host.SetMouse(walker.Pos);
-			Host.Frame();
-			Host.Click(0);
-			Host.Frame();
+			Game.ClickMap(walker.Pos);
 			ReadHints();
 			Assert.Same(walker, UILogicMode_Select.Instance.CurSelectThing);
 			return walker;
-		}
-
-		private static void ClickCommand(string title)
-		{
-			GList bnts = Wnd_GameMain.Instance.UIInfo.m_thinginfo.m_cmdbnts;
-			Game.Click("Wnd_GameMain/thinginfo/cmdbnts/" + Enumerable.Range(0, bnts.numChildren).Single(i => bnts.GetChildAt(i).text == title));
 		}
 
 		[Fact]
@@ -375,7 +366,7 @@ namespace XiaWorld.Tests
 			Game.NewGame();
 			Npc walker = Walker();
 			float good = SchoolMgr.Instance.GoodScore;
-			ClickCommand("帮助");
+			Game.ClickCommand("帮助");
 			Assert.True(Game.RunUntil(() => HasMood(walker, "WalkerBeHelp"), 600));
 			Assert.Equal(good + 1, SchoolMgr.Instance.GoodScore);
 			Assert.False(walker.HasSpecialFlag(g_emNpcSpecailFlag.WaitHelping));
@@ -389,7 +380,7 @@ namespace XiaWorld.Tests
 		{
 			Game.NewGame();
 			Npc walker = Walker();
-			ClickCommand("劝说");
+			Game.ClickCommand("劝说");
 			Game.Click("Wnd_SelectNpc/n25/0");
 			Game.Click("Wnd_SelectNpc/n27");
 			CommandWalkerHelp cmd = walker.CheckCommandSingle("WalkerPersuade") as CommandWalkerHelp;

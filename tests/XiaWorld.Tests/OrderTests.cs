@@ -11,54 +11,10 @@ namespace XiaWorld.Tests
 	// disciples to its result in the world.
 	public class OrderTests
 	{
-		// A free walkable cell a few steps from the first worker, with nothing on it.
-		private static int FreeCellNear(int dx)
-		{
-			Map map = World.Instance.map;
-			Npc npc = Game.Workers()[0];
-			int[] p = GridMgr.Inst.Key2P(npc.Key);
-			for (int r = 0; r < 20; r++)
-			{
-				int key = GridMgr.Inst.P2Key(p[0] + dx + r, p[1]);
-				List<Thing> things = map.Things.GetThingsAtGrid(key);
-				if (map.CheckGridWalkAble(key) && (things == null || things.Count == 0) && map.CheckPath(npc, key) != 0 && !map.IsInDark(key))
-					return key;
-			}
-			Assert.Fail("no free cell");
-			return 0;
-		}
-
-		// The corner cell of a w x h block of free walkable cells near the worker (nothing on them, reachable, seen).
-		private static int FreeRectNear(int w, int h)
-		{
-			Map map = World.Instance.map;
-			Npc npc = Game.Workers()[0];
-			int[] p = GridMgr.Inst.Key2P(npc.Key);
-			for (int r = 2; r < 30; r++)
-			{
-				foreach (int[] d in new[] { new[] { r, 0 }, new[] { -r, 0 }, new[] { 0, r }, new[] { 0, -r }, new[] { r, r }, new[] { -r, -r } })
-				{
-					int x0 = p[0] + d[0], y0 = p[1] + d[1];
-					bool ok = true;
-					for (int x = x0; x < x0 + w && ok; x++)
-						for (int y = y0; y < y0 + h && ok; y++)
-						{
-							int key = GridMgr.Inst.P2Key(x, y);
-							List<Thing> things = map.Things.GetThingsAtGrid(key);
-							ok = map.CheckGridWalkAble(key) && (things == null || things.Count == 0) && !map.IsInDark(key) && map.CheckPath(npc, key) != 0;
-						}
-					if (ok)
-						return GridMgr.Inst.P2Key(x0, y0);
-				}
-			}
-			Assert.Fail("no free block");
-			return 0;
-		}
-
 		// A 3 x 3 storage area the player drew before, near the workers.
 		private static AreaBase StorageArea()
 		{
-			int corner = FreeRectNear(3, 3);
+			int corner = Game.FreeRectNear(Game.Workers()[0], 3, 3);
 			int[] c = GridMgr.Inst.Key2P(corner);
 			AreaBase area = AreaMgr.Instance.CreateArea("Storage", corner, World.Instance.map);
 			for (int x = 0; x < 3; x++)
@@ -132,13 +88,10 @@ namespace XiaWorld.Tests
 			Game.NewGame();
 			// one of the rabbits the biome put on the map, come near the sect where the player sees it
 			Npc rabbit = ThingMgr.Instance.NpcList.First(n => n.Race.Name == "Rabbit");
-			rabbit.SetPostion(FreeCellNear(3));
+			rabbit.SetPostion(Game.FreeCellNear(Game.Workers()[0], 3, 0));
 			CtrlKey(KeyCode.H);
 			// the pointer on the rabbit where it is drawn, then the click
-			Host.SetMouse(rabbit.view.transform.position);
-			Host.Frame();
-			Host.Click(0);
-			Host.Frame();
+			Game.ClickMap(rabbit.view.transform.position);
 			Assert.NotNull(rabbit.CheckCommandSingle("Hunting", false));
 			Assert.True(Game.RunUntil(() => Game.Workers().Any(n => n.JobEngine.IsInJob("JobHunting")), 200));
 			Assert.True(Game.RunUntil(() => rabbit.IsDeath, 1200));
@@ -151,7 +104,7 @@ namespace XiaWorld.Tests
 			Game.NewGame();
 			Npc npc = Game.Workers()[0];
 			npc.ChangeRank(g_emNpcRank.Disciple);
-			int key = FreeCellNear(2);
+			int key = Game.FreeCellNear(Game.Workers()[0], 2, 0);
 			ItemThing pile = World.Instance.map.DropItems("Item_Wood", null, 5, key)[0];
 			Host.Frame();
 			CtrlKey(KeyCode.Y);
@@ -202,7 +155,7 @@ namespace XiaWorld.Tests
 		{
 			Game.NewGame();
 			Map map = World.Instance.map;
-			int key = FreeCellNear(2);
+			int key = Game.FreeCellNear(Game.Workers()[0], 2, 0);
 			TerrainDef ground = map.Terrain.GetTerrain(key);
 			map.Terrain.SetTerrain(key, "WoodFloor", true);
 			Assert.True(map.Terrain.GetTerrain(key).IsFloor > 0);
@@ -216,7 +169,7 @@ namespace XiaWorld.Tests
 		public void RemoveStorageAreaChosenInTheAreasMenuTakesTheCellOut()
 		{
 			Game.NewGame();
-			int key = FreeCellNear(2);
+			int key = Game.FreeCellNear(Game.Workers()[0], 2, 0);
 			AreaBase area = AreaMgr.Instance.CreateArea("Storage", key, World.Instance.map);
 			area.AddGrid(key);
 			area.AddGrid(GridMgr.Inst.GetGrid(key, g_emGridDir.Up, false));

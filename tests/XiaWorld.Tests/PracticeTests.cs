@@ -7,45 +7,6 @@ namespace XiaWorld.Tests
 {
 	public class PracticeTests
 	{
-		// Closes the tip talks and story windows that stop the game, as the player would.
-		private static void CloseTalks()
-		{
-			if (Wnd_TalkPanel.Instance.isShowing)
-				UITest.Click("Wnd_TalkPanel/Txt");
-			if (GRoot.inst.GetChildren().Any(w => w is Wnd_StorySelect))
-				UITest.Click("Wnd_StorySelect/selection/0");
-		}
-
-		// A click that may bring up a tip talk, closed at once.
-		private static void ClickClosingTips(string path)
-		{
-			Game.Click(path);
-			Assert.True(Run(() => !Wnd_TalkPanel.Instance.isShowing, 10));
-		}
-
-		private static bool Run(System.Func<bool> done, int frames)
-		{
-			return Game.RunUntil(() => { CloseTalks(); return done(); }, frames);
-		}
-
-		// The player's way to take a worker whose foundation is full (as an elixir fills it) into the inner sect: his head in the
-		// list, the practice tab, "become disciple", the sect's gong, confirm; he meditates a while (JobPracticeFeeling) and
-		// becomes a disciple.
-		private static Npc MakeDisciple(int index)
-		{
-			Npc npc = World.Instance.map.Things.GetPlayerActiveNpcs()[index];
-			npc.PropertyMgr.Practice.AddZhuJi(25000);
-			ClickClosingTips("Wnd_GameMain/lisNpcs/" + index);
-			ClickClosingTips("Wnd_GameMain/thinginfo/NpcInfoBnts/Parctice");
-			Game.Click("Wnd_NpcInfo/Practice/n149");
-			Game.Click("Wnd_SelectGongs2/list/0/n0");
-			Game.Click("Wnd_SelectGongs2/list/0/n39");
-			Game.Click("Wnd_Message/n30");
-			Assert.True(Run(() => npc.Rank == g_emNpcRank.Disciple, 400));
-			Assert.True(Run(() => !Wnd_TalkPanel.Instance.isShowing && !GRoot.inst.GetChildren().Any(w => w is Wnd_StorySelect), 20));
-			return npc;
-		}
-
 		[Fact]
 		public void WorkerTakenAsDiscipleInThePracticeTabPractisesHisGong()
 		{
@@ -55,20 +16,20 @@ namespace XiaWorld.Tests
 			Npc worker = World.Instance.map.Things.GetPlayerActiveNpcs()[0];
 			NpcPractice wp = worker.PropertyMgr.Practice;
 			PlanHours((int)World.Instance.DayHour, 2, g_emTimePlanning.Practice);
-			Assert.True(Run(() => worker.JobEngine.CurJob is JobBasePractice && wp.ZhuJiValue > 0, 200));
+			Assert.True(Game.RunClosingTalks(() => worker.JobEngine.CurJob is JobBasePractice && wp.ZhuJiValue > 0, 200));
 			Assert.Null(wp.Gong);
 			Assert.False(wp.IsZhuJi);
-			ClickClosingTips("Wnd_GameMain/lisNpcs/0");
-			ClickClosingTips("Wnd_GameMain/thinginfo/NpcInfoBnts/Parctice");
+			Game.ClickClosingTips("Wnd_GameMain/lisNpcs/0");
+			Game.ClickClosingTips("Wnd_GameMain/thinginfo/NpcInfoBnts/Parctice");
 			Assert.False(Wnd_NpcInfo.Instance.UIInfo.m_Practice.m_n149.visible);
 			Game.Click("Wnd_NpcInfo/frame/n5");
-			Npc npc = MakeDisciple(0);
+			Npc npc = Game.MakeDisciple(0);
 			NpcPractice p = npc.PropertyMgr.Practice;
 			Assert.Equal(SchoolMgr.Instance.GongList[0], p.Gong.Name);
 			Assert.Equal(p.Gong.Stages[0], p.CurStage);
 			Assert.Equal(1, SchoolMgr.Instance.GetSchoolData(g_emSchoolData.NumDisciple));
 			// in his free hours he sits down to practise and his practice grows
-			Assert.True(Run(() => p.StageValue > 20, 600));
+			Assert.True(Game.RunClosingTalks(() => p.StageValue > 20, 600));
 			Assert.IsType<JobBasePractice>(npc.JobEngine.CurJob);
 			Assert.Equal(g_emPracticeBehaviourKind.Practice, p.BehaviourKind);
 			Assert.False(p.TouchNeck);
@@ -85,7 +46,7 @@ namespace XiaWorld.Tests
 		public void BottleneckStopsPracticeAndIsBrokenWhenItsCountdownEndsThenTheStageRises()
 		{
 			Game.NewGame();
-			Npc npc = MakeDisciple(0);
+			Npc npc = Game.MakeDisciple(0);
 			NpcPractice p = npc.PropertyMgr.Practice;
 			float lingmax = npc.GetProperty("NpcLingMaxValue"), maxage = npc.MaxAge;
 			GongStageNeck neck = p.CurStage.Necks[0];
@@ -95,11 +56,11 @@ namespace XiaWorld.Tests
 			p.AddPractice(50);
 			Assert.Equal(neck.Location * p.CurStage.Value, p.StageValue);
 			// the countdown runs out, he goes to break it (JobBrokenNeck) in a calm mind (a sure success) and gets the neck's rewards
-			Assert.True(Run(() => p.GetNeckCountdown() < 3, (int)(neck.NeckCountdown * 2) + 20));
+			Assert.True(Game.RunClosingTalks(() => p.GetNeckCountdown() < 3, (int)(neck.NeckCountdown * 2) + 20));
 			npc.Needs.AddNeedValue(g_emNeedType.MindState, 100);
 			Assert.Equal(1f, p.GetBrokenRate(1, npc.Key));
-			Assert.True(Run(() => npc.JobEngine.CurJob is JobBrokenNeck, 20));
-			Assert.True(Run(() => !p.TouchNeck, 200));
+			Assert.True(Game.RunClosingTalks(() => npc.JobEngine.CurJob is JobBrokenNeck, 20));
+			Assert.True(Game.RunClosingTalks(() => !p.TouchNeck, 200));
 			Assert.Equal(0, p.NeckTryCount);
 			Assert.Equal(lingmax + neck.AddLingMax, npc.GetProperty("NpcLingMaxValue"));
 			Assert.Equal(maxage + neck.AddMaxAge, npc.MaxAge);
@@ -114,7 +75,7 @@ namespace XiaWorld.Tests
 		public void FailedBreakthroughCostsATryAndKeepsHimAtTheNeck()
 		{
 			Game.NewGame();
-			Npc npc = MakeDisciple(0);
+			Npc npc = Game.MakeDisciple(0);
 			NpcPractice p = npc.PropertyMgr.Practice;
 			p.AddPractice(p.CurStage.Value);
 			float atneck = p.StageValue;
@@ -136,7 +97,7 @@ namespace XiaWorld.Tests
 		// The works window's time plan, as the player sets it: the label of each hour, a kind from the popup, the window closed.
 		private static void PlanHours(int hour, int count, g_emTimePlanning plan)
 		{
-			ClickClosingTips("Wnd_GameMain/MainMenu/Works");
+			Game.ClickClosingTips("Wnd_GameMain/MainMenu/Works");
 			for (int h = hour; h < hour + count; h++)
 			{
 				Game.Click("Wnd_NpcWork/n24/n25/" + ((h + 23) % 24));
@@ -149,20 +110,20 @@ namespace XiaWorld.Tests
 		public void TimePlanDecidesWhenTheDisciplePractises()
 		{
 			Game.NewGame();
-			Npc npc = MakeDisciple(0);
+			Npc npc = Game.MakeDisciple(0);
 			NpcPractice p = npc.PropertyMgr.Practice;
-			Assert.True(Run(() => npc.JobEngine.CurJob is JobBasePractice, 200));
+			Assert.True(Game.RunClosingTalks(() => npc.JobEngine.CurJob is JobBasePractice, 200));
 			int hour = (int)World.Instance.DayHour;
 			PlanHours(hour, 2, g_emTimePlanning.Sleep);
 			Assert.Equal(g_emTimePlanning.Sleep, SchoolMgr.Instance.TimePlanning[hour]);
-			Assert.True(Run(() => !(npc.JobEngine.CurJob is JobBasePractice), 20));
+			Assert.True(Game.RunClosingTalks(() => !(npc.JobEngine.CurJob is JobBasePractice), 20));
 			float sv = p.StageValue;
-			Run(() => false, 60);
+			Game.RunClosingTalks(() => false, 60);
 			Assert.Equal(sv, p.StageValue);
 			Assert.False(npc.JobEngine.CurJob is JobBasePractice);
 			// planned for practice, he sits down again
 			PlanHours((int)World.Instance.DayHour, 2, g_emTimePlanning.Practice);
-			Assert.True(Run(() => p.StageValue > sv + 5, 200));
+			Assert.True(Game.RunClosingTalks(() => p.StageValue > sv + 5, 200));
 			Assert.Empty(Host.Exceptions);
 		}
 
@@ -170,14 +131,14 @@ namespace XiaWorld.Tests
 		public void InsightLearnsANodeOfTheGongTreeAndASkillInTheSkillTreeWindow()
 		{
 			Game.NewGame();
-			Npc npc = MakeDisciple(0);
+			Npc npc = Game.MakeDisciple(0);
 			NpcPractice p = npc.PropertyMgr.Practice;
 			NpcSkillTreeDef node = PracticeMgr.Instance.SkillTree.GetDef(PracticeMgr.Instance.SkillTree.GetGongTree(p.Gong.Name)[0]);
 			float need = p.GetTreeExpNeed(node);
 			p.AddTreeExp(need * 3, true);
-			ClickClosingTips("Wnd_GameMain/lisNpcs/0");
+			Game.ClickClosingTips("Wnd_GameMain/lisNpcs/0");
 			Game.Click("Wnd_GameMain/thinginfo/NpcInfoBnts/Parctice");
-			ClickClosingTips("Wnd_NpcInfo/Practice/n249");
+			Game.ClickClosingTips("Wnd_NpcInfo/Practice/n249");
 			Game.Click("Wnd_SkillTree/tree/0/n144/" + node.Index);
 			Game.Click("Wnd_Message/n30");
 			Assert.Contains(node.Name, p.LearnedTree);
@@ -200,8 +161,8 @@ namespace XiaWorld.Tests
 		public void MasterTeachesADiscipleTheEsotericaOfHisGongTree()
 		{
 			Game.NewGame();
-			Npc master = MakeDisciple(0);
-			Npc him = MakeDisciple(1);
+			Npc master = Game.MakeDisciple(0);
+			Npc him = Game.MakeDisciple(1);
 			NpcSkillTreeDef node = PracticeMgr.Instance.SkillTree.GetDef(PracticeMgr.Instance.SkillTree.GetGongTree(master.PropertyMgr.Practice.Gong.Name)[0]);
 			master.PropertyMgr.Practice.AddTreeExp(master.PropertyMgr.Practice.GetTreeExpNeed(node), true);
 			master.PropertyMgr.Practice.LearnTreeNode(node, 1f, false);
@@ -213,8 +174,8 @@ namespace XiaWorld.Tests
 			p.AddTreeExp(half, true);
 			Assert.NotNull(CommandMgr.Instance.FindCommandAtThing("TeachHim", master, master));
 			// then he walks to him, teaches, and the pupil learns it for half the insight
-			Assert.True(Run(() => master.JobEngine.CurJob is JobTeachHim, 900));
-			Assert.True(Run(() => p.LearnedTree.Contains(node.Name), 400));
+			Assert.True(Game.RunClosingTalks(() => master.JobEngine.CurJob is JobTeachHim, 900));
+			Assert.True(Game.RunClosingTalks(() => p.LearnedTree.Contains(node.Name), 400));
 			Assert.True(p.TreeExp < half);
 			Assert.False(p.CanBeTeach(node.Esoteriac));
 			Assert.Null(master.CheckCommandSingle("TeachHim"));

@@ -14,10 +14,7 @@ namespace XiaWorld.Tests
 		{
 			Click("Wnd_GameMain/lisNpcs/" + World.Instance.map.Things.GetPlayerActiveNpcs().IndexOf(npc));
 			Click("Wnd_GameMain/thinginfo/atk");
-			Host.SetMouse(target.view.transform.position);
-			Host.Frame();
-			Host.Click(0);
-			Host.Frame();
+			Game.ClickMap(target.view.transform.position);
 		}
 
 		// A click, the tip talks it brings up closed as the player would.

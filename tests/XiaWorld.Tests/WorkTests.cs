@@ -56,27 +56,11 @@ namespace XiaWorld.Tests
 			Assert.Empty(Host.Exceptions);
 		}
 
-		// A free walkable cell a few steps from the first worker, with nothing on it.
-		private static int FreeCellNear(Npc npc, int dx, int dy)
-		{
-			Map map = World.Instance.map;
-			int[] p = GridMgr.Inst.Key2P(npc.Key);
-			for (int r = 0; r < 20; r++)
-			{
-				int key = GridMgr.Inst.P2Key(p[0] + dx + r, p[1] + dy);
-				List<Thing> things = map.Things.GetThingsAtGrid(key);
-				if (map.CheckGridWalkAble(key) && (things == null || things.Count == 0) && map.CheckPath(npc, key) != 0 && !map.IsInDark(key))
-					return key;
-			}
-			Assert.Fail("no free cell");
-			return 0;
-		}
-
 		[Fact]
 		public void WallChosenInTheBuildMenuIsBuiltFromWood()
 		{
 			Game.NewGame();
-			int key = FreeCellNear(Game.Workers()[0], 3, 0);
+			int key = Game.FreeCellNear(Game.Workers()[0], 3, 0);
 			int wood = Game.ItemCount("Item_Wood");
 			Game.Click("Wnd_GameMain/buildbnt");
 			Game.CloseHelp();
@@ -93,32 +77,6 @@ namespace XiaWorld.Tests
 			Assert.True(Game.RunUntil(() => wall.BuildingState == g_emBuildingState.Working, 1200), wall.BuildingState.ToString());
 			Assert.Equal(wood - 5, Game.ItemCount("Item_Wood"));
 			Assert.Empty(Host.Exceptions);
-		}
-
-		// The corner cell of a w x h block of free walkable cells near the worker (nothing on them, reachable, seen).
-		private static int FreeRectNear(Npc npc, int w, int h)
-		{
-			Map map = World.Instance.map;
-			int[] p = GridMgr.Inst.Key2P(npc.Key);
-			for (int r = 2; r < 30; r++)
-			{
-				foreach (int[] d in new[] { new[] { r, 0 }, new[] { -r, 0 }, new[] { 0, r }, new[] { 0, -r }, new[] { r, r }, new[] { -r, -r } })
-				{
-					int x0 = p[0] + d[0], y0 = p[1] + d[1];
-					bool ok = true;
-					for (int x = x0; x < x0 + w && ok; x++)
-						for (int y = y0; y < y0 + h && ok; y++)
-						{
-							int key = GridMgr.Inst.P2Key(x, y);
-							List<Thing> things = map.Things.GetThingsAtGrid(key);
-							ok = map.CheckGridWalkAble(key) && (things == null || things.Count == 0) && !map.IsInDark(key) && map.CheckPath(npc, key) != 0;
-						}
-					if (ok)
-						return GridMgr.Inst.P2Key(x0, y0);
-				}
-			}
-			Assert.Fail("no free block");
-			return 0;
 		}
 
 		// The player drags over the map from one cell to another, as the host's drag-map does.
@@ -141,7 +99,7 @@ namespace XiaWorld.Tests
 			Game.NewGame();
 			List<ItemThing> loose = ThingMgr.Instance.GetThingList(g_emThingType.Item).OfType<ItemThing>().Where(t => t.IsValid && t.AtG && t.CheckCommandSingle("Carry", true) != null).ToList();
 			Assert.NotEmpty(loose);
-			int corner = FreeRectNear(Game.Workers()[0], 3, 3);
+			int corner = Game.FreeRectNear(Game.Workers()[0], 3, 3);
 			int[] c = GridMgr.Inst.Key2P(corner);
 			ChooseArea(g_emUICommandType.AreaStorage);
 			DragMap(corner, GridMgr.Inst.P2Key(c[0] + 2, c[1] + 2));
@@ -163,7 +121,7 @@ namespace XiaWorld.Tests
 			Game.NewGame();
 			// a rock walled in by eight finished walls, set up with the game's own calls
 			Map map = World.Instance.map;
-			int corner = FreeRectNear(Game.Workers()[0], 3, 3);
+			int corner = Game.FreeRectNear(Game.Workers()[0], 3, 3);
 			int[] c = GridMgr.Inst.Key2P(corner);
 			for (int x = 0; x < 3; x++)
 				for (int y = 0; y < 3; y++)
@@ -234,7 +192,7 @@ namespace XiaWorld.Tests
 		public void DismantleClickedOnABuiltWallGivesItsWoodBack()
 		{
 			Game.NewGame();
-			int key = FreeCellNear(Game.Workers()[0], 3, 0);
+			int key = Game.FreeCellNear(Game.Workers()[0], 3, 0);
 			BuildingThing wall = ThingMgr.Instance.AddBuildingThing(key, "Building_Wall", World.Instance.map, "Item_Wood", g_emThingDir.Down, XiaWorld.Fight.g_emFightCamp.Player);
 			Assert.True(Game.RunUntil(() => wall.BuildingState == g_emBuildingState.Working, 1200), wall.BuildingState.ToString());
 			int wood = Game.ItemCount("Item_Wood");
@@ -252,7 +210,7 @@ namespace XiaWorld.Tests
 		public void PlantAreaIsSownAndItsRipeCropHarvested()
 		{
 			Game.NewGame();
-			int corner = FreeRectNear(Game.Workers()[0], 2, 2);
+			int corner = Game.FreeRectNear(Game.Workers()[0], 2, 2);
 			int[] c = GridMgr.Inst.Key2P(corner);
 			ChooseArea(g_emUICommandType.AreaPlant);
 			DragMap(corner, GridMgr.Inst.P2Key(c[0] + 1, c[1] + 1));
@@ -285,7 +243,7 @@ namespace XiaWorld.Tests
 		{
 			Game.NewGame();
 			Npc worker = Game.Workers()[0];
-			int key = FreeCellNear(worker, 3, 0);
+			int key = Game.FreeCellNear(worker, 3, 0);
 			// a stove planned in stone, the stone for it lying by the worker: the workers build it
 			BuildingThing stove = ThingMgr.Instance.AddBuildingThing(key, "Building_Stove", World.Instance.map, "Item_Rock", g_emThingDir.Down, XiaWorld.Fight.g_emFightCamp.Player);
 			World.Instance.map.DropItems("Item_Rock", null, 15, worker.Key);
@@ -296,8 +254,7 @@ namespace XiaWorld.Tests
 			Game.CloseDialogs();
 			Game.ClickMap(stove.Key);
 			Assert.Same(stove, UILogicMode_Select.Instance.CurSelectThing);
-			GList bnts = Wnd_GameMain.Instance.UIInfo.m_thinginfo.m_cmdbnts;
-			Game.Click("Wnd_GameMain/thinginfo/cmdbnts/" + Enumerable.Range(0, bnts.numChildren).Single(i => bnts.GetChildAt(i).text == "生产"));
+			Game.ClickCommand("生产");
 			Assert.True(Wnd_BuildingProduce.Instance.isShowing);
 			Game.Click("Wnd_BuildingProduce/SelectList/0");
 			Assert.Equal(1, stove.ProduceMachine.GetTaskCount());
