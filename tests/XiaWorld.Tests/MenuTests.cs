@@ -19,15 +19,7 @@ namespace XiaWorld.Tests
 			Scenes.Start(Scenes.FindData(AppContext.BaseDirectory), Path.Combine(Path.GetTempPath(), "XiaWorldTests", Guid.NewGuid().ToString("N")));
 			Host.Frame();
 			Game.NewGame();
-			// the opening's last notes (the first gong's message and its gong window) read and closed
-			Game.RunUntil(() =>
-			{
-				if (GRoot.inst.GetChildren().Any(w => w is Wnd_Message && w.visible))
-					UITest.Click("Wnd_Message/n27");
-				if (Wnd_SelectGongs2.Instance.isShowing)
-					UITest.Click("Wnd_SelectGongs2/n59");
-				return !GRoot.inst.hasModalWindow && !GRoot.inst.GetChildren().Any(w => w is Wnd_Message && w.visible);
-			}, 20);
+			Game.CloseOpeningNotes();
 			// the basic lessons done unlock the sandbox button
 			if (taught)
 				GlobleDataMgr.Instance.SetInt("Teach", 1);

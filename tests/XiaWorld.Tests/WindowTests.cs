@@ -14,14 +14,7 @@ namespace XiaWorld.Tests
 		static void Start()
 		{
 			Game.NewGame();
-			Game.RunUntil(() =>
-			{
-				if (GRoot.inst.GetChildren().Any(w => w is Wnd_Message && w.visible))
-					UITest.Click("Wnd_Message/n27");
-				if (Wnd_SelectGongs2.Instance.isShowing)
-					UITest.Click("Wnd_SelectGongs2/n59");
-				return !GRoot.inst.hasModalWindow && !GRoot.inst.GetChildren().Any(w => w is Wnd_Message && w.visible);
-			}, 20);
+			Game.CloseOpeningNotes();
 			Host.Exceptions.Clear();
 		}
 
