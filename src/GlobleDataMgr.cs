@@ -213,6 +213,7 @@ namespace XiaWorld
             {
                 Datas.Add(k, v);
             }
+            modifier = true;
         }
 
         public int GetInt(string k, int d = 0)

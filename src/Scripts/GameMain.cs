@@ -61,6 +61,8 @@ public class GameMain : MonoBehaviour
         GRoot.inst.CloseAllWindows();
         LoadGame = !string.IsNullOrEmpty(watch.LoadFile);
         TeachMode = watch.LoadFile == ".Teach.";
+        //太虚幻境瞬间完成建造
+        QuickBuild = watch.Mode == g_emGameMode.Build;
         m_cMain = new MainManager();
         yield return m_cMain.Init();
         m_bRunning = true;

@@ -47,6 +47,20 @@ namespace XiaWorld.Tests
 			Game.Click("Wnd_Message/n27");
 			Assert.True(Wnd_GameMain.Instance.UIInfo.m_buildmenu.visible);
 
+			// the sandbox builds at once: a wall placed next to a puppet stands finished
+			int key = Game.FreeCellNear(World.Instance.map.Things.GetPlayerActiveNpcs().First(), 3, 0);
+			Game.Click("Wnd_GameMain/buildbnt");
+			Game.CloseHelp();
+			Game.Click("Wnd_GameMain/MainList/List/0");
+			Game.Click("Wnd_GameMain/MainList/StuffList/0");
+			Game.CloseHelp();
+			Game.ClickMap(key);
+			Host.Frame(0.1f);
+			BuildingThing wall = World.Instance.map.Things.GetThingAtGrid(key, g_emThingType.Building) as BuildingThing;
+			Assert.Equal(g_emBuildingState.Working, wall.BuildingState);
+			Host.PressKey(KeyCode.Escape);
+			Host.Frame();
+
 			// F10 opens the GM window on the test menu
 			Host.PressKey(KeyCode.F10);
 			Host.Frame();
@@ -64,6 +78,23 @@ namespace XiaWorld.Tests
 			Game.Click("Wnd_GM/n54/0");
 			Assert.Equal(items + 1, ThingMgr.Instance.GetThingList(g_emThingType.Item).Count(t => t.def.ThingName == first.title && t.AtG));
 			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void TutorialUnlocksTheClassicModeAfterQuittingAndStartingAgain()
+		{
+			BackToMenu();
+			Game.Click("Wnd_MainMenu/n32");
+			Assert.True(Game.RunUntil(() => Wnd_GameMain.Instance != null && Wnd_GameMain.Instance.isShowing && MainManager.Instance.Runing, 1000));
+			Host.Quit = false;
+
+			// started again on the same writable folder: the classic button starts a game
+			Scenes.Start(Scenes.FindData(AppContext.BaseDirectory), Application.persistentDataPath);
+			Assert.True(Game.RunUntil(() => Wnd_MainMenu.Instance != null && Wnd_MainMenu.Instance.isShowing, 10));
+			Game.Click("Wnd_MainMenu/n6");
+			Game.Click("Wnd_MainMenu/n17");
+			Assert.True(Game.RunUntil(() => Wnd_GameMain.Instance != null && Wnd_GameMain.Instance.isShowing && MainManager.Instance.Runing, 1000));
+			Assert.Equal(g_emGameMode.Normal, World.Instance.GameMode);
 		}
 
 		[Fact]
