@@ -106,7 +106,7 @@ namespace XiaWorld.Tests
 		}
 
 		[Fact]
-		public void AWorkerTakenAsDiscipleInAHardCoreGameUnlocksAnAchievementCountedInItsWindow()
+		public void ADiscipleTakenAndEarthEatenInAHardCoreGameUnlockAchievementsNamedInTheirWindow()
 		{
 			Game.NewGame(mode: g_emGameMode.HardCore);
 			Npc npc = World.Instance.map.Things.GetPlayerActiveNpcs()[0];
@@ -125,12 +125,21 @@ namespace XiaWorld.Tests
 			Assert.True(Game.RunUntil(() => GRoot.inst.GetChildren().Any(w => w is Wnd_AchievementShow), 400));
 			Window shown = GRoot.inst.GetChildren().OfType<Wnd_AchievementShow>().Single();
 			Assert.Equal("初入仙途", shown.contentPane.GetChild("title").text);
-			Assert.True(GameWatch.Instance.Achievement.IsUnLockAchievement(2000));
-			// the system menu's 数据与成就 counts it
+			Assert.True(GameWatch.Instance.Achievement.IsUnLockAchievement(2008));
 			ReadHints();
+			// a worker starving with no rice left eats earth (ToilEatItem unlocks 2021)
+			foreach (Thing t in ThingMgr.Instance.GetThingList(g_emThingType.Item).Where(t => t.def.Name == "Item_Rice").ToList())
+				t.Destroy();
+			Npc hungry = Game.Workers()[1];
+			hungry.Needs.AddNeedValue(g_emNeedType.Food, -hungry.Needs.GetNeedValue(g_emNeedType.Food));
+			Assert.True(Game.RunClosingTalks(() => GameWatch.Instance.Achievement.IsUnLockAchievement(2021), 200));
+			ReadHints();
+			// the system menu's 数据与成就 counts both and lists them first: 初入仙途, then the deed of 2021 under its name
 			Game.Click("Wnd_GameMain/MainMenu/System");
 			Game.Click("PopupMenu/list/数据与成就");
-			Assert.Contains("成就 (1/18)", UITest.Dump());
+			string dump = UITest.Dump();
+			Assert.Contains("成就 (2/27)", dump);
+			Assert.Contains("[1]: Button \"观音土\"", dump);
 			Assert.Empty(Host.Exceptions);
 		}
 	}

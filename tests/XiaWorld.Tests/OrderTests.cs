@@ -69,7 +69,7 @@ namespace XiaWorld.Tests
 		}
 
 		[Fact]
-		public void CutoffOrderedWithCtrlEClearsABush()
+		public void CutoffOrderedWithCtrlEOrTheBarClearsABushAndGrass()
 		{
 			Game.NewGame();
 			PlantThing bush = Game.Nearest("Plant_Berry");
@@ -79,6 +79,12 @@ namespace XiaWorld.Tests
 			Assert.NotNull(cmd);
 			Assert.True(Game.RunUntil(() => !bush.IsValid, 600));
 			Assert.Null(World.Instance.map.Things.GetThingAtGrid(bush.Key, g_emThingType.Plant));
+			// a tuft of grass, ordered cut from the command bar's 收割
+			PlantThing grass = Game.Nearest("Plant_Grass");
+			ChooseCommand("Cutoff");
+			Game.ClickMap(grass.Key);
+			Assert.NotNull(grass.CheckCommandSingle("Cutoff", true));
+			Assert.True(Game.RunUntil(() => !grass.IsValid, 600));
 			Assert.Empty(Host.Exceptions);
 		}
 
