@@ -124,6 +124,26 @@ namespace XiaWorld.Tests
 		}
 
 		[Fact]
+		public void ADisciplesAttackOrderOnADownedFellowFightsOnUntilHeIsDead()
+		{
+			Game.NewGame();
+			Npc disciple = Game.MakeDisciple(0);
+			Npc downed = World.Instance.map.Things.GetPlayerActiveNpcs()[1];
+			downed.PropertyMgr.BodyData.AddDamage("LeftLeg", "Cut", 0.95f);
+			downed.PropertyMgr.BodyData.AddDamage("RightLeg", "Cut", 0.95f);
+			Assert.True(Game.RunUntil(() => downed.CheckHealthState(g_emNpcHealthState.Downed), 2));
+			// the disciple clicked on the map, the attack button of his panel, the downed man clicked, the warning confirmed
+			Game.ClickMap(disciple.view.transform.position);
+			Game.ClickClosingTips("Wnd_GameMain/thinginfo/atk");
+			Game.ClickMap(downed.view.transform.position);
+			Game.Click("Wnd_Message/n30");
+			Assert.True(disciple.FightBody.IsFighting);
+			Assert.True(Game.RunClosingTalks(() => downed.IsDeath, 400));
+			Assert.True(Game.RunUntil(() => !disciple.FightBody.IsFighting, 10));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
 		public void ASkillHitTakesTheTargetsLingShieldFirstAndWoundsOnlyWhenThereIsNone()
 		{
 			Game.NewGame();

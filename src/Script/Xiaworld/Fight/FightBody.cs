@@ -94,6 +94,12 @@ namespace XiaWorld.Fight
             }
         }
 
+        //倒地(重伤,昏迷,濒死)
+        public bool IsDown
+        {
+            get { return Npc != null && Npc.HealthState != g_emNpcHealthState.Normal && Npc.HealthState != g_emNpcHealthState.Demon; }
+        }
+
         public bool CantStop
         {
             get { return Npc != null && Npc.HasSpecialFlag(g_emNpcSpecailFlag.FLAG_THUNDERING); }
@@ -183,6 +189,9 @@ namespace XiaWorld.Fight
         public void SetTarget(Thing target)
         {
             m_nTargetID = target != null && target != BindThing ? target.ID : 0;
+            //打一个已倒地的,是下令击杀(如Npc.FightWith的kill),打到死为止
+            if (Npc != null && target != null && target.FightBody != null && target.FightBody.IsDown)
+                Npc.KillNpc = target.ID;
         }
 
         public void SetLastHit(Npc npc)
@@ -404,6 +413,14 @@ namespace XiaWorld.Fight
             }
             if (m_fAttackCD <= 0f && Npc != null && Vector3.Distance(BindThing.ViewPos, target.ViewPos) <= MELEE_RANGE)
             {
+                //下令击杀的倒地者,如JobKill一下结果
+                if (target.FightBody.IsDown && Npc.KillNpc == target.ID)
+                {
+                    target.FightBody.LastHit = Npc.ID;
+                    target.FightBody.Npc.DieCause = string.Format(TFMgr.Get("被{0}击杀"), Npc.GetName());
+                    target.FightBody.Npc.PropertyMgr.BodyData.Kill(null, false);
+                    return;
+                }
                 FightSkillDef def = FightMgr.Instance.GetSkillDef(NormalAttack);
                 FightMgr.Instance.MeleeDamage(target.FightBody, Npc, def);
                 m_fAttackCD = def != null ? Mathf.Max(0.5f, FightMgr.Instance.GetSkillCD(def, Npc)) : 1f;
@@ -533,8 +550,8 @@ namespace XiaWorld.Fight
             {
                 return false;
             }
-            //倒地的不再是对手,要击杀由JobKill去做
-            if (Npc != null && Npc.HealthState != g_emNpcHealthState.Normal && Npc.HealthState != g_emNpcHealthState.Demon)
+            //倒地的不再是对手,要击杀由JobKill去做(倒地了才下令击杀的除外,见SetTarget)
+            if (IsDown && (from == null || from.KillNpc != t.ID))
             {
                 return false;
             }
