@@ -204,27 +204,28 @@ namespace XiaWorld.Tests
 		}
 
 		[Fact]
-		public void AbsorbLingMagicIsCarriedOutAtThePlaceClicked()
+		public void AbsorbLingMagicDrawsTheLingThatALingStoneGivesTheGroundAtThePlaceClicked()
 		{
 			Game.NewGame();
-			Npc npc = Disciple(0);
-			NpcPractice p = npc.PropertyMgr.Practice;
-			// he knows the magic, his ling is spent, and a place nearby is rich in ling
-			p.AddMagic("Magic_AbsorbLing");
-			npc.AddLing(-npc.LingV);
+			Npc npc = Game.MakeDisciple(0);
+			// the first node of his gong's tree teaches him the magic; he holds no ling
+			Game.LearnFirstNode(0);
+			Assert.Equal(0, npc.LingV);
+			// a ling stone holds ling and gives the ground around it ling
 			Map map = World.Instance.map;
-			int key = map.GetWalkableAround(npc.Key + 3, 2);
-			map.Ling.AddLing(key, 500);
+			ItemThing stone = ThingMgr.Instance.AddItemThing(map.GetWalkableAround(npc.Key + 3, 2), "Item_LingStone", map, 1);
+			Assert.Equal(100, stone.LingV);
+			Assert.True(Game.RunClosingTalks(() => map.GetLing(stone.Key) >= 50, 20));
 			// the magic's button in his panel, then the place on the map
 			Click("Wnd_GameMain/lisNpcs/0");
-			Assert.Contains("[0]: Button \"" + PracticeMgr.Instance.GetMagicDef("Magic_AbsorbLing").DisplayName + "\"", UITest.Dump());
-			Click("Wnd_GameMain/thinginfo/magicbnts/0");
-			Game.ClickMap(key);
+			Assert.Contains("[2]: Button \"" + PracticeMgr.Instance.GetMagicDef("Magic_AbsorbLing").DisplayName + "\"", UITest.Dump());
+			Click("Wnd_GameMain/thinginfo/magicbnts/2");
+			Game.ClickMap(stone.Key);
 			Assert.Equal("Magic_AbsorbLing", npc.CheckCommandSingle("AbsorbLing").WorkParam3);
-			// he sits there and draws the ling into himself until he is full
-			Assert.True(Game.RunClosingTalks(() => npc.JobEngine.CurJob is JobAbsorbLing, 100));
+			// when his present job ends he sits there and draws the ling into himself until he is full
+			Assert.True(Game.RunClosingTalks(() => npc.JobEngine.CurJob is JobAbsorbLing, 250, 2f));
 			Assert.True(Game.RunClosingTalks(() => !(npc.JobEngine.CurJob is JobAbsorbLing), 200));
-			Assert.Equal(key, npc.Key);
+			Assert.Equal(stone.Key, npc.Key);
 			Assert.Equal(npc.MaxLing, npc.LingV);
 			Assert.Null(npc.CheckCommandSingle("AbsorbLing"));
 			Assert.Empty(Host.Exceptions);

@@ -17,6 +17,20 @@ namespace XiaWorld.Tests
 			Assert.Equal(g_emUILogicMode.MagicCommand, UILogicMgr.Instance.Mode);
 		}
 
+		// A disciple made as the player makes one, who learnt the first node of his gong's tree (it teaches its magics) and drew
+		// ling with one of them from the ground where a ling stone lies.
+		private static Npc Caster(int index)
+		{
+			Npc npc = Game.MakeDisciple(index);
+			Game.LearnFirstNode(index);
+			ItemThing stone = ThingMgr.Instance.AddItemThing(Game.FreeCellNear(npc, 2, 0), "Item_LingStone", World.Instance.map, 1);
+			Game.ClickClosingTips("Wnd_GameMain/lisNpcs/" + index);
+			Game.Click("Wnd_GameMain/thinginfo/magicbnts/" + npc.PropertyMgr.Practice.Magics.IndexOf("Magic_AbsorbLing"));
+			Game.ClickMap(stone.Key);
+			Assert.True(Game.RunClosingTalks(() => npc.LingV >= 30 && npc.CheckCommandSingle("AbsorbLing") == null, 300), "ling " + npc.LingV);
+			return npc;
+		}
+
 		[Fact]
 		public void AWorkerWhoseBasePracticeFillsHisFoundationIsPromotedFromThePracticeTab()
 		{
@@ -61,12 +75,9 @@ namespace XiaWorld.Tests
 		public void ADiscipleGivesHisLingToAFellowChosenOnTheMapButNotToAWorkerWhoHoldsNone()
 		{
 			Game.NewGame();
-			Npc caster = Game.MakeDisciple(0);
+			Npc caster = Caster(0);
 			Npc him = Game.MakeDisciple(1);
 			Npc worker = World.Instance.map.Things.GetPlayerActiveNpcs().First(n => n.Rank == g_emNpcRank.Worker);
-			caster.PropertyMgr.Practice.AddMagic("Magic_GatherStone");
-			caster.PropertyMgr.Practice.AddMagic("Magic_GiveLing");
-			caster.AddLing(100);
 			float ling = caster.LingV, hisling = him.LingV;
 			ChooseMagic(0, "Magic_GiveLing");
 			Assert.Contains("渡灵术", UITest.Dump());
@@ -89,9 +100,7 @@ namespace XiaWorld.Tests
 		public void ADiscipleGathersStoneOnEmptyGroundChosenOnTheMapButNotWhereAnItemLies()
 		{
 			Game.NewGame();
-			Npc caster = Game.MakeDisciple(0);
-			caster.PropertyMgr.Practice.AddMagic("Magic_GatherStone");
-			caster.AddLing(100);
+			Npc caster = Caster(0);
 			Map map = World.Instance.map;
 			int[] p = GridMgr.Inst.Key2P(caster.Key);
 			int[] g = Enumerable.Range(3, 30).Select(d => new[] { p[0] + d, p[1] }).First(q =>

@@ -140,7 +140,7 @@ namespace XiaWorld.Tests
 			Game.Click("Wnd_GameMain/thinginfo/NpcInfoBnts/Parctice");
 			Game.ClickClosingTips("Wnd_NpcInfo/Practice/n249");
 			Game.Click("Wnd_SkillTree/tree/0/n144/" + node.Index);
-			Game.Click("Wnd_Message/n30");
+			Game.ClickClosingTips("Wnd_Message/n30");
 			Assert.Contains(node.Name, p.LearnedTree);
 			Assert.Equal(need * 2, p.TreeExp);
 			Assert.Equal(EsotericaMgr.Instance.GetSysEsoterica(node.Esoteriac).Difficulty, p.GetDaoHang());
@@ -164,8 +164,7 @@ namespace XiaWorld.Tests
 			Npc master = Game.MakeDisciple(0);
 			Npc him = Game.MakeDisciple(1);
 			NpcSkillTreeDef node = PracticeMgr.Instance.SkillTree.GetDef(PracticeMgr.Instance.SkillTree.GetGongTree(master.PropertyMgr.Practice.Gong.Name)[0]);
-			master.PropertyMgr.Practice.AddTreeExp(master.PropertyMgr.Practice.GetTreeExpNeed(node), true);
-			master.PropertyMgr.Practice.LearnTreeNode(node, 1f, false);
+			Game.LearnFirstNode(0);
 			NpcPractice p = him.PropertyMgr.Practice;
 			float half = p.GetTreeExpNeed(node) * 0.5f;
 			// the teach command as the master's individual command puts it: not taken up while the pupil lacks half the insight
