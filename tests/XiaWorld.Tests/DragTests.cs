@@ -35,11 +35,7 @@ namespace XiaWorld.Tests
 			Game.NewGame();
 			int first = FreeRowNear(World.Instance.map.Things.GetPlayerActiveNpcs()[0]);
 			int[] p = GridMgr.Inst.Key2P(first);
-			Game.Click("Wnd_GameMain/buildbnt");
-			Game.CloseHelp();
-			Game.Click("Wnd_GameMain/MainList/List/0");
-			Game.Click("Wnd_GameMain/MainList/StuffList/0");
-			Game.CloseHelp();
+			Game.ChooseWall();
 			// the left button held down on the first cell and moved, a cell a frame, to the fifth: the size label follows
 			Host.SetMouse(new Vector3(p[0], p[1], 0f));
 			Host.Frame();

@@ -49,11 +49,7 @@ namespace XiaWorld.Tests
 
 			// the sandbox builds at once: a wall placed next to a puppet stands finished
 			int key = Game.FreeCellNear(World.Instance.map.Things.GetPlayerActiveNpcs().First(), 3, 0);
-			Game.Click("Wnd_GameMain/buildbnt");
-			Game.CloseHelp();
-			Game.Click("Wnd_GameMain/MainList/List/0");
-			Game.Click("Wnd_GameMain/MainList/StuffList/0");
-			Game.CloseHelp();
+			Game.ChooseWall();
 			Game.ClickMap(key);
 			Host.Frame(0.1f);
 			BuildingThing wall = World.Instance.map.Things.GetThingAtGrid(key, g_emThingType.Building) as BuildingThing;

@@ -62,11 +62,7 @@ namespace XiaWorld.Tests
 			Game.NewGame();
 			int key = Game.FreeCellNear(Game.Workers()[0], 3, 0);
 			int wood = Game.ItemCount("Item_Wood");
-			Game.Click("Wnd_GameMain/buildbnt");
-			Game.CloseHelp();
-			Game.Click("Wnd_GameMain/MainList/List/0");
-			Game.Click("Wnd_GameMain/MainList/StuffList/0");
-			Game.CloseHelp();
+			Game.ChooseWall();
 			Assert.Equal(g_emUILogicMode.Build, UILogicMgr.Instance.Mode);
 			Game.ClickMap(key);
 			Host.Frame(0.1f);
