@@ -17,8 +17,8 @@ namespace XiaWorld.Tests
 			var wound = body.AddDamage("LeftArm", "Cut", 0.5f);
 			ItemThing drug = ThingMgr.Instance.AddItemThing(map.GetWalkableAround(disciples[1].Key, 2), "Item_Herbs", map, 5);
 
-			// the wound leaves a call for treatment; a fellow fetches the drug, comes and treats it
-			Assert.True(Game.RunUntil(() => disciples.Any(n => n != wounded && n.JobEngine.IsInJob("JobTreatHim")), 600));
+			// the wound leaves a call for treatment; a fellow (a worker, or the teacher who stays with the sect) fetches the drug, comes and treats it
+			Assert.True(Game.RunUntil(() => ThingMgr.Instance.NpcList.Any(n => n != wounded && n.JobEngine.IsInJob("JobTreatHim")), 600));
 			Assert.True(Game.RunUntil(() => wound.TreatDuration > 0f, 600), "not treated: " + wound.Progress);
 			Assert.True(drug.Count < 5);
 			Assert.True(wound.Treat > 0f);
@@ -45,7 +45,7 @@ namespace XiaWorld.Tests
 			Assert.True(Game.RunUntil(() => wounded.CheckHealthState(g_emNpcHealthState.Downed), 2));
 			Assert.False(wounded.CanDoAction);
 
-			Assert.True(Game.RunUntil(() => disciples.Any(n => n != wounded && n.JobEngine.IsInJob("JobCarryToBed")), 200));
+			Assert.True(Game.RunUntil(() => ThingMgr.Instance.NpcList.Any(n => n != wounded && n.JobEngine.IsInJob("JobCarryToBed")), 200));
 			Assert.True(Game.RunUntil(() => wounded.InBuilding == bed, 400));
 			Assert.Empty(Host.Exceptions);
 		}

@@ -169,10 +169,11 @@ namespace XiaWorld.Tests
 			float half = p.GetTreeExpNeed(eso.Difficulty) / 2;
 			p.AddTreeExp(half, true);
 			// the master's "teach" command, the pupil clicked on the map, the esoterica chosen: he walks to him and teaches it
+			Game.CloseOpeningNotes();
 			Click("Wnd_GameMain/lisNpcs/0");
 			Assert.Contains("[5]: Button \"传授\"", UITest.Dump());
 			Click("Wnd_GameMain/thinginfo/cmdbnts/5");
-			Game.ClickMap(him.Key);
+			Game.ClickMap(him.view.transform.position);
 			Assert.Contains(eso.DisplayName, Shown("Wnd_SelectCommon", "[0]"));
 			Click("Wnd_SelectCommon/n25/0");
 			Click("Wnd_SelectCommon/n27");

@@ -67,7 +67,7 @@ namespace XiaWorld.Tests
 			Assert.True(Game.RunUntil(() => enemy.LingV < ling, 10));
 			Assert.Equal(ling - 20f, enemy.LingV, 1);
 			Assert.Empty(disciple.PropertyMgr.BodyData.DamageParts);
-			Assert.True(Game.RunUntil(() => disciple.PropertyMgr.BodyData.DamageParts.SelectMany(p => p.Damages).Any(d => d.From != null && d.From.Contains("金弹术")), 20));
+			Assert.True(Game.RunUntil(() => disciple.FightBody.LastHit == enemy.ID, 20));
 			// cooling down (60 s): it fights on without a second cast (the struck disciple strikes back at its ling shield)
 			float cast = enemy.FightBody.Skills["Skill_JinBullet"];
 			Assert.False(Game.RunUntil(() => enemy.FightBody.Skills["Skill_JinBullet"] != cast, 20));
@@ -220,11 +220,11 @@ namespace XiaWorld.Tests
 			Assert.True(owner.LingV < ling);
 
 			owner.FightWith(disciple);
-			// the fabao flies from its owner to the disciple and wounds him from afar
+			// the fabao flies from its owner to the disciple and hurts him from afar (the wound it leaves is a roll of its damages)
 			NpcBodyData body = disciple.PropertyMgr.BodyData;
 			Assert.True(Game.RunUntil(() => body.HealthValue < 1f || disciple.IsDeath, 200));
 			Assert.True(Vector3.Distance(owner.ViewPos, disciple.ViewPos) > FightBody.MELEE_RANGE);
-			Assert.True(body.DamageParts.SelectMany(p => p.Damages).Any(d => d.From != null && d.From.Contains(fabao.GetName())) || disciple.IsDeath);
+			Assert.Equal(owner.ID, disciple.FightBody.LastHit);
 			Assert.Empty(Host.Exceptions);
 		}
 

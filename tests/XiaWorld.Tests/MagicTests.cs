@@ -72,13 +72,15 @@ namespace XiaWorld.Tests
 		}
 
 		[Fact]
-		public void ADiscipleGivesHisLingToAFellowChosenOnTheMapButNotToAWorkerWhoHoldsNone()
+		public void ADisciplePractisingTakesUpAtOnceHisLingGivenToAFellowButNotToAWorkerWhoHoldsNoneAndStoneGatheredAfter()
 		{
 			Game.NewGame();
 			Npc caster = Caster(0);
 			Npc him = Game.MakeDisciple(1);
 			Npc worker = World.Instance.map.Things.GetPlayerActiveNpcs().First(n => n.Rank == g_emNpcRank.Worker);
 			float ling = caster.LingV, hisling = him.LingV;
+			int ground = Game.FreeCellNear(caster, 3, 0);
+			Assert.True(Game.RunClosingTalks(() => caster.JobEngine.CurJob is JobBasePractice, 600, 2f));
 			ChooseMagic(0, "Magic_GiveLing");
 			Assert.Contains("渡灵术", UITest.Dump());
 			Game.ClickMap(worker.view.transform.position);
@@ -88,10 +90,16 @@ namespace XiaWorld.Tests
 			Game.ClickMap(him.view.transform.position);
 			Assert.Equal(g_emUILogicMode.Select, UILogicMgr.Instance.Mode);
 			Assert.NotNull(caster.CheckCommandSingle("MagicNormal"));
-			// he takes up the command when his present job ends
-			Assert.True(Game.RunClosingTalks(() => caster.JobEngine.CurJob is JobMagicNormal, 250, 2f));
-			Assert.True(Game.RunClosingTalks(() => him.LingV >= hisling + 30, 400), "ling " + him.LingV);
-			Assert.True(caster.LingV <= ling - 30);
+			// a second magic ordered on empty ground keeps the first
+			ChooseMagic(0, "Magic_GatherStone");
+			Game.ClickMap(ground);
+			string dump = UITest.Dump();
+			Assert.Contains("\"取消渡灵术\"", dump);
+			Assert.Contains("\"取消聚石术\"", dump);
+			// he leaves his practice for them within seconds, and does both
+			Assert.True(Game.RunClosingTalks(() => caster.JobEngine.CurJob is JobMagicNormal, 20));
+			Assert.True(Game.RunClosingTalks(() => him.LingV >= hisling + 30 && World.Instance.map.Things.GetThingAtGrid(ground, g_emThingType.Item) != null, 400), "ling " + him.LingV);
+			Assert.True(caster.LingV <= ling - 40);
 			Assert.Null(caster.CheckCommandSingle("MagicNormal"));
 			Assert.Empty(Host.Exceptions);
 		}

@@ -182,6 +182,21 @@ namespace XiaWorld.Tests
 		}
 
 		[Fact]
+		public void InnerDiscipleWithNothingToDoAtNightStaysAboutWhereHeIs()
+		{
+			Game.NewGame();
+			Npc npc = Game.MakeDisciple(0);
+			// his practice ends with the time plan's sleep hours; not tired, he has nothing to do and is nudged now and then
+			Assert.True(Game.RunClosingTalks(() => SchoolMgr.Instance.GetTimePlanning() == g_emTimePlanning.Sleep && npc.JobEngine.CurJob == null, 1000));
+			int key = npc.Key;
+			List<string> jobs = Watch(npc, () => SchoolMgr.Instance.GetTimePlanning() != g_emTimePlanning.Sleep, 1000, out bool morning);
+			Assert.True(morning);
+			Assert.Contains("JobGoToWalkable", jobs);
+			Assert.True(GridMgr.Inst.sqrDistance(key, npc.Key) <= 100, "moved " + GridMgr.Inst.sqrDistance(key, npc.Key));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
 		public void DiscipleInPracticeTimePractisesWithoutBreak()
 		{
 			Game.NewGame();

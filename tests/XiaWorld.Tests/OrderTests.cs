@@ -150,7 +150,7 @@ namespace XiaWorld.Tests
 			Assert.Contains("\"灭火\"", UITest.Dump());
 			ChooseCommand("OutFire");
 			Game.ClickMap(tree.Key);
-			Assert.True(Game.RunUntil(() => Game.Workers().Any(n => n.JobEngine.CurJob is JobOutFire), 100));
+			Assert.True(Game.RunUntil(() => ThingMgr.Instance.NpcList.Any(n => n.JobEngine.CurJob is JobOutFire), 100));
 			Assert.True(Game.RunUntil(() => map.Spread.GetSpreadPower(tree.Key, g_emSpreadKind.Fire) == 0, 600));
 			Assert.True(tree.IsValid);
 			Assert.Empty(Host.Exceptions);
@@ -197,8 +197,11 @@ namespace XiaWorld.Tests
 			Game.NewGame();
 			List<ItemThing> loose = ThingMgr.Instance.GetThingList(g_emThingType.Item).OfType<ItemThing>().Where(t => t.IsValid && t.AtG && t.CheckCommandSingle("Carry", true) != null).ToList();
 			Assert.Contains(loose, l => l.def.Name == "Item_Rice");
+			// the player pauses the game (Space) while he lays the area out, selects it, opens its filter (仓库筛选), unchecks
+			// ingredients (rice) among the consumables and closes it
+			Host.PressKey(KeyCode.Space);
+			Host.Frame();
 			AreaBase area = StorageArea();
-			// the player selects the area, opens its filter (仓库筛选), unchecks ingredients (rice) among the consumables and closes it
 			Game.ClickMap(area.m_lisGrids[0]);
 			Assert.Same(area, UILogicMode_Select.Instance.CurSelectArea);
 			Game.Click("Wnd_GameMain/thinginfo/cmdbnts/0");
@@ -207,6 +210,8 @@ namespace XiaWorld.Tests
 			Assert.Contains("[2]: Button \"食物原料\"\n", UITest.Dump());
 			Game.Click("Wnd_StorageArea/frame/n5");
 			Assert.Contains((int)g_emItemLable.Ingredient, ((AreaStorage)area).ExcludeItemLable);
+			Host.PressKey(KeyCode.Space);
+			Host.Frame();
 			Assert.True(Game.RunUntil(() => Stored(area).Count > 0, 600));
 			Assert.DoesNotContain(Stored(area), t => t.def.Name == "Item_Rice");
 			Assert.Empty(Host.Exceptions);

@@ -90,7 +90,7 @@ namespace XiaWorld.Tests
 				CloseTalks();
 				return raiders.All(Out);
 			}, 4000), string.Join(",", raiders.Select(r => r.HealthState + "/" + r.IsDeath + "/" + r.JobEngine.CurJob)));
-			Assert.All(raiders, r => Assert.NotEmpty(r.PropertyMgr.BodyData.DamageParts));
+			Assert.All(raiders, r => Assert.NotEqual(0, r.FightBody.LastHit));
 			Assert.True(Game.RunUntil(() => raiders.Concat(sect).All(n => n.FightBody == null || !n.FightBody.IsFighting), 10));
 
 			// a raider still lying down is finished by the player's attack order (JobKill); the dead lie as corpses

@@ -12,6 +12,8 @@ namespace XiaWorld
         [JsonProperty]
         private float keeptime;
 
+        private float newjobT;
+
         public ToilBasePractice()
         {
         }
@@ -34,6 +36,17 @@ namespace XiaWorld
 
         protected override void OnStepToil(float dt, KStateQUnit unit)
         {
+            //守作息的修炼（JobBasePractice 不看别的活）也每隔几秒看有没有排在修炼前面的事（玩家的命令等），有就收功让路
+            if (!freepractice && World.Instance.TolSecond - newjobT >= 5)
+            {
+                newjobT = World.Instance.TolSecond;
+                JobBase newjob = npc.JobEngine.TryFindJob();
+                if (newjob != null && newjob.BehavioursSort < Job.BehavioursSort)
+                {
+                    unit.IsFinished = true;
+                    return;
+                }
+            }
             if (npc.PropertyMgr.Practice.Gong != null)
             {
                 npc.PropertyMgr.Practice.DoPractice(dt);

@@ -18,7 +18,9 @@ namespace XiaWorld
         protected override List<ToilBase> GetToilList()
         {
             List<ToilBase> list = new List<ToilBase>();
-            int key = Worker.map.GetWalkableAround(Worker.Key, 5, false, 1);
+            //身边随便一个可走的格子：每次挪动方向不同，人还在原地附近
+            List<int> around = GridMgr.Inst.GetAroundGrid(Worker.Key, 1, false).FindAll(k => Worker.map.CheckGridWalkAble(k));
+            int key = around.Count > 0 ? around[World.RandomRange(0, around.Count)] : Worker.map.GetWalkableAround(Worker.Key, 5, false, 1);
             if (key <= 0)
                 key = Worker.LastWalkable;
             if (key > 0)
