@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using FairyGUI;
 using UnityEngine;
+using XiaWorld.UI.InGame;
 using Xunit;
 
 namespace XiaWorld.Tests
@@ -82,16 +83,26 @@ namespace XiaWorld.Tests
 			Assert.Empty(Host.Exceptions);
 		}
 
+		// The pointer rests on the cell (the world layer notes the cell under it, the main window reads it the next frame).
+		private static void PointAt(int key)
+		{
+			int[] p = GridMgr.Inst.Key2P(key);
+			Host.SetMouse(new Vector3(p[0] + 0.5f, p[1] + 0.5f, 0));
+			Host.Frame();
+			Host.Frame();
+		}
+
 		[Fact]
-		public void TheFengShuiViewTogglesFromItsButtonOnceAFengShuiBuildingIsBuilt()
+		public void TheFengShuiViewTogglesFromItsButtonAndShowsTheElementsOfTheGroundUnderThePointer()
 		{
 			Game.NewGame();
 			Map map = World.Instance.map;
 			GButton guanxing = Wnd_GameMain.Instance.UIInfo.m_guanxing;
-			GObject legend = Wnd_GameMain.Instance.UIInfo.m_ElementShow;
+			UI_fengshuiView legend = Wnd_GameMain.Instance.UIInfo.m_ElementShow;
 			Assert.False(guanxing.visible);
 			Assert.False(legend.visible);
-			BuildingThing fengshui = ThingMgr.Instance.AddBuildingThing(map.GetWalkableAround(map.Things.GetPlayerActiveNpcs()[0].Key + 8, 2), "FengShui", map);
+			int key = map.Things.GetPlayerActiveNpcs()[0].Key;
+			BuildingThing fengshui = ThingMgr.Instance.AddBuildingThing(map.GetWalkableAround(key + 8, 2), "FengShui", map);
 			fengshui.BuildFinish(false);
 			Assert.True(Game.RunUntil(() => guanxing.visible, 20));
 			ReadHints();
@@ -99,9 +110,85 @@ namespace XiaWorld.Tests
 			Game.Click("Wnd_GameMain/guanxing");
 			Assert.True(Wnd_GameMain.Instance.openFengshui);
 			Assert.True(legend.visible);
+			// the legend's bars (E0 金 .. E4 土) are the elements of the ground under the pointer: earth on the soil by the
+			// worker, water on the nearest pool
+			Func<int, double> bar = i => legend.GetChild("E" + i).asProgress.value;
+			PointAt(key);
+			Assert.Equal(new double[] { 0, 0, 0, 0, 100 }, Enumerable.Range(0, 5).Select(bar));
+			PointAt(Enumerable.Range(0, GridMgr.Inst.Size * GridMgr.Inst.Size).Where(k => map.Terrain.GetTerrain(k).Name == "Water").OrderBy(k => GridMgr.Inst.sqrDistance(k, key)).First());
+			Assert.Equal(new double[] { 0, 0, 100, 0, 0 }, Enumerable.Range(0, 5).Select(bar));
 			Game.Click("Wnd_GameMain/guanxing");
 			Assert.False(Wnd_GameMain.Instance.openFengshui);
 			Assert.False(legend.visible);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		// A stove of stone has the element of earth, and its feng shui is the earth of the ground it stands on: 1 on soil (吉),
+		// 0.5 on sand (小吉). At 小吉 cooking succeeds nine times in ten (0.8 and 0.1): a spoilt dish burns at the stove.
+		[Fact]
+		public void AStoveHasTheFengShuiOfItsGroundAndOnSandASpoiltDishSetsItAlight()
+		{
+			Game.NewGame();
+			Map map = World.Instance.map;
+			Npc npc = Game.Workers()[0];
+			// a 风水罗盘 stands (the build mode tells feng shui only then), and stone for two stoves lies by the worker
+			ThingMgr.Instance.AddBuildingThing(map.GetWalkableAround(npc.Key + 8, 2), "FengShui", map).BuildFinish(false);
+			map.DropItems("Item_Rock", null, 30, npc.Key);
+			Assert.True(Game.RunUntil(() => World.Instance.Fengshui, 20));
+			ReadHints();
+			// the nearest sand with sand below it (where the cook stands) lies in the dark: the player has a worker explore it
+			Func<int, bool> free = k => map.Terrain.GetTerrain(k).Name == "Sand" && map.CheckGridWalkAble(k) && map.Things.GetThingsAtGrid(k) == null;
+			int sand = Enumerable.Range(0, GridMgr.Inst.Size * GridMgr.Inst.Size).Where(k => free(k) && free(GridMgr.Inst.GetGrid(k, g_emGridDir.Down, false)) && map.CheckPath(npc, k) != 0)
+				.OrderBy(k => GridMgr.Inst.sqrDistance(k, npc.Key)).First();
+			Game.Click("Wnd_GameMain/cmds/" + UILogicMgr.Instance.MainMenuListDatas["Commands"]["Main"].FindIndex(d => d.ObjName == "Explore"));
+			Game.CloseHelp();
+			Game.ClickMap(sand);
+			Assert.True(Game.RunClosingTalks(() => !map.IsInDark(sand) && !map.IsInDark(GridMgr.Inst.GetGrid(sand, g_emGridDir.Down, false)), 600));
+			Host.Click(1);
+			Host.Frame();
+			// the stove (the build menu's third list), in stone: the head message tells the feng shui of the cell under the
+			// pointer, and a click plans it there, on soil by the worker and on the sand
+			int soil = Game.FreeCellNear(npc, 3, 0);
+			Game.Click("Wnd_GameMain/buildbnt");
+			Game.CloseHelp();
+			Game.Click("Wnd_GameMain/MainList/ListType/2");
+			Game.Click("Wnd_GameMain/MainList/List/0");
+			Game.Click("Wnd_GameMain/MainList/StuffList/0");
+			Game.CloseHelp();
+			PointAt(soil);
+			Assert.Equal("风水:吉", Wnd_GameMain.Instance.UIInfo.m_HeadMsg.title);
+			Game.ClickMap(soil);
+			PointAt(sand);
+			Assert.Equal("风水:小吉", Wnd_GameMain.Instance.UIInfo.m_HeadMsg.title);
+			Game.ClickMap(sand);
+			Host.Frame(0.1f);
+			Host.Click(1);
+			Host.Frame();
+			BuildingThing onSoil = (BuildingThing)map.Things.GetThingAtGrid(soil, g_emThingType.Building);
+			BuildingThing onSand = (BuildingThing)map.Things.GetThingAtGrid(sand, g_emThingType.Building);
+			// built, each reckons its feng shui where it stands
+			Assert.True(Game.RunClosingTalks(() => onSoil.BuildingState == g_emBuildingState.Working && onSand.BuildingState == g_emBuildingState.Working && onSand.FengShuiValue < 1, 1200));
+			Assert.Equal(1f, onSoil.FengShuiValue);
+			Assert.Equal(g_emFengshuiRank.VeryGood, onSoil.FengShui);
+			Assert.Equal(0.5f, onSand.FengShuiValue);
+			Assert.Equal(g_emFengshuiRank.Good, onSand.FengShui);
+			// the player orders twenty dishes at the stove on sand (once the explorer has walked off it) until one fails: the
+			// spoilt meal lies by the stove and the stove burns
+			Assert.True(Game.RunClosingTalks(() => !ThingMgr.Instance.NpcList.Any(n => GridMgr.Inst.sqrDistance(n.Key, sand) <= 2), 400));
+			Game.ClickMap(sand);
+			Assert.Same(onSand, UILogicMode_Select.Instance.CurSelectThing);
+			Game.ClickCommand("生产");
+			for (int i = 0; i < 20; i++)
+				Game.Click("Wnd_BuildingProduce/SelectList/0");
+			Game.CloseHelp();
+			Assert.True(Game.RunClosingTalks(() => Game.ItemCount("Item_HorribleMeal") > 0, 3000));
+			Assert.True(map.Spread.GetSpreadPower(sand, g_emSpreadKind.Fire) > 0);
+			// the 灭火 order dragged over the stove stands on the burning cell
+			Game.Click("Wnd_GameMain/cmds/" + UILogicMgr.Instance.MainMenuListDatas["Commands"]["Main"].FindIndex(d => d.ObjName == "OutFire"));
+			Game.CloseHelp();
+			int[] p = GridMgr.Inst.Key2P(sand);
+			Program.DragMap(new Vector3(p[0] - 0.5f, p[1] - 0.5f, 0), new Vector3(p[0] + 1.5f, p[1] + 1.5f, 0));
+			Assert.NotNull(map.Things.GetThingAtGrid(sand, g_emThingType.CMD).CheckCommandSingle("OutFire", true));
 			Assert.Empty(Host.Exceptions);
 		}
 

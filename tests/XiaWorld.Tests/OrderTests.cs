@@ -105,20 +105,29 @@ namespace XiaWorld.Tests
 		}
 
 		[Fact]
-		public void MeltingOrderedWithCtrlYOnAPileIsMeltedByADisciple()
+		public void MeltingOrderedWithCtrlYOnAPileAndAFabaoIsDoneByADiscipleWhoGetsTheFabaosLingStones()
 		{
 			Game.NewGame();
 			Npc npc = Game.Workers()[0];
 			npc.ChangeRank(g_emNpcRank.Disciple);
 			int key = Game.FreeCellNear(Game.Workers()[0], 2, 0);
 			ItemThing pile = World.Instance.map.DropItems("Item_Wood", null, 5, key)[0];
+			// the fabao ThingMgr.EquptNpc handed the opening's teacher, filled to its ling limit, laid down by the pile
+			Npc teacher = ThingMgr.Instance.NpcList.Single(n => n.Reaincarnate == 10000);
+			ItemThing fabao = teacher.Equip.GetEquip(g_emEquipType.AtkFabao);
+			Assert.Equal(1000f, fabao.LingV);
+			teacher.Equip.UnEquipItem(fabao, true, Game.FreeCellNear(Game.Workers()[0], 4, 0));
 			Host.Frame();
 			CtrlKey(KeyCode.Y);
 			Game.ClickMap(pile.Key);
+			Game.ClickMap(fabao.Key);
 			Command cmd = pile.CheckCommandSingle("Melting", true);
 			Assert.NotNull(cmd);
-			Assert.True(Game.RunUntil(() => !pile.IsValid, 600));
+			Assert.NotNull(fabao.CheckCommandSingle("Melting", true));
+			Assert.True(Game.RunClosingTalks(() => !pile.IsValid && !fabao.IsValid, 600));
 			Assert.False(cmd.IsValid());
+			// one ling stone for each 500 ling it held, and the square of its rate (JobMelting)
+			Assert.Equal(2 + fabao.Rate * fabao.Rate, Game.ItemCount("Item_LingStone"));
 			Assert.Empty(Host.Exceptions);
 		}
 
