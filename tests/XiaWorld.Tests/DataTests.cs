@@ -172,9 +172,9 @@ namespace XiaWorld.Tests
 			Assert.Equal(g_emFengshuiRank.VeryGood, onSoil.FengShui);
 			Assert.Equal(0.5f, onSand.FengShuiValue);
 			Assert.Equal(g_emFengshuiRank.Good, onSand.FengShui);
-			// the player orders twenty dishes at the stove on sand (once the explorer has walked off it) until one fails: the
-			// spoilt meal lies by the stove and the stove burns
-			Assert.True(Game.RunClosingTalks(() => !ThingMgr.Instance.NpcList.Any(n => GridMgr.Inst.sqrDistance(n.Key, sand) <= 2), 400));
+			// the player orders twenty dishes at the stove on sand (once the explorer has walked off it, and the opening's rain,
+			// which puts fires out, is over) until one fails: the spoilt meal lies by the stove and the stove burns
+			Assert.True(Game.RunClosingTalks(() => !ThingMgr.Instance.NpcList.Any(n => GridMgr.Inst.sqrDistance(n.Key, sand) <= 2) && World.Instance.Weather.CurWeather != g_emWeatherKind.Rain, 3000));
 			Game.ClickMap(sand);
 			Assert.Same(onSand, UILogicMode_Select.Instance.CurSelectThing);
 			Game.ClickCommand("生产");
@@ -183,12 +183,18 @@ namespace XiaWorld.Tests
 			Game.CloseHelp();
 			Assert.True(Game.RunClosingTalks(() => Game.ItemCount("Item_HorribleMeal") > 0, 3000));
 			Assert.True(map.Spread.GetSpreadPower(sand, g_emSpreadKind.Fire) > 0);
-			// the 灭火 order dragged over the stove stands on the burning cell
+			// the 灭火 order dragged over the stove
 			Game.Click("Wnd_GameMain/cmds/" + UILogicMgr.Instance.MainMenuListDatas["Commands"]["Main"].FindIndex(d => d.ObjName == "OutFire"));
 			Game.CloseHelp();
 			int[] p = GridMgr.Inst.Key2P(sand);
 			Program.DragMap(new Vector3(p[0] - 0.5f, p[1] - 0.5f, 0), new Vector3(p[0] + 1.5f, p[1] + 1.5f, 0));
 			Assert.NotNull(map.Things.GetThingAtGrid(sand, g_emThingType.CMD).CheckCommandSingle("OutFire", true));
+			// someone comes (a disciple puts it out by magic, a worker with water) before it would die down by itself
+			Assert.True(Game.RunClosingTalks(() => ThingMgr.Instance.NpcList.Any(n => n.JobEngine.CurJob is JobOutFire), 20));
+			JobBase job = ThingMgr.Instance.NpcList.First(n => n.JobEngine.CurJob is JobOutFire).JobEngine.CurJob;
+			Assert.True(Game.RunClosingTalks(() => job.IsFinished, 200));
+			Assert.True(job.Did);
+			Assert.Equal(0, map.Spread.GetSpreadPower(sand, g_emSpreadKind.Fire));
 			Assert.Empty(Host.Exceptions);
 		}
 

@@ -126,8 +126,8 @@ namespace XiaWorld
                 m_mapBurnTime.TryGetValue(key, out burn);
                 burn += t;
                 m_mapBurnTime[key] = burn;
-                //没东西可烧，或下雨，火就灭了
-                if ((f <= 0 && burn > 10) || (rain && World.RandomRate(0.2f * t)))
+                //没东西可烧的（灶台上做坏了饭点起的火）烧上一阵才灭，够人赶来扑灭；下雨随时会灭
+                if ((f <= 0 && burn > 60) || (rain && World.RandomRate(0.2f * t)))
                 {
                     SetSpread(key, g_emSpreadKind.Fire, 0);
                     continue;
