@@ -140,8 +140,7 @@ namespace XiaWorld.Tests
 			Func<int, bool> free = k => map.Terrain.GetTerrain(k).Name == "Sand" && map.CheckGridWalkAble(k) && map.Things.GetThingsAtGrid(k) == null;
 			int sand = Enumerable.Range(0, GridMgr.Inst.Size * GridMgr.Inst.Size).Where(k => free(k) && free(GridMgr.Inst.GetGrid(k, g_emGridDir.Down, false)) && map.CheckPath(npc, k) != 0)
 				.OrderBy(k => GridMgr.Inst.sqrDistance(k, npc.Key)).First();
-			Game.Click("Wnd_GameMain/cmds/" + UILogicMgr.Instance.MainMenuListDatas["Commands"]["Main"].FindIndex(d => d.ObjName == "Explore"));
-			Game.CloseHelp();
+			Game.ChooseCommand("Explore");
 			Game.ClickMap(sand);
 			Assert.True(Game.RunClosingTalks(() => !map.IsInDark(sand) && !map.IsInDark(GridMgr.Inst.GetGrid(sand, g_emGridDir.Down, false)), 600));
 			Host.Click(1);
@@ -174,7 +173,7 @@ namespace XiaWorld.Tests
 			Assert.Equal(g_emFengshuiRank.Good, onSand.FengShui);
 			// the player orders twenty dishes at the stove on sand (once the explorer has walked off it, and the opening's rain,
 			// which puts fires out, is over) until one fails: the spoilt meal lies by the stove and the stove burns
-			Assert.True(Game.RunClosingTalks(() => !ThingMgr.Instance.NpcList.Any(n => GridMgr.Inst.sqrDistance(n.Key, sand) <= 2) && World.Instance.Weather.CurWeather != g_emWeatherKind.Rain, 3000));
+			Assert.True(Game.RunClosingTalks(() => Game.NoOneBy(sand) && World.Instance.Weather.CurWeather != g_emWeatherKind.Rain, 3000));
 			Game.ClickMap(sand);
 			Assert.Same(onSand, UILogicMode_Select.Instance.CurSelectThing);
 			Game.ClickCommand("生产");
@@ -184,8 +183,7 @@ namespace XiaWorld.Tests
 			Assert.True(Game.RunClosingTalks(() => Game.ItemCount("Item_HorribleMeal") > 0, 3000));
 			Assert.True(map.Spread.GetSpreadPower(sand, g_emSpreadKind.Fire) > 0);
 			// the 灭火 order dragged over the stove
-			Game.Click("Wnd_GameMain/cmds/" + UILogicMgr.Instance.MainMenuListDatas["Commands"]["Main"].FindIndex(d => d.ObjName == "OutFire"));
-			Game.CloseHelp();
+			Game.ChooseCommand("OutFire");
 			int[] p = GridMgr.Inst.Key2P(sand);
 			Program.DragMap(new Vector3(p[0] - 0.5f, p[1] - 0.5f, 0), new Vector3(p[0] + 1.5f, p[1] + 1.5f, 0));
 			Assert.NotNull(map.Things.GetThingAtGrid(sand, g_emThingType.CMD).CheckCommandSingle("OutFire", true));

@@ -39,13 +39,6 @@ namespace XiaWorld.Tests
 		}
 
 		// The command bar's icon of that command (Commands in MainList.xml, in order).
-		private static void ChooseCommand(string name)
-		{
-			Game.Click("Wnd_GameMain/cmds/" + UILogicMgr.Instance.MainMenuListDatas["Commands"]["Main"].FindIndex(d => d.ObjName == name));
-			Game.CloseHelp();
-			Assert.Equal(g_emUILogicMode.Command, UILogicMgr.Instance.Mode);
-		}
-
 		[Fact]
 		public void HarvestOrderedWithCtrlGOnARipeBushYieldsItsProduceCarriedToStorage()
 		{
@@ -81,7 +74,7 @@ namespace XiaWorld.Tests
 			Assert.Null(World.Instance.map.Things.GetThingAtGrid(bush.Key, g_emThingType.Plant));
 			// a tuft of grass, ordered cut from the command bar's 收割
 			PlantThing grass = Game.Nearest("Plant_Grass");
-			ChooseCommand("Cutoff");
+			Game.ChooseCommand("Cutoff");
 			Game.ClickMap(grass.Key);
 			Assert.NotNull(grass.CheckCommandSingle("Cutoff", true));
 			Assert.True(Game.RunUntil(() => !grass.IsValid, 600));
@@ -157,7 +150,7 @@ namespace XiaWorld.Tests
 			PlantThing tree = Game.Nearest("Plant_Tree");
 			map.Spread.AddFireAtKey(tree.Key, 1, true);
 			Assert.Contains("\"灭火\"", UITest.Dump());
-			ChooseCommand("OutFire");
+			Game.ChooseCommand("OutFire");
 			Game.ClickMap(tree.Key);
 			Assert.True(Game.RunUntil(() => ThingMgr.Instance.NpcList.Any(n => n.JobEngine.CurJob is JobOutFire), 100));
 			Assert.True(Game.RunUntil(() => map.Spread.GetSpreadPower(tree.Key, g_emSpreadKind.Fire) == 0, 600));

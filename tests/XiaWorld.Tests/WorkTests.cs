@@ -248,7 +248,7 @@ namespace XiaWorld.Tests
 			int rice = Game.ItemCount("Item_Rice");
 			// the player clicks the stove on the map, then its produce button (ThingUIProduceItem), then the dish
 			Game.CloseDialogs();
-			Assert.True(Game.RunUntil(() => !ThingMgr.Instance.NpcList.Any(n => GridMgr.Inst.sqrDistance(n.Key, stove.Key) <= 2), 100));
+			Assert.True(Game.RunUntil(() => Game.NoOneBy(stove.Key), 100));
 			Game.ClickMap(stove.Key);
 			Assert.Same(stove, UILogicMode_Select.Instance.CurSelectThing);
 			Game.ClickCommand("生产");
