@@ -35,7 +35,7 @@ namespace XiaWorld.Tests
 			Game.NewGame();
 			int first = FreeRowNear(World.Instance.map.Things.GetPlayerActiveNpcs()[0]);
 			int[] p = GridMgr.Inst.Key2P(first);
-			Game.ChooseWall();
+			Game.ChooseBuilding("Building_Wall");
 			// the left button held down on the first cell and moved, a cell a frame, to the fifth: the size label follows
 			Host.SetMouse(new Vector3(p[0], p[1], 0f));
 			Host.Frame();

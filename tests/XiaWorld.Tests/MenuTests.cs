@@ -49,7 +49,7 @@ namespace XiaWorld.Tests
 
 			// the sandbox builds at once: a wall placed next to a puppet stands finished
 			int key = Game.FreeCellNear(World.Instance.map.Things.GetPlayerActiveNpcs().First(), 3, 0);
-			Game.ChooseWall();
+			Game.ChooseBuilding("Building_Wall");
 			Game.ClickMap(key);
 			Host.Frame(0.1f);
 			BuildingThing wall = World.Instance.map.Things.GetThingAtGrid(key, g_emThingType.Building) as BuildingThing;

@@ -181,6 +181,37 @@ namespace XiaWorld.Tests
 			Assert.Empty(Host.Exceptions);
 		}
 
+		// The workers of a new game, left with no orders, stroll about when they have nothing to do (JobFree): where a stroll
+		// ends lies on every side of where it began about alike, so they don't drift off together one way.
+		[Fact]
+		public void IdleWorkersStrollToEverySideAlike()
+		{
+			Game.NewGame();
+			// strolls ended to the left, right, below and above where they began
+			int[] sides = new int[4];
+			Dictionary<Npc, KeyValuePair<JobBase, int>> strolls = new Dictionary<Npc, KeyValuePair<JobBase, int>>();
+			Assert.True(Game.RunClosingTalks(() =>
+			{
+				foreach (Npc n in Game.Workers())
+				{
+					KeyValuePair<JobBase, int> s;
+					if (strolls.TryGetValue(n, out s) && s.Key != n.JobEngine.CurJob)
+					{
+						int[] a = GridMgr.Inst.Key2P(s.Value), b = GridMgr.Inst.Key2P(n.Key);
+						sides[b[0] < a[0] ? 0 : 1] += b[0] == a[0] ? 0 : 1;
+						sides[b[1] < a[1] ? 2 : 3] += b[1] == a[1] ? 0 : 1;
+						strolls.Remove(n);
+					}
+					if (n.JobEngine.CurJob is JobFree && !strolls.ContainsKey(n))
+						strolls[n] = new KeyValuePair<JobBase, int>(n.JobEngine.CurJob, n.Key);
+				}
+				return sides[2] + sides[3] >= 300;
+			}, 6000));
+			Assert.InRange(sides[0], (sides[0] + sides[1]) * 0.4f, (sides[0] + sides[1]) * 0.6f);
+			Assert.InRange(sides[2], (sides[2] + sides[3]) * 0.4f, (sides[2] + sides[3]) * 0.6f);
+			Assert.Empty(Host.Exceptions);
+		}
+
 		[Fact]
 		public void InnerDiscipleWithNothingToDoAtNightStaysAboutWhereHeIs()
 		{

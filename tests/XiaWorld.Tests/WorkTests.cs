@@ -62,7 +62,7 @@ namespace XiaWorld.Tests
 			Game.NewGame();
 			int key = Game.FreeCellNear(Game.Workers()[0], 3, 0);
 			int wood = Game.ItemCount("Item_Wood");
-			Game.ChooseWall();
+			Game.ChooseBuilding("Building_Wall");
 			Assert.Equal(g_emUILogicMode.Build, UILogicMgr.Instance.Mode);
 			Game.ClickMap(key);
 			Host.Frame(0.1f);
@@ -72,6 +72,46 @@ namespace XiaWorld.Tests
 			Assert.True(wall.BuildingState < g_emBuildingState.Working);
 			Assert.True(Game.RunUntil(() => wall.BuildingState == g_emBuildingState.Working, 1200), wall.BuildingState.ToString());
 			Assert.Equal(wood - 5, Game.ItemCount("Item_Wood"));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		// A bed placed on the cell where a worker stands, and a stove whose work cell (below it, where the cook stands) holds a
+		// tree, are placed and built as on empty ground; the worker steps off the bed's cell.
+		[Fact]
+		public void BedOnAWorkersCellAndStoveOverATreeAreBuilt()
+		{
+			Game.NewGame();
+			Map map = World.Instance.map;
+			Npc npc = Game.Workers()[0];
+			map.DropItems("Item_Rock", null, 30, npc.Key);
+			Assert.True(Game.RunUntil(() => WorldMgr.Instance.curWorld.Warehouse.FindMadeItemDefByThingDef(ThingMgr.Instance.GetDef(g_emThingType.Building, "Building_Stove")) != null, 100));
+			Func<int, bool> free = k => map.CheckGridWalkAble(k) && map.Things.GetThingsAtGrid(k) == null && !map.IsInDark(k) && map.CheckPath(npc, k) != 0;
+			PlantThing tree = ThingMgr.Instance.GetThingList(g_emThingType.Plant).OfType<PlantThing>()
+				.Where(p => p.IsValid && p.def.Name == "Plant_Tree" && free(GridMgr.Inst.GetGrid(p.Key, g_emGridDir.Up, false)))
+				.OrderBy(p => GridMgr.Inst.sqrDistance(p.Key, npc.Key)).First();
+			int above = GridMgr.Inst.GetGrid(tree.Key, g_emGridDir.Up, false);
+			// the stove above the tree, a right click, then the bed, clicked on the worker's cell while the game is paused (Space)
+			Game.ChooseBuilding("Building_Stove");
+			Game.ClickMap(above);
+			Host.Frame(0.1f);
+			Host.Click(1);
+			Host.Frame();
+			Game.ChooseBuilding("Building_Bed");
+			Host.PressKey(KeyCode.Space);
+			Host.Frame();
+			int key = npc.Key;
+			Game.ClickMap(key);
+			Host.Frame(0.1f);
+			Host.Click(1);
+			Host.PressKey(KeyCode.Space);
+			Host.Frame();
+			BuildingThing bed = map.Things.GetThingAtGrid(key, g_emThingType.Building) as BuildingThing;
+			BuildingThing stove = map.Things.GetThingAtGrid(above, g_emThingType.Building) as BuildingThing;
+			Assert.Equal("Building_Bed", bed?.def.Name);
+			Assert.Equal("Building_Stove", stove?.def.Name);
+			Assert.True(Game.RunClosingTalks(() => bed.BuildingState == g_emBuildingState.Working && stove.BuildingState == g_emBuildingState.Working, 1200));
+			Assert.True(bed.IsValid && stove.IsValid);
+			Assert.NotEqual(key, npc.Key);
 			Assert.Empty(Host.Exceptions);
 		}
 

@@ -19,18 +19,16 @@ namespace XiaWorld
         protected override List<ToilBase> GetToilList()
         {
             List<ToilBase> list = new List<ToilBase>();
-            int target = 0;
+            List<int> around = new List<int>();
             int r = World.RandomRange(2, 8);
-            int skip = World.RandomRange(0, r * r);
             GridMgr.Inst.DoAroundKey(Worker.Key, r, (int index, int node) =>
             {
-                if (node == Worker.Key || !Worker.map.CheckGridWalkAble(node, false))
-                    return true;
-                target = node;
-                return --skip > 0;
+                if (node != Worker.Key && Worker.map.CheckGridWalkAble(node, false))
+                    around.Add(node);
+                return true;
             });
-            if (target > 0)
-                list.Add(ToilGoto.GotoGrid(target, g_emPathEndMode.OnPos, TFMgr.Get("闲逛")));
+            if (around.Count > 0)
+                list.Add(ToilGoto.GotoGrid(around[World.RandomRange(0, around.Count)], g_emPathEndMode.OnPos, TFMgr.Get("闲逛")));
             list.Add(new ToilIdle(World.RandomRange(3f, 8f), false, TFMgr.Get("发呆")));
             return list;
         }

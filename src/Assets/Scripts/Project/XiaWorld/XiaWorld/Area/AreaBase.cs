@@ -132,20 +132,13 @@ namespace XiaWorld
                 AddSpace(st);
             }
             OnAddGird(key);
+            //格位收下格上已有的物品、植物；其他区域自己在 OnAddGird 里处理格上已有的东西
             List<Thing> ts = map.Things.GetThingsAtGrid(key);
-            if (ts != null)
+            if (ts != null && !string.IsNullOrEmpty(m_sSpaceDef))
             {
                 foreach (Thing t in new List<Thing>(ts))
                 {
                     ThingEnter(key, t);
-                }
-            }
-            List<Npc> ns = map.Things.GetNpcByKey(key);
-            if (ns != null)
-            {
-                foreach (Npc n in new List<Npc>(ns))
-                {
-                    NpcEnterArea(n, key);
                 }
             }
             if (m_bShowing)
