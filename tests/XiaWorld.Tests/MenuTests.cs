@@ -30,8 +30,8 @@ namespace XiaWorld.Tests
 			Host.Exceptions.Clear();
 		}
 
-		[Fact]
-		public void SandboxStartsWithItsPuppetsAndTheBuildMenusSpawnList()
+		// The sandbox (太虚幻境) started from the menu on the smallest map, the sect named as it asks.
+		static void StartSandbox()
 		{
 			BackToMenu(true);
 			Game.Click("Wnd_MainMenu/n67");
@@ -39,13 +39,19 @@ namespace XiaWorld.Tests
 			Game.Click("ComboBoxPopup/0");
 			Game.Click("Wnd_MainMenu/n17");
 			Assert.True(Game.RunUntil(() => Wnd_GameMain.Instance != null && Wnd_GameMain.Instance.isShowing && MainManager.Instance.Runing, 1000));
-			// no disciples, five puppets; the sect is named as the sandbox asks
 			Assert.Equal(g_emGameMode.Build, World.Instance.GameMode);
-			Assert.Equal(5, World.Instance.map.Things.GetPlayerActiveNpcs().Count(n => n.IsPuppet && n.GetName() == "太虚傀儡"));
-			Assert.DoesNotContain(World.Instance.map.Things.GetPlayerActiveNpcs(), n => !n.IsPuppet);
 			Game.Type("Wnd_Message/input", "太虚宗");
 			Game.Click("Wnd_Message/n27");
 			Assert.True(Wnd_GameMain.Instance.UIInfo.m_buildmenu.visible);
+		}
+
+		[Fact]
+		public void SandboxStartsWithItsPuppetsAndTheBuildMenusSpawnList()
+		{
+			StartSandbox();
+			// no disciples, five puppets
+			Assert.Equal(5, World.Instance.map.Things.GetPlayerActiveNpcs().Count(n => n.IsPuppet && n.GetName() == "太虚傀儡"));
+			Assert.DoesNotContain(World.Instance.map.Things.GetPlayerActiveNpcs(), n => !n.IsPuppet);
 
 			// the sandbox builds at once: a wall placed next to a puppet stands finished
 			int key = Game.FreeCellNear(World.Instance.map.Things.GetPlayerActiveNpcs().First(), 3, 0);
@@ -73,6 +79,32 @@ namespace XiaWorld.Tests
 			int items = ThingMgr.Instance.GetThingList(g_emThingType.Item).Count(t => t.def.ThingName == first.title && t.AtG);
 			Game.Click("Wnd_GM/n54/0");
 			Assert.Equal(items + 1, ThingMgr.Instance.GetThingList(g_emThingType.Item).Count(t => t.def.ThingName == first.title && t.AtG));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void SandboxBarChangesTheHourTheSeasonAndTheWeather()
+		{
+			StartSandbox();
+			// each button opens its choices; the choice is clickable once the window has settled, and closes it
+			void Choose(string button, int choice)
+			{
+				Game.Click("Wnd_GameMain/buildmenulist/" + button);
+				Assert.True(Game.RunUntil(() => UITest.Click("Wnd_StorySelect/selection/" + choice), 5), UITest.LastError);
+				Assert.True(Game.RunUntil(() => !GRoot.inst.GetChildren().Any(w => w is Wnd_StorySelect), 5));
+			}
+
+			// 时间变化 → 黄昏: six in the evening
+			Choose("0", 2);
+			Assert.InRange(World.Instance.DayHour, 18f, 18.5f);
+			// 季节变化 → 秋
+			Choose("1", 2);
+			Assert.Equal(g_emSeason.Autumn, World.Instance.Weather.GetSeason());
+			Assert.InRange(World.Instance.DayHour, 18f, 18.5f);
+			// 天气变化 → 下雪
+			Assert.DoesNotContain(World.Instance.Weather.Weathers, w => w.Name == "Snow");
+			Choose("2", 3);
+			Assert.Contains(World.Instance.Weather.Weathers, w => w.Name == "Snow");
 			Assert.Empty(Host.Exceptions);
 		}
 
