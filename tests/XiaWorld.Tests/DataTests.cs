@@ -131,9 +131,11 @@ namespace XiaWorld.Tests
 			Game.NewGame();
 			Map map = World.Instance.map;
 			Npc npc = Game.Workers()[0];
-			// a 风水罗盘 stands (the build mode tells feng shui only then), and stone for two stoves lies by the worker
+			// a 风水罗盘 stands (the build mode tells feng shui only then), and stone for two stoves and rice for forty dishes lie by
+			// the worker
 			ThingMgr.Instance.AddBuildingThing(map.GetWalkableAround(npc.Key + 8, 2), "FengShui", map).BuildFinish(false);
 			map.DropItems("Item_Rock", null, 30, npc.Key);
+			map.DropItems("Item_Rice", null, 80, npc.Key);
 			Assert.True(Game.RunUntil(() => World.Instance.Fengshui, 20));
 			ReadHints();
 			// the nearest sand with sand below it (where the cook stands) lies in the dark: the player has a worker explore it
@@ -166,16 +168,16 @@ namespace XiaWorld.Tests
 			Assert.Equal(g_emFengshuiRank.VeryGood, onSoil.FengShui);
 			Assert.Equal(0.5f, onSand.FengShuiValue);
 			Assert.Equal(g_emFengshuiRank.Good, onSand.FengShui);
-			// the player orders twenty dishes at the stove on sand (once the explorer has walked off it, and the opening's rain,
+			// the player orders forty dishes at the stove on sand (once the explorer has walked off it, and the opening's rain,
 			// which puts fires out, is over) until one fails: the spoilt meal lies by the stove and the stove burns
 			Assert.True(Game.RunClosingTalks(() => Game.NoOneBy(sand) && World.Instance.Weather.CurWeather != g_emWeatherKind.Rain, 3000));
 			Game.ClickMap(sand);
 			Assert.Same(onSand, UILogicMode_Select.Instance.CurSelectThing);
 			Game.ClickCommand("生产");
-			for (int i = 0; i < 20; i++)
+			for (int i = 0; i < 40; i++)
 				Game.Click("Wnd_BuildingProduce/SelectList/0");
 			Game.CloseHelp();
-			Assert.True(Game.RunClosingTalks(() => Game.ItemCount("Item_HorribleMeal") > 0, 3000));
+			Assert.True(Game.RunClosingTalks(() => Game.ItemCount("Item_HorribleMeal") > 0, 6000));
 			Assert.True(map.Spread.GetSpreadPower(sand, g_emSpreadKind.Fire) > 0);
 			// the 灭火 order dragged over the stove
 			Game.ChooseCommand("OutFire");

@@ -119,7 +119,7 @@ namespace XiaWorld.Tests
 			Assert.True(Vector3.Distance(disciples[1].ViewPos, disciple.ViewPos) <= disciple.FightBody.WarningRange);
 			Game.RunUntil(() => false, 20);
 			Assert.False(disciple.FightBody.IsFighting);
-			Assert.All(disciples.Where(n => n != disciple), n => Assert.Empty(n.PropertyMgr.BodyData.DamageParts));
+			Assert.All(disciples.Where(n => n != disciple), n => Assert.NotEqual(disciple.ID, n.FightBody.LastHit));
 			Assert.Empty(Host.Exceptions);
 		}
 

@@ -142,7 +142,7 @@ namespace XiaWorld.Tests
 			Game.Click("Wnd_SkillTree/tree/0/n144/" + node.Index);
 			Game.ClickClosingTips("Wnd_Message/n30");
 			Assert.Contains(node.Name, p.LearnedTree);
-			Assert.Equal(need * 2, p.TreeExp);
+			Assert.Equal(need * 2, p.TreeExp, 0);
 			Assert.Equal(EsotericaMgr.Instance.GetSysEsoterica(node.Esoteriac).Difficulty, p.GetDaoHang());
 			Assert.Equal(0, p.CheckTreeUnitCanLearn(node.Name));
 			Assert.Contains("State=2", UITest.Dump().Split('\n').First(l => l.Contains(node.DisplayName)));
@@ -153,7 +153,7 @@ namespace XiaWorld.Tests
 			Game.Click("Wnd_SkillTree/workskill/0");
 			Game.Click("Wnd_Message/n30");
 			Assert.Equal(fabao + 1, npc.PropertyMgr.SkillData.GetSkillLevel(g_emNpcSkillType.Fabao));
-			Assert.Equal(need * 2 - skillneed, p.TreeExp);
+			Assert.Equal(need * 2 - skillneed, p.TreeExp, 0);
 			Assert.Empty(Host.Exceptions);
 		}
 

@@ -93,7 +93,8 @@ namespace XiaWorld.Tests
 			Assert.All(raiders, r => Assert.NotEqual(0, r.FightBody.LastHit));
 			Assert.True(Game.RunUntil(() => raiders.Concat(sect).All(n => n.FightBody == null || !n.FightBody.IsFighting), 10));
 
-			// a raider still lying down is finished by the player's attack order (JobKill); the dead lie as corpses
+			// a raider still lying down is finished by the player's attack order (JobKill), even by one who slacks (怠工) in low
+			// spirits after the days of waiting; the dead lie as corpses
 			foreach (Npc downed in raiders.Where(r => r.IsValid && !r.IsDeath))
 			{
 				OrderAttack(sect.First(n => n.CanDoAction), downed);
