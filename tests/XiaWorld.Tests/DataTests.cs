@@ -148,12 +148,7 @@ namespace XiaWorld.Tests
 			// the stove (the build menu's third list), in stone: the head message tells the feng shui of the cell under the
 			// pointer, and a click plans it there, on soil by the worker and on the sand
 			int soil = Game.FreeCellNear(npc, 3, 0);
-			Game.Click("Wnd_GameMain/buildbnt");
-			Game.CloseHelp();
-			Game.Click("Wnd_GameMain/MainList/ListType/2");
-			Game.Click("Wnd_GameMain/MainList/List/0");
-			Game.Click("Wnd_GameMain/MainList/StuffList/0");
-			Game.CloseHelp();
+			Game.ChooseBuilding("Building_Stove");
 			PointAt(soil);
 			Assert.Equal("风水:吉", Wnd_GameMain.Instance.UIInfo.m_HeadMsg.title);
 			Game.ClickMap(soil);

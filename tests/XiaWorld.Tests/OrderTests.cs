@@ -165,8 +165,10 @@ namespace XiaWorld.Tests
 			Map map = World.Instance.map;
 			int key = Game.FreeCellNear(Game.Workers()[0], 2, 0);
 			TerrainDef ground = map.Terrain.GetTerrain(key);
-			map.Terrain.SetTerrain(key, "WoodFloor", true);
-			Assert.True(map.Terrain.GetTerrain(key).IsFloor > 0);
+			// the wooden floor chosen in the build menu and placed on the cell: a worker lays it
+			Game.ChooseBuilding("WoodFloor");
+			Game.ClickMap(key);
+			Assert.True(Game.RunUntil(() => map.Terrain.GetTerrain(key).Name == "WoodFloor", 600));
 			CtrlKey(KeyCode.U);
 			Game.ClickMap(key);
 			Assert.True(Game.RunUntil(() => map.Terrain.GetTerrain(key) == ground, 600));
