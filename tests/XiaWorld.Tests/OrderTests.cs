@@ -38,7 +38,6 @@ namespace XiaWorld.Tests
 			Assert.Equal(g_emUILogicMode.Command, UILogicMgr.Instance.Mode);
 		}
 
-		// The command bar's icon of that command (Commands in MainList.xml, in order).
 		[Fact]
 		public void HarvestOrderedWithCtrlGOnARipeBushYieldsItsProduceCarriedToStorage()
 		{

@@ -11,14 +11,6 @@ namespace XiaWorld.Tests
 	// window switches UILogicMgr into its mode, a click on the map puts it on the thing, a worker's behaviour takes it.
 	public class WorkTests
 	{
-		// The command bar of the main window: 0 砍伐 (Log), 1 采矿 (Mine), 2 采摘 (Harvest), 3 拆除 (Dismantle), 4 取消 (CancelCMD).
-		private static void ChooseCommand(int index)
-		{
-			Game.Click("Wnd_GameMain/cmds/" + index);
-			Game.CloseHelp();
-			Assert.Equal(g_emUILogicMode.Command, UILogicMgr.Instance.Mode);
-		}
-
 		private static Npc WorkerOn(Command cmd)
 		{
 			return Game.Workers().FirstOrDefault(n => n.JobEngine.CurJob != null && n.JobEngine.CurJob.CMD == cmd);
@@ -30,7 +22,7 @@ namespace XiaWorld.Tests
 			Game.NewGame();
 			PlantThing rock = Game.Nearest("Plant_StoneMine");
 			int stones = Game.ItemCount("Item_Rock");
-			ChooseCommand(1);
+			Game.ChooseCommand("Mine");
 			Game.ClickMap(rock.Key);
 			Command cmd = rock.CheckCommandSingle("Mine", false);
 			Assert.NotNull(cmd);
@@ -46,7 +38,7 @@ namespace XiaWorld.Tests
 			Game.NewGame();
 			PlantThing tree = Game.Nearest("Plant_Tree");
 			int wood = Game.ItemCount("Item_Wood");
-			ChooseCommand(0);
+			Game.ChooseCommand("Log");
 			Game.ClickMap(tree.Key);
 			Command cmd = tree.CheckCommandSingle("Log", false);
 			Assert.NotNull(cmd);
@@ -85,9 +77,8 @@ namespace XiaWorld.Tests
 			Npc npc = Game.Workers()[0];
 			map.DropItems("Item_Rock", null, 30, npc.Key);
 			Assert.True(Game.RunUntil(() => WorldMgr.Instance.curWorld.Warehouse.FindMadeItemDefByThingDef(ThingMgr.Instance.GetDef(g_emThingType.Building, "Building_Stove")) != null, 100));
-			Func<int, bool> free = k => map.CheckGridWalkAble(k) && map.Things.GetThingsAtGrid(k) == null && !map.IsInDark(k) && map.CheckPath(npc, k) != 0;
 			PlantThing tree = ThingMgr.Instance.GetThingList(g_emThingType.Plant).OfType<PlantThing>()
-				.Where(p => p.IsValid && p.def.Name == "Plant_Tree" && free(GridMgr.Inst.GetGrid(p.Key, g_emGridDir.Up, false)))
+				.Where(p => p.IsValid && p.def.Name == "Plant_Tree" && Game.Free(npc, GridMgr.Inst.GetGrid(p.Key, g_emGridDir.Up, false)))
 				.OrderBy(p => GridMgr.Inst.sqrDistance(p.Key, npc.Key)).First();
 			int above = GridMgr.Inst.GetGrid(tree.Key, g_emGridDir.Up, false);
 			// the stove above the tree, a right click, then the bed, clicked on the worker's cell while the game is paused (Space)
@@ -208,7 +199,7 @@ namespace XiaWorld.Tests
 			Assert.True(Game.RunUntil(() => WorkerOn(cmd) != null && WorkerOn(cmd).JobEngine.CurJob.GetCurToil() is ToilMine, 200));
 			Npc miner = WorkerOn(cmd);
 			JobBase job = miner.JobEngine.CurJob;
-			ChooseCommand(4);
+			Game.ChooseCommand("CancelCMD");
 			Game.ClickMap(rock.Key);
 			Assert.False(cmd.IsValid());
 			Assert.Null(rock.CheckCommandSingle("Mine", true));
@@ -232,7 +223,7 @@ namespace XiaWorld.Tests
 			BuildingThing wall = ThingMgr.Instance.AddBuildingThing(key, "Building_Wall", World.Instance.map, "Item_Wood", g_emThingDir.Down, XiaWorld.Fight.g_emFightCamp.Player);
 			Assert.True(Game.RunUntil(() => wall.BuildingState == g_emBuildingState.Working, 1200), wall.BuildingState.ToString());
 			int wood = Game.ItemCount("Item_Wood");
-			ChooseCommand(3);
+			Game.ChooseCommand("Dismantle");
 			Game.ClickMap(key);
 			Command cmd = wall.CheckCommandSingle("Dismantle", true);
 			Assert.NotNull(cmd);

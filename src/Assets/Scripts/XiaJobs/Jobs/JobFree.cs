@@ -19,14 +19,8 @@ namespace XiaWorld
         protected override List<ToilBase> GetToilList()
         {
             List<ToilBase> list = new List<ToilBase>();
-            List<int> around = new List<int>();
             int r = World.RandomRange(2, 8);
-            GridMgr.Inst.DoAroundKey(Worker.Key, r, (int index, int node) =>
-            {
-                if (node != Worker.Key && Worker.map.CheckGridWalkAble(node, false))
-                    around.Add(node);
-                return true;
-            });
+            List<int> around = GridMgr.Inst.GetAroundGrid(Worker.Key, r, false).FindAll(k => Worker.map.CheckGridWalkAble(k, false));
             if (around.Count > 0)
                 list.Add(ToilGoto.GotoGrid(around[World.RandomRange(0, around.Count)], g_emPathEndMode.OnPos, TFMgr.Get("闲逛")));
             list.Add(new ToilIdle(World.RandomRange(3f, 8f), false, TFMgr.Get("发呆")));
