@@ -331,11 +331,20 @@ namespace XiaWorld
             if (part == null || part.IsRemoved)
                 return;
             part.Removed = true;
-            part.Damages.Clear();
+            ClearDamages(part);
             EventMgr.Instance.EventTrigger(g_emEvent.NpcHealthChanged, me);
             if (checkdeath)
             {
                 CheckHealth(from);
+            }
+        }
+
+        private void ClearDamages(NpcBodyPart part)
+        {
+            part.Damages.Clear();
+            foreach (var child in part.Childs)
+            {
+                ClearDamages(child);
             }
         }
 
