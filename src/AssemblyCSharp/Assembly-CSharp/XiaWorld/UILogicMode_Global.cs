@@ -167,7 +167,7 @@ namespace XiaWorld
 				if (Input.GetKeyDown(KeyCode.Escape))
 				{
 					Window topWindow = GRoot.inst.GetTopWindow();
-					if (topWindow.closeButton != null)
+					if (topWindow != null && topWindow.closeButton != null)
 					{
 						topWindow.Hide();
 					}
