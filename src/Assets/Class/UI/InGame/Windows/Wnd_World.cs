@@ -97,7 +97,7 @@ public class Wnd_World : Window
     {
         foreach (UI_BntPlace item in this.bnts)
         {
-            this.UIInfo.m_map.RemoveChild(item);
+            this.UIInfo.m_map.RemoveChild(item, true);
         }
         this.bnts.Clear();
 
