@@ -592,7 +592,7 @@ public class ThingUICommandDefine
                                       monitor.FinishCommand(true);
                                   }else
                                   {
-                                      CommandSimpleAction act = t.CheckCommandSingle("SimpleAction") as CommandSimpleAction;
+                                      CommandSimpleAction act = t.CheckCommandSingle("AlarmbellAction") as CommandSimpleAction;
                                       if (act != null && act.Flag == "Alarmbell") { act.FinishCommand(true);}
                                       else
                                       {
