@@ -114,8 +114,10 @@ namespace XiaWorld.Tests
 			GameWatch.Instance.LoadFile = "灵石";
 			SceneManager.LoadScene("GameWorld");
 			Assert.True(Game.RunUntil(() => SceneManager.GetActiveScene().name == "GameWorld", 10));
-			Assert.True(Game.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.First && Wnd_MainMenu.Instance != null && Wnd_MainMenu.Instance.isShowing, 200));
-			Assert.Contains("请检查以下MOD是否安装激活并正确排序:[丢失]StoneMod", UITest.Dump());
+			// an old save (its version 0): the mod's stone, with no def now, is left out and the game loads with the hint
+			Assert.True(Game.RunUntil(() => Wnd_GameMain.Instance != null && Wnd_GameMain.Instance.isShowing && MainManager.Instance.Runing, 200));
+			Assert.Contains("以下模组出现问题：\\n[丢失]StoneMod", UITest.Dump());
+			Assert.Equal(0, Game.ItemCount("Item_SpiritStone"));
 		}
 	}
 }

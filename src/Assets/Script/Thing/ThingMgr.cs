@@ -665,7 +665,7 @@ namespace XiaWorld
             {
                 if (GameWatch.Instance.LoadVersion <= 0.9448f)
                 {
-                    if (t.def.Name == "Building_Tower")
+                    if (t.def != null && t.def.Name == "Building_Tower")
                         continue;
                 }
                 if (t.ThingType >= g_emThingType.Item && t.ThingType <= g_emThingType.Building)
