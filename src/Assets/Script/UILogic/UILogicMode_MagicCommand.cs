@@ -263,7 +263,7 @@ namespace XiaWorld
             {
                 DidApply(list3, true);
             }
-            else
+            else if (list2.Count > 0)
             {
                 DidApply(list2, false);
             }
