@@ -96,7 +96,7 @@ namespace XiaWorld
                 if (col != null)
                 {
                     var npc = col.GetComponentInParent<NpcView>().npc;
-                    if (npc.FightBody.IsAttacker
+                    if (npc != null && npc.FightBody.IsAttacker
                         && npc.def.SelectAble > 0
                         && !npc.HasSpecialFlag(g_emNpcSpecailFlag.FLAG_CANTSELECT))
                     {
@@ -435,8 +435,8 @@ namespace XiaWorld
                 foreach (Collider2D col in cols)
                 {
                     var c = col.GetComponentInParent<NpcView>();
-                    var npc = c.npc;
-                    if (npc.IsPlayerThing && !npc.IsPuppet && !npc.IsCorpse && !npc.IsZombie)
+                    var npc = c != null ? c.npc : null;
+                    if (npc != null && npc.IsPlayerThing && !npc.IsPuppet && !npc.IsCorpse && !npc.IsZombie)
                     {
                         if (!flag)
                         {
