@@ -738,6 +738,7 @@ namespace XiaWorld
                 }
                 foreach (var old in olds)
                 {
+                    AreaMgr.Instance.RegiestWall(old, old.m_lisWalls, true);
                     old.RemoveAllGrid();
                 }
                 if (!closed)

@@ -255,6 +255,10 @@ namespace XiaWorld
                 if (remove)
                 {
                     MapRender.Instance.SetTileData(g_emTileMapType.PlantBuildingRoof, thing.Key, 0, 0, g_emThingDir.Down);
+                    if (gdata != null)
+                    {
+                        gdata.Remove(area);
+                    }
                 }
                 else
                 {
@@ -371,9 +375,10 @@ namespace XiaWorld
             var roomData = m_RoomWall.GetGridData(key);
             if (roomData != null)
             {
-                for(int i = 0; i < roomData.Count; ++i)
+                var rooms = new List<AreaBase>(roomData);
+                for(int i = 0; i < rooms.Count; ++i)
                 {
-                    ((AreaRoom)roomData[i]).OnWallLeave(t);
+                    ((AreaRoom)rooms[i]).OnWallLeave(t);
                 }
             }
         }
