@@ -67,6 +67,55 @@ namespace XiaWorld.Tests
 			Assert.Empty(Host.Exceptions);
 		}
 
+		// After moving a table, Ctrl+V builds the last chosen building again: a new table, the moved one keeps its move target.
+		[Fact]
+		public void CtrlVAfterMovingATableBuildsANewTableAndLeavesTheMoveAlone()
+		{
+			Game.NewGame();
+			Map map = World.Instance.map;
+			Npc worker = Game.Workers()[0];
+			int corner = Game.FreeRectNear(worker, 3, 2);
+			int[] c = GridMgr.Inst.Key2P(corner);
+			int key = corner, to = GridMgr.Inst.P2Key(c[0] + 2, c[1]), other = GridMgr.Inst.P2Key(c[0] + 2, c[1] + 1);
+			// no building in Data/ is packable (BePackage): the table is made one
+			ThingMgr.Instance.GetDef(g_emThingType.Building, "Building_Table").Building.BePackage = 1;
+			// a table chosen in the build menu, placed and built
+			Game.ChooseBuilding("Building_Table");
+			Game.ClickMap(key);
+			Host.Frame(0.1f);
+			Host.Click(1);
+			Host.Frame();
+			BuildingThing table = map.Things.GetThingAtGrid(key, g_emThingType.Building) as BuildingThing;
+			Assert.Equal("Building_Table", table?.def.Name);
+			Assert.True(Game.RunClosingTalks(() => table.BuildingState == g_emBuildingState.Working, 1200), table.BuildingState.ToString());
+			// the player selects the table, clicks its move button and places it two cells on
+			Game.CloseDialogs();
+			Assert.True(Game.RunUntil(() => Game.NoOneBy(key), 100));
+			Game.ClickMap(key);
+			Assert.Same(table, UILogicMode_Select.Instance.CurSelectThing);
+			Game.ClickCommand("移动");
+			Assert.Equal(g_emUILogicMode.Build, UILogicMgr.Instance.Mode);
+			Game.ClickMap(to);
+			Host.Frame(0.1f);
+			CommandMoveBuilding move = table.CheckCommandSingle("MoveBuilding", false) as CommandMoveBuilding;
+			Assert.NotNull(move);
+			int target = move.MoveToID;
+			Assert.Same(map.Things.GetThingAtGrid(to, g_emThingType.Building), ThingMgr.Instance.FindThingByID(target));
+			// then Ctrl+V (the last building chosen again) and a click on another free cell
+			Host.PressKey(KeyCode.LeftControl);
+			Host.PressKey(KeyCode.V);
+			Host.Frame();
+			Assert.Equal(g_emUILogicMode.Build, UILogicMgr.Instance.Mode);
+			Game.ClickMap(other);
+			Host.Frame(0.1f);
+			BuildingThing fresh = map.Things.GetThingAtGrid(other, g_emThingType.Building) as BuildingThing;
+			Assert.Equal("Building_Table", fresh?.def.Name);
+			Assert.NotEqual(g_emBuildingState.WaitMoveHere, fresh.BuildingState);
+			Assert.Equal(g_emUILogicMode.Build, UILogicMgr.Instance.Mode);
+			Assert.Equal(target, (table.CheckCommandSingle("MoveBuilding", false) as CommandMoveBuilding)?.MoveToID);
+			Assert.Empty(Host.Exceptions);
+		}
+
 		// A bed placed on the cell where a worker stands, and a stove whose work cell (below it, where the cook stands) holds a
 		// tree, are placed and built as on empty ground; the worker steps off the bed's cell.
 		[Fact]

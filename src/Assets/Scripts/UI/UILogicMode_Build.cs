@@ -45,6 +45,8 @@ namespace XiaWorld
 			dir = g_emThingDir.Down;if (objs.Length == 0) {
 				buildname = LastBuildName;
 				StuffDef = LastStuff;
+				MoveBuilding = null;
+				MoveBuildingItem = null;
 				if (string.IsNullOrEmpty (buildname)) {
 					UILogicMgr.Instance.ChangeMode (g_emUILogicMode.Select);
 					return;
@@ -586,7 +588,7 @@ namespace XiaWorld
 					if (def.Building.IsFloor > 0) {
 						tileID = TerrainMgr.Instance.GetTerraniDef (def.Building.FloorDefName).TiledID;
 					}
-					if (StuffDef != null && def.Building.BeMade.InheritStuffTileID != 0 || def.Building.IsFloor > 0) {
+					if ((StuffDef != null && def.Building.BeMade.InheritStuffTileID != 0 || def.Building.IsFloor > 0) && StuffDef.Item.BeMaterial != null) {
 						kcolor = StuffDef.Item.BeMaterial.ColorWhenBeMain;
 						if (def.Building.IsFloor > 0) {
 							kcolor = StuffDef.Item.BeMaterial.ColorWhenBeFloor;
@@ -641,6 +643,9 @@ namespace XiaWorld
 				}
 				if (CheckThing (k) > 0) {
 					Apply2Thing (k, true);
+					if (MoveBuilding != null || MoveBuildingItem != null) {
+						break;
+					}
 				}
 			}
 		}
