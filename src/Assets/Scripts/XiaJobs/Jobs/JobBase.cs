@@ -268,7 +268,7 @@ namespace XiaWorld
         {
             if (Worker == null || !Worker.IsValid)
                 return false;
-            if (NeedCMD && CMD != null && !CMD.IsValid())
+            if (NeedCMD && (CMD != null ? !CMD.IsValid() : m_nCMDID > 0))
                 return false;
             return OnCheckFaildCondition();
         }
