@@ -1072,9 +1072,12 @@ namespace XiaWorld
             {
                 return;
             }
-            if (remove && ElementSource != null)
+            if (remove)
             {
-                map.Effect.RemoveEffectSource(ElementSource);
+                if (ElementSource != null)
+                {
+                    map.Effect.RemoveEffectSource(ElementSource);
+                }
                 ElementSource = null;
             }
             else
@@ -1248,7 +1251,6 @@ namespace XiaWorld
             if (luaclass != null)
             {
                 luaclass.AfterLoad();
-                luaclass = null;
             }
             TempRate = Rate;
             OnAfterLoad(tempdata);
