@@ -627,6 +627,7 @@ public class Wnd_TipPopPanel : Window
         {
             EsotericaData ed = EsotericaMgr.Instance.GetEsoterica(it.EsotericaID);
             EsoteriacDef def = EsotericaMgr.Instance.GetEsotericaTemplate(ed.TID);
+            hasText = true;
             eqstr += TFMgr.Get("<font color=#D06508>[秘籍]</font>\n");
             eqstr += string.Format(TFMgr.Get("[color=#00FF00][装备后可参悟][/color]\n"));
             eqstr += string.Format(TFMgr.Get("提高道行:{0}\n"), ed.Difficulty);
