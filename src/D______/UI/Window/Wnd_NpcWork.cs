@@ -69,28 +69,29 @@ public class Wnd_NpcWork : Window
 				{
 					ui_NpcWorkCheckList.m_Die.selectedIndex = 2;
 				}
-				if (ui_NpcWorkCheckList.m_n17.items.Length == 0)
+				bool firstBuild = ui_NpcWorkCheckList.m_n17.items.Length == 0;
+				List<string> list = new List<string>
 				{
-					List<string> list = new List<string>
+					TFMgr.Get("无")
+				};
+				List<string> list2 = new List<string>
+				{
+					0.ToString()
+				};
+				list.Add(GameDefine.GetWorkName(g_emBehaviourWorkKind.Treat, false));
+				list2.Add(2.ToString());
+				for (g_emBehaviourWorkKind kind = g_emBehaviourWorkKind.Cooking; kind < g_emBehaviourWorkKind.Wall; kind++)
+				{
+					if (npc.JobEngine.BehaviouSetting.ContainsKey(kind))
 					{
-						TFMgr.Get("无")
-					};
-					List<string> list2 = new List<string>
-					{
-						0.ToString()
-					};
-					list.Add(GameDefine.GetWorkName(g_emBehaviourWorkKind.Treat, false));
-					list2.Add(2.ToString());
-					for (g_emBehaviourWorkKind kind = g_emBehaviourWorkKind.Cooking; kind < g_emBehaviourWorkKind.Wall; kind++)
-					{
-						if (npc.JobEngine.BehaviouSetting.ContainsKey(kind))
-						{
-							list.Add(GameDefine.GetWorkName(kind, false));
-							list2.Add(((int)kind).ToString());
-						}
+						list.Add(GameDefine.GetWorkName(kind, false));
+						list2.Add(((int)kind).ToString());
 					}
-					ui_NpcWorkCheckList.m_n17.items = list.ToArray();
-					ui_NpcWorkCheckList.m_n17.values = list2.ToArray();
+				}
+				ui_NpcWorkCheckList.m_n17.items = list.ToArray();
+				ui_NpcWorkCheckList.m_n17.values = list2.ToArray();
+				if (firstBuild)
+				{
 					ui_NpcWorkCheckList.m_n17.onChanged.Add(new EventCallback1(this.__clickVIP));
 				}
 				ui_NpcWorkCheckList.m_n17.value = ((int)npc.JobEngine.VipWork).ToString();
