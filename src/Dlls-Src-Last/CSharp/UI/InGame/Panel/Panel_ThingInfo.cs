@@ -530,6 +530,7 @@ public class Panel_ThingInfo : Panel_Base
             return id1.CompareTo(id2);
         });
 
+        int slot = -1;
         for (int i = 0; i < things.Count; i++)
         {
             Npc npc = things[i] as Npc;
@@ -538,10 +539,11 @@ public class Panel_ThingInfo : Panel_Base
                 continue;
             }
 
+            slot++;
             UI_Bnt_NpcHead icon = null;
-            if (Panel.m_n131.numItems > i)
+            if (Panel.m_n131.numItems > slot)
             {
-                icon = Panel.m_n131.GetChildAt(i) as UI_Bnt_NpcHead;
+                icon = Panel.m_n131.GetChildAt(slot) as UI_Bnt_NpcHead;
             }
 
             if (icon == null)
@@ -555,9 +557,9 @@ public class Panel_ThingInfo : Panel_Base
             icon.onClick.Add(OnNpcsItemClick);
         }
 
-        if (Panel.m_n131.numItems > things.Count)
+        if (Panel.m_n131.numItems > slot + 1)
         {
-            for (int i = Panel.m_n131.numChildren - 1; i >= things.Count; i--)
+            for (int i = Panel.m_n131.numChildren - 1; i > slot; i--)
             {
                 Panel.m_n131.RemoveChildToPoolAt(i);
             }
