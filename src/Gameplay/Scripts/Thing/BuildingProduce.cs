@@ -140,7 +140,7 @@ namespace XiaWorld
 
         public void UpTask(int index)
         {
-            if (index <= 0 || index >= m_lisProduceList.Count)
+            if (index <= 0 || index >= m_lisProduceList.Count || (index == 1 && m_lisProduceList[0].progress > 0))
             {
                 return;
             }
