@@ -1410,7 +1410,7 @@ protected override void OnPutToGround()
             Bag.DelAll();
             base.OnDeath(source);
 
-            BuildingThing b = ThingMgr.Instance.AddBuildingThing(0, def.Name, map, StuffDef.Name, Dir, Camp);
+            BuildingThing b = ThingMgr.Instance.AddBuildingThing(0, def.Name, map, StuffDef != null ? StuffDef.Name : null, Dir, Camp);
             b.DieSource = source;
             b.SetPostion(key);
         }
