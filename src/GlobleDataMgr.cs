@@ -342,6 +342,7 @@ namespace XiaWorld
                     File.Delete(path);
                     globleDataMgr.Datas = new Dictionary<string, float>();
                     globleDataMgr.Datas_S = new Dictionary<string, string>();
+                    globleDataMgr.modifier = true;
                     Instance = globleDataMgr;
                     SaveData();
                 }
