@@ -26,8 +26,11 @@ namespace XiaWorld
 				target = ThingMgr.Instance.FindThingByID(targetid) as Npc;
 			}
 			magic = PracticeMgr.Instance.GetMagicDef((string)Job.CMD.WorkParam3);
-			target.WantSee = Job.CMD as CommandCanSeeBase;
-			target.WantSee.Caster = npc;
+			if (target != null)
+			{
+				target.WantSee = Job.CMD as CommandCanSeeBase;
+				target.WantSee.Caster = npc;
+			}
 		}
 
 		public override string ToilAnimation
@@ -583,7 +586,7 @@ namespace XiaWorld
 		}
 		protected override void OnLeaveToil(KStateQUnit unit)
 		{
-			if (Job.CMD.def.Param == 5)
+			if (Job.CMD.def.Param == 5 && target != null)
 			{
 				target.PropertyMgr.ModifierProperty("MagicDamageRecoveryPowerAddV", -param, 0f, 0f, 0f);
 			}
