@@ -162,15 +162,24 @@ namespace XiaWorld.Tests
 		{
 			Game.NewGame();
 			Map map = World.Instance.map;
-			int key = Game.FreeCellNear(Game.Workers()[0], 2, 0);
+			Npc npc = Game.Workers()[0];
+			// the nearest bare sand (harder to walk on than a floor), still in the dark: the player has it explored (Ctrl+F)
+			int key = GridMgr.Inst.GetAroundGrid(npc.Key, 20, false).Where(k => map.Terrain.GetTerrain(k).Name == "Sand" && map.Things.GetThingsAtGrid(k) == null && map.CheckPath(npc, k) != 0)
+				.OrderBy(k => GridMgr.Inst.sqrDistance(k, npc.Key)).First();
 			TerrainDef ground = map.Terrain.GetTerrain(key);
+			int cost = map.GetNodeWalkCost(key);
+			CtrlKey(KeyCode.F);
+			Game.ClickMap(key);
+			Assert.True(Game.RunUntil(() => !map.IsInDark(key), 600));
 			// the wooden floor chosen in the build menu and placed on the cell: a worker lays it
 			Game.ChooseBuilding("WoodFloor");
 			Game.ClickMap(key);
 			Assert.True(Game.RunUntil(() => map.Terrain.GetTerrain(key).Name == "WoodFloor", 600));
+			Assert.Equal(cost - ground.PathCost + map.Terrain.GetTerrain(key).PathCost, map.GetNodeWalkCost(key));
 			CtrlKey(KeyCode.U);
 			Game.ClickMap(key);
 			Assert.True(Game.RunUntil(() => map.Terrain.GetTerrain(key) == ground, 600));
+			Assert.Equal(cost, map.GetNodeWalkCost(key));
 			Assert.Empty(Host.Exceptions);
 		}
 

@@ -275,7 +275,7 @@ namespace XiaWorld
 			        {
 				        if (preElements != null)
 				        {
-					        if (preDef.IsFloor > 0 || keepfloor)
+					        if (preDef != null)
 					        {
 						        map.AddNodeWalkCost(key, -preDef.PathCost + def.PathCost);
 						        map.AddBeauty(key, -preDef.Beauty + def.Beauty);
@@ -283,13 +283,19 @@ namespace XiaWorld
 						        {
 							        map.Effect.AddEffect(key, g_emMapEffectKind.LingAddion, -preDef.AddionLing);
 						        }
-						        SetElements(key, preElements, true);
+						        if (data.Under != preDef)
+						        {
+							        SetElements(key, preElements, true);
+						        }
 					        }
 				        }
 			        }
 
-			        List<TerrainDef.TerrainElement> elements = GetElements(def, stuff);
-			        SetElements(key, elements);
+			        if (def != underDef)
+			        {
+				        List<TerrainDef.TerrainElement> elements = GetElements(def, stuff);
+				        SetElements(key, elements);
+			        }
 		        }
 	        }
 	        else
@@ -652,7 +658,10 @@ namespace XiaWorld
 	        List<TerrainDef.TerrainElement> elements = new List<TerrainDef.TerrainElement>();
 	        if (def.Elements != null)
 	        {
-		        elements.AddRange(def.Elements);
+		        foreach (var e in def.Elements)
+		        {
+			        elements.Add(new TerrainDef.TerrainElement() { Kind = e.Kind, Power = e.Power });
+		        }
 	        }
 
 	        if (!string.IsNullOrEmpty(stuff))
