@@ -1628,7 +1628,7 @@ namespace XiaWorld
                                 np.PropertyMgr.RelationData.AddRelationShip(item2,
                                     item2.PropertyMgr.Practice.GetApprenticeRelation(np));
                                 item2.PropertyMgr.RelationData.AddRelationShip(np,
-                                    GetApprenticeRelation(item2));
+                                    np.PropertyMgr.Practice.GetApprenticeRelation(item2));
                             }
                         }
                     }
