@@ -21,8 +21,8 @@ namespace XiaWorld.Fight
             {"SelectPoint",new SelectHelper(){Type=g_emFightSkillTargetType.Point,Desc=TFMgr.Get("手选目标点")}},
             {"SelectArea",new SelectHelper(){Type=g_emFightSkillTargetType.Area,Desc=TFMgr.Get("手选目标范围")}},
             {"AllNpc",new SelectHelper(){Type=g_emFightSkillTargetType.AllNpc,Desc=TFMgr.Get("所有可见目标"),Con=(m,t)=>{ if(!t.FB_IsVaild(m.Npc) || (!t.IsFighting && (t.Npc==null||t.Npc.Race.RaceType!=g_emNpcRaceType.Wisdom))) return 0; return 1; } }},
-            {"LowLing",new SelectHelper(){Type=g_emFightSkillTargetType.AutoThing,Desc=TFMgr.Get("灵气最低的目标"),Con=(m,t)=>{ if(!t.IsFighting && t.Npc.Race.RaceType!=g_emNpcRaceType.Wisdom)return 0; return 999999-t.BindThing.LingV; } }},
-            {"Nearest",new SelectHelper(){Type=g_emFightSkillTargetType.AutoThing,Desc=TFMgr.Get("距离最近的目标"),Con=(m,t)=>{ if(!t.IsFighting && t.Npc.Race.RaceType!=g_emNpcRaceType.Wisdom)return 0;return 999999-GridMgr.Inst.sqrDistance(m.BindThing.Key,t.BindThing.Key); } }},
+            {"LowLing",new SelectHelper(){Type=g_emFightSkillTargetType.AutoThing,Desc=TFMgr.Get("灵气最低的目标"),Con=(m,t)=>{ if(!t.IsFighting && (t.Npc==null||t.Npc.Race.RaceType!=g_emNpcRaceType.Wisdom))return 0; return 999999-t.BindThing.LingV; } }},
+            {"Nearest",new SelectHelper(){Type=g_emFightSkillTargetType.AutoThing,Desc=TFMgr.Get("距离最近的目标"),Con=(m,t)=>{ if(!t.IsFighting && (t.Npc==null||t.Npc.Race.RaceType!=g_emNpcRaceType.Wisdom))return 0;return 999999-GridMgr.Inst.sqrDistance(m.BindThing.Key,t.BindThing.Key); } }},
         };
 
         public static Dictionary<g_emWeaponKind, String[]> WeaponHitSound = new Dictionary<g_emWeaponKind, string[]>
