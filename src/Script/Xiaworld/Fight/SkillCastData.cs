@@ -36,7 +36,10 @@ namespace XiaWorld.Fight
                     ThingID = 0;
                 }
                 else
+                {
+                    _Thing = value;
                     ThingID = value.ID;
+                }
             }
         }
 
