@@ -66,7 +66,7 @@ public class ModsMgr
                 moddata.Path = item.FullName;
                 if (string.IsNullOrEmpty(moddata.DisplayName)) moddata.DisplayName = moddata.Name;
                 moddata.Flag = moddata.Name.GetHashCode();
-                tmp.Add(moddata.Name, moddata);
+                if (!tmp.ContainsKey(moddata.Name)) tmp.Add(moddata.Name, moddata);
             }
         }
         var o = from d in tmp orderby d.Value.Sort ascending select d;
