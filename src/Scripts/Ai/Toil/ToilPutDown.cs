@@ -31,6 +31,10 @@ namespace XiaWorld
 				if (getdataID != null)
 				{
 					Thing thing = ThingMgr.Instance.FindThingByID(getdataID[0]);
+					if (thing == null)
+					{
+						return null;
+					}
 					return thing.Bag.GetGetingData(getdataID[1]);
 				}
 				return null;
