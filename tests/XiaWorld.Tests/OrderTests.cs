@@ -184,6 +184,31 @@ namespace XiaWorld.Tests
 		}
 
 		[Fact]
+		public void RemoveFloorCancelledBeforeItIsDoneKeepsTheFloor()
+		{
+			Game.NewGame();
+			Map map = World.Instance.map;
+			int key = Game.FreeCellNear(Game.Workers()[0], 2, 0);
+			// a wooden floor laid from the build menu
+			Game.ChooseBuilding("WoodFloor");
+			Game.ClickMap(key);
+			Assert.True(Game.RunUntil(() => map.Terrain.GetTerrain(key).Name == "WoodFloor", 600));
+			// the removal ordered with Ctrl+U, then cancelled from the command bar while a worker is at it
+			CtrlKey(KeyCode.U);
+			Game.ClickMap(key);
+			Assert.True(Game.RunUntil(() => Game.Workers().Any(n => n.JobEngine.CurJob is JobRemoveFloor && n.JobEngine.CurJob.GetCurToil() is ToilRemoveFloor), 200));
+			JobBase job = Game.Workers().First(n => n.JobEngine.CurJob is JobRemoveFloor).JobEngine.CurJob;
+			Game.ChooseCommand("CancelCMD");
+			Game.ClickMap(key);
+			Assert.True(Game.RunUntil(() => job.IsFinished, 10));
+			Assert.False(job.Did);
+			for (int i = 0; i < 100; i++)
+				Host.Frame(0.5f);
+			Assert.Equal("WoodFloor", map.Terrain.GetTerrain(key).Name);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
 		public void RemoveStorageAreaChosenInTheAreasMenuTakesTheCellOut()
 		{
 			Game.NewGame();

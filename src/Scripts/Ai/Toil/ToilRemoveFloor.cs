@@ -46,7 +46,10 @@ namespace XiaWorld
 
 		protected override void OnLeaveToil(KStateQUnit unit)
 		{
-			npc.map.Terrain.RemoveTerrain(key);
+			if (m_bDid)
+			{
+				npc.map.Terrain.RemoveTerrain(key);
+			}
 			return;
 		}
 
