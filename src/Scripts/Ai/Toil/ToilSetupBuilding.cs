@@ -39,7 +39,10 @@ namespace XiaWorld
 
         protected override void OnGetSaveData(SL_Toil data)
         {
-			data.nP1 = building.ID;
+			if (building != null)
+			{
+				data.nP1 = building.ID;
+			}
         }
 
         protected override void OnLoadSaveData(SL_Toil data)
@@ -49,7 +52,7 @@ namespace XiaWorld
 		protected override void OnAfterLoad(SL_Toil data)
 		{
 			building = ThingMgr.Instance.FindThingByID(data.nP1) as BuildingThing;
-			if (State == g_emJobToilState.Runing)
+			if (State == g_emJobToilState.Runing && building != null)
 			{
 				building.View.CreateBuildAni();
 			}
@@ -96,8 +99,8 @@ namespace XiaWorld
             Workload += efficiency * dt;
 			float num = 5f;
 
-			SetProgress((num / efficiency / unit.keeptime));
-			building.View.UpdateBuildAnis((num / efficiency / unit.keeptime));
+			SetProgress((unit.keeptime / (num / efficiency)));
+			building.View.UpdateBuildAnis((unit.keeptime / (num / efficiency)));
 			if (unit.keeptime >= (num / efficiency))
 			{
 				unit.IsFinished = true;
