@@ -461,7 +461,13 @@ namespace XiaWorld
                         chineseNumber += "";
                         break;
                 }
-                chineseNumber += Num2Chinese(int.Parse(z.Substring(1, z.Length - 1)));
+                int rest = int.Parse(z.Substring(1, z.Length - 1));
+                if (rest != 0)
+                {
+                    if (rest.ToString().Length < z.Length - 1)
+                        chineseNumber += "零";
+                    chineseNumber += Num2Chinese(rest);
+                }
             }
             return chineseNumber;
         }
