@@ -61,7 +61,7 @@ public class Wnd_Message : Window
         {
             float s = 0;
             float.TryParse(txt, out s);
-            act(s);
+            act?.Invoke(s);
         },tit,3);
 
         rs.UIInfo.m_n45.max = max;
