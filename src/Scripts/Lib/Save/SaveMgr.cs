@@ -137,6 +137,7 @@ namespace XiaWorld
             catch (Exception e)
             {
                 isOk = false;
+                GameWatch.Instance.Saving = false;
                 throw e;
             }
 
