@@ -47,9 +47,9 @@ namespace XiaWorld
         public void Save(object obj, XmlTextWriter xml)
         {
             Vector3 v = (Vector3)obj;
-            xml.WriteElementString("x", v.x.ToString());
-            xml.WriteElementString("y", v.y.ToString());
-            xml.WriteElementString("z", v.z.ToString());
+            xml.WriteElementString("x", XmlConvert.ToString(v.x));
+            xml.WriteElementString("y", XmlConvert.ToString(v.y));
+            xml.WriteElementString("z", XmlConvert.ToString(v.z));
         }
 
         public object Load(XmlTextReader xml)
@@ -67,8 +67,8 @@ namespace XiaWorld
         public void Save(object obj, XmlTextWriter xml)
         {
             Vector2 v = (Vector2)obj;
-            xml.WriteElementString("x", v.x.ToString());
-            xml.WriteElementString("y", v.y.ToString());
+            xml.WriteElementString("x", XmlConvert.ToString(v.x));
+            xml.WriteElementString("y", XmlConvert.ToString(v.y));
         }
 
         public object Load(XmlTextReader xml)
