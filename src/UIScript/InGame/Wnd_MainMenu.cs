@@ -556,6 +556,7 @@ public class Wnd_MainMenu:Window
 
 	public override void Dispose()
 	{
+		RemoteSettings.Updated -= CheckGameVaild;
 		winupdate.Dispose();
 		base.Dispose();
 	}
