@@ -30,7 +30,7 @@ namespace XiaWorld
 			{
 				return 0f;
 			}
-			int level = base.GetLevel();
+			int level = this.GetLevel();
 			float num = GameDefine.MindStateChangeSpeeds[level][(int)this.npc.PropertyMgr.Practice.BehaviourKind] * this.npc.GetProperty("SpeedOfMindStateCoefficient");
 			if (num > 0f)
 			{
