@@ -56,7 +56,7 @@ namespace XiaWorld
             {
                 return null;
             }
-            if (def.List == null || def.List.Count == 0 || index <= 0 || index >= def.List.Count)
+            if (def.List == null || def.List.Count == 0 || index < 0 || index >= def.List.Count)
             {
                 return null;
             }
