@@ -60,6 +60,8 @@ namespace XiaWorld
                         while (ie.MoveNext())
                         {
                             XmlElement ie2 = ie.Current as XmlElement;
+                            if (ie2 == null)
+                                continue;
                             string name = ie2.GetAttribute("Name");
                             string desc = ie2.GetAttribute("Desc");
                             if (!names.Contains(name))
