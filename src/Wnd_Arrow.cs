@@ -55,8 +55,11 @@ public class Wnd_Arrow : Window
     public void ArrowPos(Vector3 pos,int dir=0)
     {
         ShowOrUpdate(dir);
-        this.position = UIInfo.GlobalToLocal(MapCamera.Instance.MainCamera.WorldToScreenPoint(pos));
+        Vector3 screenPos = MapCamera.Instance.MainCamera.WorldToScreenPoint(pos);
+        screenPos.y = Screen.height - screenPos.y;
+        this.position = UIInfo.GlobalToLocal(screenPos);
         Offset.x = 0; Offset.y = 0;
+        ThingID = 0;
     }
 
     protected override void OnShowUpdate(params object[] objs)
