@@ -312,6 +312,7 @@ public class ResourceLoader : UnityEngine.MonoBehaviour
                             UpMaskColor[i].a = 0;
                         }
                         maskp.SetPixels(UpMaskColor);
+                        maskp.Apply();
                         dmat.SetTexture("_MaskTex", maskp);
                     }
                 }
@@ -360,6 +361,7 @@ public class ResourceLoader : UnityEngine.MonoBehaviour
                                 DownMaskColor[i].a = 0;
                             }
                             maskp.SetPixels(DownMaskColor);
+                            maskp.Apply();
                             umat.SetTexture("_MaskTex", maskp);
                         }
                     }
@@ -399,6 +401,7 @@ public class ResourceLoader : UnityEngine.MonoBehaviour
                     BodyMaskColor[i].a = 0;
                 }
                 maskp.SetPixels(BodyMaskColor);
+                maskp.Apply();
                 bmat.SetTexture("_MaskTex", maskp);
             }
             render.sharedMaterial = bmat;
