@@ -41,15 +41,20 @@ namespace XiaWorld.Modifier
                 if (follow != null)
                 {
                     var Last = follow.PropertyMgr.FindModifier("SysNewYearLink") as Modifier_Link;
+                    npc = follow;
                     while (Last!=null)
                     {
                         if (Last.GetLink() != null)
-                            Last = Last.GetLink().PropertyMgr.FindModifier("SysNewYearLink") as Modifier_Link;
+                        {
+                            npc = Last.GetLink();
+                            Last = npc.PropertyMgr.FindModifier("SysNewYearLink") as Modifier_Link;
+                        }
                         else
                             break;
                     }
 
-                    npc = Last.Mgr.me;
+                    if (Last != null)
+                        npc = Last.Mgr.me;
 
                 }
 
