@@ -24,7 +24,7 @@ namespace XiaWorld
         {
             get
             {
-                if (npc.Equip.FindTool("Item_SysAxe") != null)
+                if (plant != null && npc.Equip.FindTool("Item_SysAxe") != null)
                 {
                     if (plant.def.Plant.Kind == g_emPlantKind.HighPlant && (plant.PlantState != g_emPlantState.HarvestedDie))
                     {
@@ -61,7 +61,7 @@ namespace XiaWorld
         protected override void OnAfterLoad(XiaWorld.SaveLoad.SL_Toil data)
         {
             plant = ThingMgr.Instance.FindThingByID(data.nP1) as PlantThing;
-            if (State == g_emJobToilState.Runing && plant.def.Plant.Kind == g_emPlantKind.HighPlant && plant.PlantState != g_emPlantState.HarvestedDie)
+            if (State == g_emJobToilState.Runing && plant != null && plant.def.Plant.Kind == g_emPlantKind.HighPlant && plant.PlantState != g_emPlantState.HarvestedDie)
             {
                 if (npc.Equip.FindTool("Item_SysAxe") != null)
                     npc.view.HandWeapon(true, g_emEquipType.None, "Item_SysAxe", npc.Equip.IsNormalWeapon(npc.Equip.GetEquipReal(g_emEquipType.Weapon)));
@@ -129,7 +129,7 @@ namespace XiaWorld
 
             if (plant != null && plant.IsValid)
             {
-                if (plant.def.Plant.Kind == g_emPlantKind.HighPlant && (plant.PlantState != g_emPlantState.HarvestedDie))
+                if (plant.View != null && plant.def.Plant.Kind == g_emPlantKind.HighPlant && (plant.PlantState != g_emPlantState.HarvestedDie))
                 {
                     plant.View.CutEnd();
                 }
