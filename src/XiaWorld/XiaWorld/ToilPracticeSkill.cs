@@ -135,7 +135,10 @@ namespace XiaWorld
                                 npc.PropertyMgr.Practice.Gong.ElementKind);
                         }
                         GameObject obj = EffectPool.Instance.GetEffect(eid, npc.ViewHitPos,5f);
-                        obj.transform.SetParent(npc.view.RotHandle);
+                        if (npc.view != null)
+                        {
+                            obj.transform.SetParent(npc.view.RotHandle);
+                        }
                         castskill = NpcMgr.Instance.AniData.GetAnimationData(ani).length;
                     }
                 }
