@@ -80,6 +80,7 @@ namespace XiaWorld
                 if (isthing)
                 {
                     Thing thing = ThingMgr.Instance.FindThingByID(keys[0]);
+                    if (thing == null) { return false; }
                     return npc.map.CheckPath(npc, thing.Key, g_emPathEndMode.Touch) > 0;
                 }
                 else
