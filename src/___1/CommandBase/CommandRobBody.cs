@@ -32,6 +32,11 @@ namespace XiaWorld
             return false;
         }
 
+        public override void OnAfterLoad()
+        {
+            npc = ThingMgr.Instance.FindThingByID(NpcID) as Npc;
+        }
+
         protected override void OnInit(params object[] objs)
         {
             NpcID = (int)objs[0];
