@@ -191,6 +191,7 @@ public class BuildingView : ThingViewBase
         {
             return;
         }
+        bShowFengshui = false;
         Color color = maincolor;
         if (Spr != null)
         {
