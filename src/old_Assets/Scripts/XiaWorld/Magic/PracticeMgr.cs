@@ -119,11 +119,7 @@ namespace XiaWorld
             for (int i = 0; i < m_mapGongDefs.Count; i++)
             {
                 var ele = enume.Current;
-                if (ele.Value.Hide >= 2)
-                {
-                    continue;
-                }
-                if (!SchoolMgr.Instance.GongList.Contains(ele.Key))
+                if (ele.Value.Hide < 2 && !SchoolMgr.Instance.GongList.Contains(ele.Key))
                 {
                     return ele.Key;
                 }
