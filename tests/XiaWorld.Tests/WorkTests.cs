@@ -74,9 +74,9 @@ namespace XiaWorld.Tests
 			Game.NewGame();
 			Map map = World.Instance.map;
 			Npc worker = Game.Workers()[0];
-			int corner = Game.FreeRectNear(worker, 3, 2);
-			int[] c = GridMgr.Inst.Key2P(corner);
-			int key = corner, to = GridMgr.Inst.P2Key(c[0] + 2, c[1]), other = GridMgr.Inst.P2Key(c[0] + 2, c[1] + 1);
+			int key = Game.FreeRectNear(worker, 3, 2);
+			int[] c = GridMgr.Inst.Key2P(key);
+			int to = GridMgr.Inst.P2Key(c[0] + 2, c[1]), other = GridMgr.Inst.P2Key(c[0] + 2, c[1] + 1);
 			// no building in Data/ is packable (BePackage): the table is made one
 			ThingMgr.Instance.GetDef(g_emThingType.Building, "Building_Table").Building.BePackage = 1;
 			// a table chosen in the build menu, placed and built
