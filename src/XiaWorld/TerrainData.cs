@@ -275,18 +275,15 @@ namespace XiaWorld
 			        {
 				        if (preElements != null)
 				        {
-					        if (preDef != null)
+					        map.AddNodeWalkCost(key, -preDef.PathCost + def.PathCost);
+					        map.AddBeauty(key, -preDef.Beauty + def.Beauty);
+					        if (preDef.AddionLing != 0)
 					        {
-						        map.AddNodeWalkCost(key, -preDef.PathCost + def.PathCost);
-						        map.AddBeauty(key, -preDef.Beauty + def.Beauty);
-						        if (preDef.AddionLing != 0)
-						        {
-							        map.Effect.AddEffect(key, g_emMapEffectKind.LingAddion, -preDef.AddionLing);
-						        }
-						        if (data.Under != preDef)
-						        {
-							        SetElements(key, preElements, true);
-						        }
+						        map.Effect.AddEffect(key, g_emMapEffectKind.LingAddion, -preDef.AddionLing);
+					        }
+					        if (data.Under != preDef)
+					        {
+						        SetElements(key, preElements, true);
 					        }
 				        }
 			        }
