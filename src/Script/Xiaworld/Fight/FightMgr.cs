@@ -277,7 +277,7 @@ namespace XiaWorld.Fight
                     GameDefine.RandomDamage(Target.BindThing as Npc, GetFightDamages_Element(skilldef.Element), 1, string.Format(TFMgr.Get("{0}释放的{1}"), npc.GetName(), skilldef.DisplayName));
                 }
 
-                if (skilldef.Element == g_emElementKind.Huo && !(Target.BindThing is Npc && (Target.BindThing as Npc).IsFlying) && World.RandomRate(0.2f) && npc != null)
+                if (skilldef.Element == g_emElementKind.Huo && !(Target.Npc != null && Target.Npc.IsFlying) && World.RandomRate(0.2f) && npc != null)
                 {
                     npc.map.Spread.AddFireAtKey(Target.BindThing.Key, 1, true);
                 }
