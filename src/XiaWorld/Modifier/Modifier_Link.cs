@@ -53,9 +53,6 @@ namespace XiaWorld.Modifier
                             break;
                     }
 
-                    if (Last != null)
-                        npc = Last.Mgr.me;
-
                 }
 
                
