@@ -148,9 +148,11 @@ namespace XiaWorld
             foreach (var tid in data._ThingID)
             {
                 var attr = m_mapMsgArtb[data._AttributID];
-                if (attr._IsShowNpcTips)
+                Dictionary<Message_ImportanceLevel, List<MessageData>> tips;
+                List<MessageData> lis;
+                if (attr._IsShowNpcTips && _NpcMessageHead.TryGetValue(tid, out tips) && tips.TryGetValue(attr._ImportanceLevel, out lis))
                 {
-                    _NpcMessageHead[tid][attr._ImportanceLevel].Remove(data);
+                    lis.Remove(data);
                 }
             }
             data._Time = World.Instance.TolSecond;
@@ -430,7 +432,7 @@ namespace XiaWorld
                         {
                             listValueMsg.Value[i]._RemoveThingID.Add(thing.ID);
                         }
-                        if (listValueMsg.Value[i]._ThingID.Count == listValueMsg.Value[i]._RemoveThingID.Count)  // 相0背而行：避免连续交易能力低下人员的情况中ID数均等，重复添加
+                        if (listValueMsg.Value[i]._ThingID.Count > 0 && listValueMsg.Value[i]._ThingID.Count == listValueMsg.Value[i]._RemoveThingID.Count)  // 相0背而行：避免连续交易能力低下人员的情况中ID数均等，重复添加
                         {
                             RemoveMessage(listValueMsg.Value[i]);
                         }
@@ -864,7 +866,7 @@ public class TimerManager
     void TimerUp(object state)
     {
         //转换到主线程上去执行操作。
-        _mainThreadSynContext.Post(OnConnected, null);
+        _mainThreadSynContext.Post(OnConnected, state);
     }
 
 

@@ -332,9 +332,7 @@ namespace XiaWorld
             float v2 = 0;
             try
             {
-                StreamReader sr = new StreamReader(orip);//特别特别慢
-                v2 = float.Parse(sr.ReadLine());
-                sr.Close();
+                v2 = GameUlt.GetFileHead(orip).V;
             }
             catch (Exception e)
             {

@@ -31,6 +31,16 @@ namespace XiaWorld
             return false;
         }
 
+        public static object ReadValue(Type t, XmlTextReader xml)
+        {
+            iSaveObject so;
+            if (lisSaveObjs.TryGetValue(t, out so))
+            {
+                return so.Load(xml);
+            }
+            return xml.ReadContentAs(t, null);
+        }
+
         static SaveObject()
         {
             Dictionary<Type, iSaveObject> lis = new Dictionary<Type, iSaveObject>();
@@ -95,10 +105,14 @@ namespace XiaWorld
 
         public object Load(XmlTextReader xml)
         {
-            Vector2 v = new Vector2();
-            v.x = xml.ReadElementContentAsFloat();
-            v.y = xml.ReadElementContentAsFloat();
-            return v;
+            List<T> lis = new List<T>();
+            while (xml.IsStartElement("li"))
+            {
+                xml.ReadStartElement("li");
+                lis.Add((T)SaveObject.ReadValue(typeof(T), xml));
+                xml.ReadEndElement();
+            }
+            return lis;
         }
     }
 }

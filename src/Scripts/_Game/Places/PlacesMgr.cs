@@ -471,11 +471,11 @@ namespace XiaWorld
 
                                 if (data.StageP >= 600 * 7 * 4)
                                 {
-                                    data.StageP = 0;
                                     data.Stage = 2;
                                     //state change
                                     var mod = npc.AddModifier("Modifier_Sys_CanNotExperience", 1);
                                     mod.Duration = data.StageP;
+                                    data.StageP = 0;
 
                                     GameEventMgr.Instance.TriggerEvent(10032, npc, null);
                                 }
