@@ -231,5 +231,46 @@ namespace XiaWorld.Tests
 			Assert.Null(npc.CheckCommandSingle("AbsorbLing"));
 			Assert.Empty(Host.Exceptions);
 		}
+
+		[Fact]
+		public void DiscipleSentToStayRestsAsLongAsHeStayed()
+		{
+			Game.NewGame();
+			Npc npc = Disciple(0);
+			Click("Wnd_GameMain/MainMenu/School");
+			Click("Wnd_School/create");
+			Game.Type("Wnd_Message/input/title", "青云");
+			Click("Wnd_Message/SuffixBnt");
+			Click("Wnd_SelectCommon/n25/0");
+			Click("Wnd_SelectCommon/n27");
+			Click("Wnd_Message/n27");
+			Assert.True(Game.RunClosingTalks(() => !GRoot.inst.hasModalWindow, 20));
+			Click("Wnd_School/frame/n5");
+			Game.CloseOpeningNotes();
+			// the world map (M), the town below the mountain, "stay", the disciple picked: the way there is short, no question asked
+			Host.PressKey(KeyCode.M);
+			Host.Frame();
+			GComponent map = Wnd_World.Instance.contentPane.GetChild("map").asCom;
+			Click("Wnd_World/map/" + map.GetChildIndex(map.GetChildren().First(c => c.text == PlacesMgr.Instance.GetPlaceDef("Place_Town").DisplayName)));
+			Click("Wnd_World/stay");
+			Assert.Contains(npc.GetName(), Shown("Wnd_SelectNpc", "[0]"));
+			Click("Wnd_SelectNpc/n25/0");
+			Click("Wnd_SelectNpc/n27");
+			Assert.False(GRoot.inst.GetChildren().Any(w => w is Wnd_Message));
+			Host.PressKey(KeyCode.M);
+			Host.Frame();
+			// he flies off the map and travels to the town
+			Assert.True(Game.RunClosingTalks(() => PlacesMgr.Instance.CheckNpcExplore(npc), 600));
+			PlacesMgr.MapExploreData data = PlacesMgr.Instance.MapExplors.Single(d => d.NpcID == npc.ID);
+			Assert.True(data.IsStay);
+			Assert.True(Game.RunClosingTalks(() => data.Stage == 1, 600));
+			// setup: the 28 days of a stay gone by
+			data.StageP = 600 * 7 * 4;
+			Assert.True(Game.RunClosingTalks(() => data.Stage == 2, 20));
+			ModifierBase mod = npc.PropertyMgr.FindModifier("Modifier_Sys_CanNotExperience");
+			Assert.NotNull(mod);
+			Assert.True(mod.Duration >= 600 * 7 * 4);
+			Assert.Empty(Host.Exceptions);
+		}
 	}
 }

@@ -561,5 +561,29 @@ namespace XiaWorld.Tests
 			Assert.Same(npc, UILogicMode_Select.Instance.CurSelectThing);
 			Assert.Empty(Host.Exceptions);
 		}
+
+		[Fact]
+		public void AWeatherMessageStaysInTheMessageListWhenADiscipleItDoesNotNameDies()
+		{
+			Start();
+			// the clock set as the sandbox bar's season choice sets it: the last days of autumn, past the first day
+			World.Instance.SetDay(World.Instance.Weather.WinterStart - 3, World.Instance.DayHour, 2);
+			Host.Frame();
+			MessageMgr.MessageData weather = MessageMgr.Instance.m_mapLevelMsg.Single(m => m._AttributID == 5);
+			GList msg = Wnd_GameMain.Instance.UIInfo.m_msg;
+			Assert.Contains(msg.GetChildren(), c => ((UI_MessageComponent)c).m_n2.GetChildren().Any(i => i.data == weather));
+
+			// a disciple starves (the message about him ties him to the messages), then his years run out
+			Npc npc = World.Instance.map.Things.GetPlayerActiveNpcs()[0];
+			npc.Needs.AddNeedValue(g_emNeedType.Food, -npc.Needs.GetNeedValue(g_emNeedType.Food));
+			Host.Frame();
+			Assert.Contains(MessageMgr.Instance.m_mapLevelMsg, m => m._AttributID == 46 && m._ThingID.Contains(npc.ID));
+			npc.PropertyMgr.AddAge(npc.MaxAge - npc.Age - 0.0001f);
+			Assert.True(Game.RunClosingTalks(() => npc.IsDeath, 100));
+			Host.Frame();
+			Assert.False(weather._IsRemove);
+			Assert.Contains(msg.GetChildren(), c => ((UI_MessageComponent)c).m_n2.GetChildren().Any(i => i.data == weather));
+			Assert.Empty(Host.Exceptions);
+		}
 	}
 }
