@@ -240,9 +240,6 @@ namespace XiaWorld.Tests
 			Click("Wnd_GameMain/MainMenu/School");
 			Click("Wnd_School/create");
 			Game.Type("Wnd_Message/input/title", "青云");
-			Click("Wnd_Message/SuffixBnt");
-			Click("Wnd_SelectCommon/n25/0");
-			Click("Wnd_SelectCommon/n27");
 			Click("Wnd_Message/n27");
 			Assert.True(Game.RunClosingTalks(() => !GRoot.inst.hasModalWindow, 20));
 			Click("Wnd_School/frame/n5");
